@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Text;
+using YoutubeExplode.Models;
+using Windows.UI;
+using Windows.UI.Popups;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Data;
+using Windows.UI.Xaml.Documents;
+using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Media;
+using Windows.UI.Xaml.Media.Imaging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Windows.UI.Xaml.Documents;
+using Google.Apis.YouTube.v3.Data;
+using Google.Apis.YouTube.v3;
+using MyToolkit.Common;
+using PerfectTube.Pages;
+using Windows.Storage.AccessCache;
+using Windows.Storage;
+using Windows.System;
+using Windows.Networking.BackgroundTransfer;
+using Windows.Security.Cryptography.Core;
+using Windows.Security.Cryptography;
+using Windows.Foundation;
+using Windows.Storage.Streams;
+using Windows.ApplicationModel.DataTransfer;
+using Windows.ApplicationModel.Resources;
+using Windows.UI.Xaml.Media.Animation;
+using Channel = YoutubeExplode.Models.Channel;
+
+namespace PerfectTube.Controls
+{
+    public sealed partial class ChannelItemControl : UserControl
+    {
+        private void ChannelItemControl_Tapped(object sender, TappedRoutedEventArgs e)
+        {
+            var item = (Channel)DataContext;
+            if (item != null)
+            {
+                MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), item.Id);
+            }
+        }
+
+        private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            var item = (Channel)DataContext;
+            try
+            {
+                var youtubeservice = await App.User.GetYouTubeService();
+
+                var newSubscription = new Subscription();
+                newSubscription.Snippet = new SubscriptionSnippet();
+                newSubscription.Snippet.ResourceId = new ResourceId();
+                newSubscription.Snippet.ResourceId.ChannelId = item.Id;
+
+                await youtubeservice.Subscriptions.Insert(newSubscription, "snippet").ExecuteAsync();
+                return;
+            }
+            catch (Exception exp)
+            {
+                if (exp.Message.Contains("subscriptionDuplicate"))
+                {
+                    return;
+                }
+            }
+            var cd = new MessageDialog(new ResourceLoader().GetString("subscribeerror"), new ResourceLoader().GetString("SUBSCRIBE"));
+            await cd.ShowAsync();
+        }
+    }
+}

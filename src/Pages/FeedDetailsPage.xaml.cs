@@ -1,0 +1,219 @@
+using System.Collections.ObjectModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Google.Apis.YouTube.v3.Data;
+using Microsoft.Advertising.MobileServices;
+using MyToolkit.Multimedia;
+using Newtonsoft.Json.Linq;
+using PerfectTube.Common;
+using PerfectTube.Helpers;
+using Google.Apis.YouTube.v3;
+using MyToolkit.Mvvm;
+using HtmlAgilityPack;
+
+namespace PerfectTube.Pages
+{
+    /// <summary>
+    /// A basic page that provides characteristics common to most applications.
+    /// </summary>
+    public sealed partial class FeedDetailsPage : BasicPage
+    {
+        private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
+        private string _id;
+        private readonly NavigationHelper navigationHelper;
+        private readonly ObservableCollection<Video> videos = new ObservableCollection<Video>();
+        private bool _isHistory;
+        private string _activityNextToken;
+
+        public static ObservableCollection<Video> CurrentPlaylistVideos;
+        private string _nextPageToken;
+        private bool _loading;
+        public static string Title;
+        private AppBarButton pinbutton;
+        private Dictionary<Video, string> IDs = new Dictionary<Video, string>();
+
+
+        public FeedDetailsPage()
+        {
+            InitializeComponent();
+
+            this.navigationHelper = new NavigationHelper(this);
+            this.navigationHelper.LoadState += NavigationHelper_LoadState;
+            this.navigationHelper.SaveState += NavigationHelper_SaveState;
+
+            if (!String.IsNullOrEmpty(Title))
+            {
+                HeaderTextBlock.Text = Title.ToUpper();
+                Title = "";
+            }
+            MainListView.ItemsSource = videos;
+            CurrentPlaylistVideos = videos;
+            
+            
+        }
+
+        /// <summary>
+        /// Gets the <see cref="NavigationHelper"/> associated with this <see cref="Page"/>.
+        /// </summary>
+        public NavigationHelper NavigationHelper
+        {
+            get { return this.navigationHelper; }
+        }
+
+        /// <summary>
+        /// Gets the view model for this <see cref="Page"/>.
+        /// This can be changed to a strongly typed view model.
+        /// </summary>
+        public ObservableDictionary DefaultViewModel
+        {
+            get { return this.defaultViewModel; }
+        }
+
+        #region NavigationHelper registration
+
+        /// <summary>
+        /// Populates the page with content passed during navigation.  Any saved state is also
+        /// provided when recreating a page from a prior session.
+        /// </summary>
+        /// <param name="sender">
+        /// The source of the event; typically <see cref="NavigationHelper"/>
+        /// </param>
+        /// <param name="e">Event data that provides both the navigation parameter passed to
+        /// <see cref="Frame.Navigate(Type, Object)"/> when this page was initially requested and
+        /// a dictionary of state preserved by this page during an earlier
+        /// session.  The state will be null the first time a page is visited.</param>
+        void NavigationHelper_LoadState(object sender, LoadStateEventArgs e)
+        {
+            if (e.PageState != null)
+            {
+                HeaderTextBlock.Text = (string) e.PageState["title"];
+            }
+        }
+        private void NavigationHelper_SaveState(object sender, SaveStateEventArgs e)
+        {
+            e.PageState["title"] = HeaderTextBlock.Text;
+        }
+
+        #endregion
+
+        protected override void OnNavigatedFrom(Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        {
+            this.navigationHelper.OnNavigatedFrom(e);
+        }
+
+        /// <summary>
+        /// Invoked when this page is about to be displayed in a Frame.
+        /// </summary>
+        /// <param name="e">Event data that describes how this page was reached.
+        /// This parameter is typically used to configure the page.</param>
+        protected override async void OnNavigatedTo(Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        {
+            navigationHelper.OnNavigatedTo(e);
+            if (e.Parameter != null)
+            {
+                _id = e.Parameter.ToString();
+                await LoadData();
+            }
+        }
+
+        private async Task LoadData()
+        {
+            var service = await App.User.GetYouTubeService();
+            var activityRequest = service.Activities.List("id");
+            activityRequest.Mine = true;
+            await activityRequest.ExecuteAsync();
+            Random rnd = new Random();
+            var result = await PerfectTube.Helpers.YouTube.HttpGetAsync(_activityNextToken == null ? "https://www.youtube.com" + this._id : _activityNextToken + "?rnd=" + rnd.Next(), true);
+            if (_activityNextToken != null)
+            {
+                try
+                {
+                    Windows.Data.Json.JsonObject jsonObj = Windows.Data.Json.JsonObject.Parse(result);
+                    result = jsonObj["content_html"].GetString();
+                    var nextpage = jsonObj["load_more_widget_html"].GetString();
+                    nextpage = nextpage.Substring(nextpage.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
+                    nextpage = nextpage.Substring(0, nextpage.IndexOf("\""));
+                    _activityNextToken = "https://www.youtube.com" + nextpage;
+                }
+                catch (Exception)
+                {
+                }
+                
+            }
+
+            HtmlDocument doc = new HtmlDocument();
+            doc.LoadHtml(result);
+            
+            if (_activityNextToken == null)
+            {
+                var list1 = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
+                if (list1.Any())
+                {
+                    _activityNextToken = "https://www.youtube.com" + list1.First().GetAttributeValue("data-uix-load-more-href", "");
+                }
+            }    
+
+            var list = doc.DocumentNode.Descendants().
+                Where(x => x.GetAttributeValue("data-video-ids", "") != "");
+            var id = "";
+            string idNoComma = "";
+            var idCount = 0;
+            var requests = new List<string>();
+            foreach (var item in list)
+            {
+                
+                var itemId = item.GetAttributeValue("data-video-ids", "");
+                if (!id.Contains(itemId))
+                {
+                    id = id + "," + itemId;
+                    idNoComma = idNoComma + "," + itemId;
+                    idCount++;
+                }
+                if (idCount > 40)
+                {
+                    requests.Add(idNoComma);
+                    idNoComma = "";
+                    idCount = 0;
+                }
+            }
+            if (!string.IsNullOrWhiteSpace(idNoComma))
+            {
+                requests.Add(idNoComma);
+            }
+            var youtubeService = await App.User.GetYouTubeService();
+            if (id.Length > 0)
+                {
+                    foreach (var request in requests)
+                    {
+                        var requesta = youtubeService.Videos.List("snippet,statistics,contentDetails");
+                        requesta.Id = request.Substring(1);
+                        var resulta = await requesta.ExecuteAsync();
+                        foreach (var video in resulta.Items)
+                        {
+                            videos.Add(video);
+                        }
+                    }
+                     
+            }
+            ProgressRing.IsActive = false;
+            this.ProgressRing.Visibility = Visibility.Collapsed;
+        }
+
+        private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
+        {
+            if (!string.IsNullOrEmpty(_nextPageToken) && videos.Any() && videos.Last() == args.NewValue)
+            {
+                if (!_loading)
+                {
+                    _loading = true;
+                    await LoadData();
+                    _loading = false;
+                }
+            }
+        }
+    }
+}

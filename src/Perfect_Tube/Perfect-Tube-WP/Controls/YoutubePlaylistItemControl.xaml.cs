@@ -1,0 +1,44 @@
+using System.Runtime.InteropServices.WindowsRuntime;
+using Windows.Foundation;
+using Windows.Foundation.Collections;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
+using Windows.UI.Xaml.Data;
+using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Media;
+using Windows.UI.Xaml.Navigation;
+using PerfectTube.Pages;
+using YoutubeExplode.Models;
+using Windows.UI.Popups;
+
+// The User Control item template is documented at http://go.microsoft.com/fwlink/?LinkId=234236
+
+namespace PerfectTube.Controls
+{
+    public sealed partial class YoutubePlaylistItemControl : UserControl
+    {
+
+        private void YoutubeItemControl_Tapped(object sender, TappedRoutedEventArgs e)
+        {
+
+            if (DataContext is Playlist)
+            {
+                var video = (Playlist)DataContext;
+                PlaylistDetailsPage.Title = video.Title;
+                MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), video.Id);
+            }
+
+        }
+
+        private void Channel_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            e.Handled = true;
+            if (DataContext is Playlist)
+            {
+                var video = (Playlist)DataContext;
+                MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), video.ChannelId);
+            }
+        }
+    }
+}

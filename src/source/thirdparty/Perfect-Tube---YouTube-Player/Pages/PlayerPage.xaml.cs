@@ -1,0 +1,545 @@
+using GoogleAnalytics;
+using System;
+using Windows.Storage;
+using PerfectTube.Helpers;
+using Windows.ApplicationModel.Core;
+using Windows.ApplicationModel.Resources;
+using Windows.Phone.UI.Input;
+using Windows.UI.Popups;
+using PerfectTube.Services;
+using Windows.UI.Core;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media;
+using MyToolkit.Common;
+using System.Linq;
+using Windows.Foundation;
+using Windows.Foundation.Collections;
+using Windows.UI.Xaml.Controls.Primitives;
+using Windows.UI.Xaml.Data;
+using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Media.Animation;
+using MyToolkit.Controls;
+using MyToolkit.Controls.Html;
+using MyToolkit.Extended.Controls;
+using Microsoft.Advertising.WinRT.UI;
+using MyToolkit.Multimedia;
+using System.Globalization;
+using Windows.Graphics.Display;
+using Windows.System.Display;
+using Windows.System;
+using Windows.System.Threading;
+using Windows.UI;
+using Windows.UI.ViewManagement;
+using MyToolkit.Mvvm;
+using PerfectTube.Models;
+
+
+namespace PerfectTube.Pages
+{
+    public sealed partial class PlayerPage
+    {
+        private void ReloadLikeButtons()
+        {
+            LikeButtonSectionGrid.DataContext = null;
+            LikeButtonSectionGrid.DataContext = _video;
+            IconLike.SetLike(_liked);
+            IconDislike.SetDisLike(_disLiked);
+            if (_subscribe)
+            {
+                SubscribeTextBlock.Text = loader.GetString("detailsremovescribe");
+            }
+            else
+            {
+                SubscribeTextBlock.Text = loader.GetString("detailsaddsubscribe");
+            }
+        }
+        private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            if (!_subscribe)
+            {
+                _subscribe = await Api.Subscriptions.Insert(_VideoId);
+            }
+            else
+            {
+                _subscribe = !await Api.Subscriptions.Delete(_VideoId);
+            }
+            _filename.Add(channelid, _subscribe);
+            ReloadLikeButtons();
+        }
+
+        private async void AddPlaylist_OnClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new AddToPlaylist(_video);
+
+            await dialog.ShowAsync();
+
+        }
+
+        private async void favorite_OnClick(object sender, RoutedEventArgs e)
+        {
+            var data = await Api.Playlist.GetPlaylistItem(id);
+            bool contains = data.Any(x => x.ID == _VideoId);
+
+            if (contains)
+                await Api.Playlist.Delete(data.First(x => x.ID == _VideoId).Id);
+            else
+                await Api.Playlist.Add(id, _VideoId);
+
+            ReloadLikeButtons();
+
+        }
+
+        private async void watchlater_OnClick(object sender, RoutedEventArgs e)
+        {
+            var data = await Api.Playlist.GetPlaylistItem(watch_later_Id);
+            bool contains = data.Any(x => x.ID == _VideoId);
+
+            if (contains)
+                await Api.Playlist.Delete(data.First(x => x.ID == _VideoId).Id);
+            else
+                await Api.Playlist.Add(watch_later_Id, _VideoId);
+
+            ReloadLikeButtons();
+        }
+
+        private void CommentsListView_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_scrollViewer == null)
+            {
+                _scrollViewer = CommentsListView.GetChildrenOfType<ScrollViewer>().First();
+                _scrollViewer.ViewChanged += scrollViewer_ViewChanged;
+                _lastOffset = _scrollViewer.VerticalOffset;
+            }
+        }
+
+        private bool _IsPlayingVideo
+        {
+            get { return MediaElement.Source != null && MediaElement.CurrentState == Windows.UI.Xaml.Media.MediaElementState.Playing; }
+        }
+
+
+
+        public static Microsoft.PlayerFramework.MediaPlayer CurrentMediaPlayer
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    return null;
+                }
+                return _instance._CurrentMediaPlayer;
+            }
+        }
+
+        public Microsoft.PlayerFramework.MediaPlayer _CurrentMediaPlayer
+        {
+            get { return MediaElement; }
+        }
+
+
+        private void scrollViewer_ViewChanged(object sender, ScrollViewerViewChangedEventArgs e)
+        {
+
+            if (_bottomShow && _scrollViewer.VerticalOffset > _lastOffset)
+            {
+                _bottomShow = false;
+            }
+            if (!_bottomShow && _scrollViewer.VerticalOffset < _lastOffset)
+            {
+                _bottomShow = true;
+            }
+            var time = DateTime.Now;
+            if (time.Subtract(_lastDateTime).TotalSeconds > 1)
+            {
+
+                InputPane.GetForCurrentView().TryHide();
+                Focus(FocusState.Programmatic);
+            }
+            _lastOffset = _scrollViewer.VerticalOffset;
+            _lastDateTime = time;
+
+        }
+
+
+
+
+
+
+
+        private void Playpause_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            _countHideControl = 3;
+            if (MediaElement.CurrentState == Windows.UI.Xaml.Media.MediaElementState.Paused || MediaElement.CurrentState == Windows.UI.Xaml.Media.MediaElementState.Stopped)
+            {
+                MediaElement.Play();
+                IconPlay.setPlay(true);
+            }
+            else if (MediaElement.CurrentState == Windows.UI.Xaml.Media.MediaElementState.Playing)
+            {
+                MediaElement.Pause();
+                IconPlay.setPlay(false);
+            }
+            e.Handled = true;
+        }
+
+        private void IconFull_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            _countHideControl = 3;
+            MediaElement.IsFullScreen = !MediaElement.IsFullScreen;
+            IconFull.SetFull(MediaElement.IsFullScreen);
+            e.Handled = true;
+        }
+
+        private async void IconPrevious_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            _countHideControl = 3;
+            if (MediaElement.Position.Subtract(TimeSpan.FromSeconds(30)).TotalSeconds >= 0)
+            {
+                MediaElement.Position = MediaElement.Position.Subtract(TimeSpan.FromSeconds(30));
+            }
+            e.Handled = true;
+        }
+
+        private async void IconNext_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            _countHideControl = 3;
+
+            if (MediaElement.Position.Add(TimeSpan.FromSeconds(30)).TotalSeconds < MediaElement.Duration.TotalSeconds)
+            {
+                MediaElement.Position = MediaElement.Position.Add(TimeSpan.FromSeconds(30));
+            }
+            if (e != null)
+            {
+                e.Handled = true;
+            }
+        }
+
+        private void IconRepeat_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
+            bool isrepeat = localSettings.Values.ContainsKey("repeatone") && (bool)localSettings.Values["repeatone"];
+            isrepeat = !isrepeat;
+            IconRepeat.setRepeat(isrepeat);
+            localSettings.Values["repeatone"] = isrepeat;
+
+            _countHideControl = 3;
+            e.Handled = true;
+        }
+
+
+        private void TransportControlGrid_OnPointerMoved(object sender, PointerRoutedEventArgs e)
+        {
+        }
+
+        private async void CommentsOrderBy_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            var dialog = new ActionSheetOrder();
+
+            await dialog.ShowAsync();
+            CommentItemMultiViewModel.order = _filename["comment_order"];
+            CommentItemMultiViewModel.Instance.ResetComments();
+
+        }
+
+
+
+        private void MediaElement_OnCurrentStateChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (AudioElement.Source != null || preloadplaying)
+                {
+                    if (MediaElement.CurrentState == Windows.UI.Xaml.Media.MediaElementState.Playing)
+                    {
+                        if (AudioElement.CurrentState != Windows.UI.Xaml.Media.MediaElementState.Playing)
+                        {
+                            try
+                            {
+                                AudioElement.Position = MediaElement.Position;
+                            }
+                            catch (Exception)
+                            {
+                            }
+
+                            AudioElement.Play();
+                        }
+                    }
+                    if (MediaElement.CurrentState != Windows.UI.Xaml.Media.MediaElementState.Playing)
+                        if (AudioElement.CurrentState != Windows.UI.Xaml.Media.MediaElementState.Paused)
+                        {
+                            AudioElement.Pause();
+                        }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+
+
+
+        private void Quality_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            e.Handled = true;
+            var quality = int.Parse(((Grid)((Grid)sender).Children.First()).Tag.ToString());
+
+            var uri = _urllist.FirstOrDefault(x => (short)x.VideoQuality == quality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == quality));
+            if (uri != null)
+            {
+                ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
+                int index = qualities.ToList().IndexOf((short)uri.VideoQuality);
+                if (localSettings.Values.ContainsKey("KeepVideoQuality") && (bool)localSettings.Values["KeepVideoQuality"])
+                {
+                    ApplicationData.Current.LocalSettings.Values["VideoQuality"] = index;
+                }
+
+
+                _lastPosition = MediaElement.Position;
+                MediaElement.StartupPosition = _lastPosition;
+                MediaElement.Source = uri.Uri;
+                _currentQuality = uri.VideoQuality;
+                if (uri.HasAudio)
+                {
+                    AudioElement.Source = null;
+                }
+                else
+                {
+                    if (_bestaudio != null)
+                    {
+                        AudioElement.Source = _bestaudio.Uri;
+                    }
+                }
+
+                foreach (UIElement child in QualityStackPanel.Children)
+                {
+                    Grid qualityGrid = (Grid)((Grid)child).Children.First();
+                    var y = int.Parse(qualityGrid.Tag.ToString());
+                    child.Opacity = (quality == y) ? 1 : 0.5;
+
+                    var count = _urllist.Count(x => (short)x.VideoQuality == y || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == y));
+                    if (count > 0)
+                    {
+                        child.Visibility = Visibility.Visible;
+                    }
+                    else
+                    {
+                        child.Visibility = Visibility.Collapsed;
+                    }
+                }
+            }
+        }
+
+
+
+
+        private void Order_OnClick(object sender, RoutedEventArgs e)
+        {
+            CommentsOrderBy_OnTapped(null, null);
+        }
+
+        private void MediaElement_OnMediaEnded(object sender, Microsoft.PlayerFramework.MediaPlayerActionEventArgs e)
+        {
+            EasyTracker.GetTracker().SendEvent("Video", "Ended", "True", 1L);
+            ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
+            if (localSettings.Values.ContainsKey("repeatone")
+&& (bool)localSettings.Values["repeatone"])
+            {
+                Utils.RunDelay(1f, () => MediaElement.Play());
+            }
+            else
+            {
+                IconNext_OnTapped(null, null);
+            }
+        }
+
+        private void Html_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var control = (MyToolkit.Controls.HtmlView)(MyToolkit.Controls.FixedHtmlTextBlock)sender;
+            control.Generators["a"] = new MyLinkGenerator()
+            {
+                Foreground = (Brush)Resources["PhoneAccentBrush"],
+            };
+
+        }
+
+
+
+        private async void MediaElement_OnMediaStarted(object sender, RoutedEventArgs e)
+        {
+            await new MediaProgress().Actual(_endingPosition, MediaElement.Duration.TotalMilliseconds);
+            try
+            {
+
+
+
+                if (_cc != null)
+                {
+                    SubtitleGrid.Reload(MediaElement, _cc, MediaElement.Position);
+                }
+
+                var timer = _hideControlTimer;
+                _hideControlTimer = null;
+                timer?.Cancel();
+
+
+                BottomControlGrid.Opacity = 1;
+                BottomControlGrid.Visibility = Visibility.Visible;
+                SeekInfoGrid.Visibility = Visibility.Collapsed;
+                ReloadStateControl();
+                TimeSpan ts = TimeSpan.FromSeconds(0);
+                TimeSpan te = this.MediaElement.Position;
+                te = te.Add(ts);
+                this.PositionTextBlock.Text = te.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
+                this.DurationTextBlock.Text = this.MediaElement.Duration.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
+
+                _hideControlTimer = ThreadPoolTimer.CreatePeriodicTimer((e1) =>
+                {
+
+                    try
+                    {
+                        if (timer != null)
+                        {
+                            _hideControlTimer = timer;
+                            timer = null;
+                            _hideControlTimer.Cancel();
+                        }
+                        var dispatcher = Dispatcher;
+                        dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+                        {
+
+                            if (App.IsPlayer && _countHideControl == 0)
+                            {
+                                BottomControlGrid.Visibility = Visibility.Collapsed;
+                                StatusBar.GetForCurrentView().HideAsync();
+                            }
+                            _countHideControl--;
+                            if (_countHideControl < 0)
+                            {
+                                _countHideControl = 0;
+                            }
+
+
+
+                        });
+                    }
+                    catch (Exception w)
+                    {
+                    }
+
+                }, TimeSpan.FromSeconds(2));
+
+                Focus(FocusState.Programmatic);
+            }
+            catch (Exception g)
+            {
+            }
+
+
+
+        }
+
+        private void IconPrevious_OnHolding(object sender, HoldingRoutedEventArgs e)
+        {
+            if (e.HoldingState == Windows.UI.Input.HoldingState.Started)
+            {
+                MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), "NOWPLAYING");
+            }
+        }
+
+        private void Media_OnDoubleTapped(object sender, DoubleTappedRoutedEventArgs e)
+        {
+            MediaElement.IsFullScreen = !MediaElement.IsFullScreen;
+        }
+
+
+        private void MediaPlayer_OnBufferingProgressChanged(object sender, RoutedEventArgs e)
+        {
+
+            _countHideControl = 2;
+            var progress = MediaElement.BufferingProgress * 100;
+            int bingo = (int)progress;
+            if (bingo == 100)
+            {
+                SeekInfoGrid.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                SeekInfoGrid.Visibility = Visibility.Visible;
+                SeekTextBlock.Text = bingo + "%";
+            }
+        }
+
+        private void NowplayingTapped(object sender, TappedRoutedEventArgs e)
+        {
+            MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), "NOWPLAYING");
+        }
+
+        private void AutoRotationTapped(object sender, TappedRoutedEventArgs e)
+        {
+            e.Handled = true;
+            _countHideControl = 3;
+            bool set = GetAutoRotale();
+            set = !set;
+            ApplicationData.Current.LocalSettings.Values["AutoRotation"] = set;
+            if (set)
+            {
+                OrientationTimer.Start();
+                AutoRotaleButton.Opacity = 1;
+            }
+            else
+            {
+                OrientationTimer.Stop();
+                AutoRotaleButton.Opacity = .5;
+            }
+        }
+
+        private void MediaPlayer_OnDownloadProgressChanged(object sender, RoutedEventArgs e)
+        {
+            BufferGrid.Width = DurationGrid.ActualWidth * MediaElement.DownloadProgress;
+        }
+
+        private async void MediaElement_OnMediaFailed(object sender, ExceptionRoutedEventArgs e)
+        {
+            if (MediaElement.Source == null)
+            {
+                return;
+            }
+
+            _disableNextBack = true;
+            MediaElement_OnCurrentStateChanged(null, null);
+            var state = false;
+            await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+            {
+                state = _isLoad;
+            });
+
+            if (this.AppBarButtons.Count(x => x.Label == "Refrcsh") == 0)
+            {
+                AddButton(this.AppBarButtons, AppBarHelper.Get(new AppBarButton()
+                {
+                    Name = Constant.RefreshButton
+                }));
+            }
+
+
+            if (state)
+            {
+                MainPage.StaticMainFrame.BackStack.RemoveAt(
+                    MainPage.StaticMainFrame.BackStack.Count - 1);
+            }
+
+        }
+
+        public static void Pause()
+        {
+            _instance?._Pause();
+        }
+
+        private void _Pause()
+        {
+            MediaElement?.Pause();
+        }
+    }
+}
