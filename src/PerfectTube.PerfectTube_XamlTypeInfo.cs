@@ -4,6 +4,8 @@ namespace PerfectTube.PerfectTube_XamlTypeInfo
 {
     internal partial class XamlTypeInfoProvider
     {
+        private global::System.Collections.Generic.List<Windows.UI.Xaml.Markup.IXamlMetadataProvider> _otherProviders;
+
         private global::System.Collections.Generic.List<Windows.UI.Xaml.Markup.IXamlMetadataProvider> OtherProviders
         {
             get

@@ -16,7 +16,6 @@ using Newtonsoft.Json.Linq;
 using Windows.UI.Xaml.Documents;
 using Google.Apis.YouTube.v3.Data;
 using Google.Apis.YouTube.v3;
-using MyToolkit.Common;
 using PerfectTube.Pages;
 using Windows.Storage.AccessCache;
 using Windows.Storage;
@@ -35,6 +34,11 @@ namespace PerfectTube.Controls
 {
     public sealed partial class ChannelItemControl : UserControl
     {
+        public ChannelItemControl()
+        {
+            InitializeComponent();
+        }
+
         private void ChannelItemControl_Tapped(object sender, TappedRoutedEventArgs e)
         {
             var item = (Channel)DataContext;
@@ -46,6 +50,12 @@ namespace PerfectTube.Controls
 
         private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
         {
+            e.Handled = true;
+            if (!App.User.IsLogined)
+            {
+                MainPage.StaticMainFrame.Navigate(typeof(LoginPage));
+                return;
+            }
             var item = (Channel)DataContext;
             try
             {

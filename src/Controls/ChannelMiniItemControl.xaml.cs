@@ -18,6 +18,11 @@ namespace PerfectTube.Controls
 {
     public sealed partial class ChannelMiniItemControl : UserControl
     {
+        public ChannelMiniItemControl()
+        {
+            InitializeComponent();
+        }
+
         private void ChannelItemControl_Tapped(object sender, TappedRoutedEventArgs e)
         {
             var item = (Channel)DataContext;
@@ -29,6 +34,12 @@ namespace PerfectTube.Controls
 
         private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
         {
+            e.Handled = true;
+            if (!App.User.IsLogined)
+            {
+                MainPage.StaticMainFrame.Navigate(typeof(LoginPage));
+                return;
+            }
             var item = (Channel)DataContext;
             try
             {

@@ -15,7 +15,7 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
 using Google.Apis.YouTube.v3.Data;
 using PerfectTube.Helpers;
-using PerfectTube.Helpers.YComment;
+using static PerfectTube.Helpers.YComment;
 using PerfectTube.Pages;
 using Comment = PerfectTube.Helpers.YComment.Comment;
 
@@ -25,6 +25,11 @@ namespace PerfectTube.Controls {
         private string nextPageToken;
         private bool loadcomment;
         private bool loading;
+
+        public CommentItemControl() {
+            InitializeComponent();
+            loader = new ResourceLoader();
+        }
 
         private void CommentItemControl_Tapped(object sender, TappedRoutedEventArgs e) {
             if (ContentTextBlock.ActualHeight > 60) {

@@ -8,11 +8,15 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using PerfectTube.Helpers.YComment;
+using static PerfectTube.Helpers.YComment;
 using PerfectTube.Pages;
 
 namespace PerfectTube.Controls {
     public sealed partial class CommentSubItemControl : UserControl {
+        public CommentSubItemControl() {
+            InitializeComponent();
+        }
+
         private void CommentItemControl_Tapped(object sender, TappedRoutedEventArgs e) {
             if (ContentTextBlock.ActualHeight >= 70) {
                 if (ContentTextBlock.MaxHeight == 100) {

@@ -6,14 +6,12 @@ using Windows.ApplicationModel.Resources;
 using Windows.Foundation.Collections;
 using Windows.Storage;
 using Windows.UI.Xaml;
-using PerfectTube.MyToolkit.Models;
 using Windows.UI.Xaml.Input;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Windows.ApplicationModel;
 using Windows.Phone.Management.Deployment;
 using Windows.System;
-using PerfectTube.MyToolkit.Controls;
 using Windows.UI.Popups;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
@@ -31,6 +29,14 @@ namespace PerfectTube.MyApps
 
         private int _runToShow;
         private string JSON;
+
+        public PromoteControl()
+        {
+            InitializeComponent();
+            settings = ApplicationData.Current.LocalSettings.Values;
+            rnd = new Random();
+            Loaded += PromoteControl_Loaded;
+        }
 
         public int RunToShow
         {
@@ -50,6 +56,8 @@ namespace PerfectTube.MyApps
             var count = settings.ContainsKey("promote_count") ? (int)settings["promote_count"] : 0;
             count++;
             settings["promote_count"] = count;
+            if (RunToShow <= 0)
+                return;
 
             if ((RunToShow < 3) && (count % RunToShow == 0)
                 || (count % RunToShow == 2)
@@ -110,6 +118,7 @@ namespace PerfectTube.MyApps
                     if (!found)
                     {
                         DataContext = app;
+                        Visibility = Visibility.Visible;
 
                         SwingStoryboard.Begin();
                         settings["promotelastshow"] = DateTime.Now.Ticks;
@@ -147,8 +156,17 @@ namespace PerfectTube.MyApps
 
         private void AlphaGrid_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            HideDetailsStoryboard.Begin();
             HideDetailsStoryboard.Completed += HideDetailsStoryboard_Completed;
+            HideDetailsStoryboard.Begin();
+        }
+
+        private void HideDetailsStoryboard_Completed(object sender, object e)
+        {
+            HideDetailsStoryboard.Completed -= HideDetailsStoryboard_Completed;
+            DetailsGrid.Visibility = Visibility.Collapsed;
+            AlphaGrid.Visibility = Visibility.Collapsed;
+            PromoteClose.Visibility = Visibility.Collapsed;
+            PromoteIcon.Visibility = Visibility.Visible;
         }
 
         public static void RunDelay(TimeSpan delay, Action action)

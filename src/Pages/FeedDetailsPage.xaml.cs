@@ -6,13 +6,10 @@ using System.Threading.Tasks;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Google.Apis.YouTube.v3.Data;
-using Microsoft.Advertising.MobileServices;
-using MyToolkit.Multimedia;
 using Newtonsoft.Json.Linq;
 using PerfectTube.Common;
 using PerfectTube.Helpers;
 using Google.Apis.YouTube.v3;
-using MyToolkit.Mvvm;
 using HtmlAgilityPack;
 
 namespace PerfectTube.Pages
@@ -122,10 +119,11 @@ namespace PerfectTube.Pages
 
         private async Task LoadData()
         {
-            var service = await App.User.GetYouTubeService();
+            var service = App.User.IsLogined ? await App.User.GetYouTubeService() : YoutubeService.GetVisitorYouTubeService();
             var activityRequest = service.Activities.List("id");
             activityRequest.Mine = true;
-            await activityRequest.ExecuteAsync();
+            if (App.User.IsLogined)
+                await activityRequest.ExecuteAsync();
             Random rnd = new Random();
             var result = await PerfectTube.Helpers.YouTube.HttpGetAsync(_activityNextToken == null ? "https://www.youtube.com" + this._id : _activityNextToken + "?rnd=" + rnd.Next(), true);
             if (_activityNextToken != null)
@@ -184,7 +182,7 @@ namespace PerfectTube.Pages
             {
                 requests.Add(idNoComma);
             }
-            var youtubeService = await App.User.GetYouTubeService();
+            var youtubeService = service;
             if (id.Length > 0)
                 {
                     foreach (var request in requests)
@@ -201,6 +199,12 @@ namespace PerfectTube.Pages
             }
             ProgressRing.IsActive = false;
             this.ProgressRing.Visibility = Visibility.Collapsed;
+        }
+
+        private void VideoItem_OnTapped(object sender, Windows.UI.Xaml.Input.TappedRoutedEventArgs e)
+        {
+            var video = (Video)((FrameworkElement)sender).DataContext;
+            PlayerPage.Open(new YoutubeExplode.Models.Video { Id = video.Id, Title = video.Snippet.Title, Author = video.Snippet.ChannelTitle, AuthorUsername = video.Snippet.ChannelId });
         }
 
         private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)

@@ -10,7 +10,6 @@ using Windows.UI.Popups;
 using Google.Apis.Services;
 using Google.Apis.YouTube.v3;
 using PerfectTube.Common;
-using PerfectTube.Data;
 using PerfectTube.Helpers;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -90,11 +89,13 @@ namespace PerfectTube.Pages
         {
             string channelId = App.User.UserId;
 
-            while (channelId == null)
+            while (channelId == null && App.User.IsLogined)
             {
                 await Task.Delay(100);
                 channelId = App.User.UserId;
             }
+            if (channelId == null)
+                return;
 
             foreach (var i in await new YoutubeClient().GetPlaylistsForChannel(channelId))
                 playlist.Add(i);

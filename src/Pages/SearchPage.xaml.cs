@@ -159,7 +159,7 @@ namespace PerfectTube.Pages
 
             _keyword = SearchTextBox.Text.Trim();
 
-            _tab1Token = _tab2Token = _tab3Token;
+            _tab1Token = _tab2Token = _tab3Token = null;
             videos.Clear();
             playlists.Clear();
             channels.Clear();
@@ -206,6 +206,7 @@ namespace PerfectTube.Pages
 
                     // next page
                     video_page++;
+                    _tab1Token = res.Any() ? video_page.ToString() : null;
 
                     foreach (var vid in res)
                         videos.Add(vid);
@@ -258,6 +259,11 @@ namespace PerfectTube.Pages
             }
         }
 
+        private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            PlayerPage.Open((Video)((FrameworkElement)sender).DataContext);
+        }
+
         /// <summary>
         /// Xay ra moi khi DataContext cua playlist item thay doi
         /// Co kha nang la load more request
@@ -266,8 +272,8 @@ namespace PerfectTube.Pages
         {
             try
             {
-                if (!_playlistloading && !string.IsNullOrEmpty(_tab2Token))
-                    if (playlists.Any() && playlists.Last() == args.NewValue)
+                if (!_playlistloading && playlistSeach.HasMore)
+                    if (playlistSeach.Videos.Any() && playlistSeach.Videos.Last() == args.NewValue)
                     {
                         _playlistloading = true;
                         await DoSearch();
@@ -287,8 +293,8 @@ namespace PerfectTube.Pages
         {
             try
             {
-                if (!_channelloading && !string.IsNullOrEmpty(_tab3Token))
-                    if (channels.Any() && channels.Last() == args.NewValue)
+                if (!_channelloading && channelSeach.HasMore)
+                    if (channelSeach.Videos.Any() && channelSeach.Videos.Last() == args.NewValue)
                     {
                         _channelloading = true;
                         await DoSearch();

@@ -14,7 +14,6 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
 using Google.Apis.Requests;
 using Google.Apis.YouTube.v3;
-using MyToolkit.Multimedia;
 using PerfectTube.Common;
 using PerfectTube.Controls;
 using PerfectTube.Helpers;
@@ -206,6 +205,24 @@ namespace PerfectTube.Pages
                     videos.Add(video);
                 }
 
+                if (App.User.IsLogined && _id != App.User.UploadsPlaylistId)
+                {
+                    var request = (await App.User.GetYouTubeService()).PlaylistItems.List("snippet");
+                    request.PlaylistId = _id;
+                    request.MaxResults = 50;
+                    do
+                    {
+                        var response = await request.ExecuteAsync();
+                        foreach (var item in response.Items)
+                        {
+                            var video = videos.FirstOrDefault(x => x.Id == item.Snippet.ResourceId.VideoId && !IDs.ContainsKey(x));
+                            if (video != null)
+                                IDs[video] = item.Id;
+                        }
+                        request.PageToken = response.NextPageToken;
+                    } while (request.PageToken != null);
+                }
+
                 ProgressRing.IsActive = false;
                 ProgressRing.Visibility = Visibility.Collapsed;
 
@@ -215,6 +232,11 @@ namespace PerfectTube.Pages
             {
                 
             }
+        }
+
+        private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            PlayerPage.Open((Video)((FrameworkElement)sender).DataContext);
         }
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)

@@ -5,9 +5,9 @@ using Windows.UI.Xaml.Controls;
 
 namespace PerfectTube.Helpers
 {
-    public class VisualTree
+    public static class VisualTree
     {
-        public static IEnumerable<T> GetChildrenOfType<T>(DependencyObject start) where T : class
+        public static IEnumerable<T> GetChildrenOfType<T>(this DependencyObject start) where T : class
         {
             Queue<DependencyObject> queue = new Queue<DependencyObject>();
             queue.Enqueue(start);

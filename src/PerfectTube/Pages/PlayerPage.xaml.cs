@@ -11,7 +11,6 @@ using Windows.UI.Xaml;
 using Windows.System.Threading;
 using Microsoft.PlayerFramework;
 using Newtonsoft.Json;
-using PerfectTube.UC;
 using Windows.UI.Xaml.Input;
 using Newtonsoft.Json.Linq;
 using HtmlAgilityPack;

@@ -278,7 +278,7 @@ namespace PerfectTube.Helpers
                             else
                             {
                                 this._refreshToken = this._tokenResponse.RefreshToken;
-                                await SettingsUtils.SaveSetting("LogInRefreshTokenKey", this._refreshToken);
+                                ApplicationData.Current.LocalSettings.Values["LogInRefreshTokenKey"] = this._refreshToken;
                             }
 
                             DateTime now = DateTime.UtcNow;

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.PlayerFramework;
 using Windows.Networking.BackgroundTransfer;
-using PerfectTube.Controls.Tiles;
 using PerfectTube.Helpers;
 using Windows.Foundation;
 using Windows.Graphics.Imaging;
@@ -18,7 +17,6 @@ using Windows.UI.Xaml.Media.Imaging;
 
 using YoutubeExplode;
 using YoutubeExplode.Models;
-using YoutubeExplode.Models.MediaStreams;
 
 namespace PerfectTube.Pages
 {
@@ -50,7 +48,7 @@ namespace PerfectTube.Pages
 			await ReloadForVideo(_video);
 		}
 
-		private static async Task<StorageFile> GetCache(string videoid)
+		public static async Task<StorageFile> GetCache(string videoid)
 		{
 			try
 			{
@@ -158,9 +156,10 @@ namespace PerfectTube.Pages
 		{
 			_video = aVideo;
 			DataContext = aVideo;
-			_loadcomment = false;
+			_loadcomment = true;
 			comments.Clear();
 			_loadingrelated = false;
+			_loadsuggest = true;
 			videos.Clear();
 
 			CommentsProgressRing.IsActive = true;
@@ -169,26 +168,31 @@ namespace PerfectTube.Pages
 			SuggestedProgressRing.IsActive = true;
 			SuggestedProgressRing.Visibility = Visibility.Visible;
 
-			_nextPageToken = null;
+			yComment = null;
 			_nextRelatedPageToken = null;
+			channelId = null;
+			_liked = _disLiked = _subscribe = false;
+
+			YoutubeClient youtubeClient = new YoutubeClient();
+			_video = aVideo = await youtubeClient.GetVideoAsync(aVideo.Id);
+			DataContext = aVideo;
 
 			ReloadPinButton();
 
 			await LoadData();
 
-			yComment = new YComment(aVideo.Id);
-			await yComment.LoadComment();
-			CommentsListView.ItemsSource = yComment.Comments;
-
-			YoutubeClient youtubeClient = new YoutubeClient();
-			_video = aVideo = await youtubeClient.GetVideoAsync(aVideo.Id);
+			try
+			{
+				await LoadComments();
+			}
+			catch (Exception) { }
 
 			foreach (var relatedvideo in aVideo.RelatedVideos)
 			{
 				videos.Add(relatedvideo);
 			}
+			await SuggestedVideoItemChanged();
 
-			DataContext = aVideo;
 			ReloadLikeButtons();
 		}
 		#endregion

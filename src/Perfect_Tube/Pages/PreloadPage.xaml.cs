@@ -13,7 +13,6 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
-using MyToolkit.Multimedia;
 using PerfectTube.Common;
 using PerfectTube.Helpers;
 
@@ -256,6 +255,11 @@ namespace PerfectTube.Pages
 
             data = null;
             d = null;
+        }
+
+        private void Video_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            PlayerPage.Open(((DownloadData)((FrameworkElement)sender).DataContext).Video);
         }
 
         private async void Cancel_OnTapped(object sender, TappedRoutedEventArgs e)

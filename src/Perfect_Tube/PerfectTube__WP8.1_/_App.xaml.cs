@@ -41,6 +41,10 @@ namespace PerfectTube {
             return CurrentApp.LicenseInformation.ProductLicenses[ProductId].IsActive || CurrentApp.LicenseInformation.ProductLicenses[ProductId2].IsActive;
         }
 
+        public static bool IsPlayer {
+            get { return PlayerPage.IsShow; }
+        }
+
         bool playbackground = false;
 
         public App() {
@@ -55,7 +59,7 @@ namespace PerfectTube {
             throw new Exception("Failed to load Page " + e.SourcePageType.FullName);
         }
 
-        void App_UnhandledException(object sender, UnhandledExceptionEventArgs e) {
+        void App_UnhandledException(object sender, Windows.UI.Xaml.UnhandledExceptionEventArgs e) {
             if (e.Message.Contains("The access token has expired but we can't refresh it")) {
                 e.Handled = true;
             }
@@ -128,6 +132,10 @@ namespace PerfectTube {
             var rootFrame = CreateRootFrame();
             RestoreStatus(e.PreviousExecutionState);
 
+            if (rootFrame.Content is MainPage) {
+                Window.Current.Activate();
+                return;
+            }
             rootFrame.Navigate(typeof(MainPage), e.Arguments);
 
             // Ensure the current window is active

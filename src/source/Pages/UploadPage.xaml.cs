@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Google.Apis.Requests;
 using Google.Apis.YouTube.v3;
 using Google.Apis.YouTube.v3.Data;
-using MyToolkit.Multimedia;
 using PerfectTube.Common;
 using PerfectTube.Helpers;
 using Windows.ApplicationModel.Resources;
@@ -88,6 +87,7 @@ namespace PerfectTube.Pages
                 {
                 }
             }
+            files = files ?? new List<StorageFile>();
             var screenshots = await KnownFolders.CameraRoll.GetFilesAsync();
             foreach (StorageFile storageFile in screenshots)
             {

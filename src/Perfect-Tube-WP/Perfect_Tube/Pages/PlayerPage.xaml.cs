@@ -1,5 +1,3 @@
-using MyToolkit.Media;
-using MyToolkit.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +13,6 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Shapes;
 using Google.Apis.YouTube.v3;
 using Google.Apis.YouTube.v3.Data;
-using PerfectTube.Components;
 using PerfectTube.Helpers;
 using PerfectTube.Models;
 
@@ -44,6 +41,7 @@ namespace PerfectTube.Pages
                 else
                     list.Add(l);
             }
+            _subtitles = list.Skip(1).Concat(list2).Select(l => new Subtitle() { Link = l, Language = l.ParseQueryString().ContainsKey("tlang") ? l.ParseQueryString()["tlang"] : (l.ParseQueryString().ContainsKey("lang") ? l.ParseQueryString()["lang"] : l) }).ToList();
             if (list.Count > 1 || list2.Count > 0)
             {
                 ComboBox AutoTranslatedComboBox = new ComboBox() { Header = new TextBlock() { Text = "Auto translated", Opacity = .6, FontSize = 12, Margin = new Thickness(0, 8, 0, 0) }, ItemsSource = list2, ItemTemplate = ((DataTemplate)Resources["CloseCaptionDataTemplate"]) };
@@ -173,6 +171,7 @@ namespace PerfectTube.Pages
             if (linkSRT == "off")
             {
                 SubtitleGrid.Visibility = Visibility.Collapsed;
+                currentSubtitle = null;
                 return;
             }
             Subtitle subtitle = new Subtitle();
@@ -183,19 +182,14 @@ namespace PerfectTube.Pages
             currentSubtitle = subtitle;
             SubtitleTimer_Tick(null, null);
         }
-        async Task LoadSuggestions()
-        {
-            YoutubeService.GetVisitorYouTubeService();
-        }
-
         private async void LoadComments(object sender, DataContextChangedEventArgs args)
         {
-            if (_loading || String.IsNullOrEmpty(_nextPageToken))
+            if (_loading || yComment?.showNextComments == null)
                 return;
 
 
 
-            if (comments.Any() && comments.Last() == args.NewValue)
+            if (comments.Any() && (args == null || comments.Last() == args.NewValue))
             {
                 _loading = true;
                 await LoadComments();
@@ -204,19 +198,21 @@ namespace PerfectTube.Pages
         }
         public async Task LoadComments()
         {
-            YouTubeService yt = null;
-
-
-
-            if (App.User.IsLogined)
-                yt = await App.User.GetYouTubeService();
-            else
-                yt = YoutubeService.GetVisitorYouTubeService();
+            if (yComment == null)
+            {
+                yComment = new YComment(_video.Id);
+                yComment.Comments = comments;
+                await yComment.LoadComment();
+            }
+            else if (yComment.showNextComments != null)
+            {
+                await yComment.LoadComment();
+            }
 
             CommentsProgressRing.IsActive = false;
             CommentsProgressRing.Visibility = Visibility.Collapsed;
         }
-        async void YouTubePivotLoaded(object a, RoutedEventArgs s)
+        async void YouTubePivotLoaded(object a, SelectionChangedEventArgs s)
         {
             try
             {
@@ -240,7 +236,13 @@ namespace PerfectTube.Pages
                 if (_loadcomment)
                     return;
                 _loadcomment = true;
-                await LoadComments();
+                try
+                {
+                    await LoadComments();
+                }
+                catch (Exception)
+                {
+                }
 
                 CommentsProgressRing.IsActive = false;
                 CommentsProgressRing.Visibility = Visibility.Collapsed;
@@ -251,12 +253,35 @@ namespace PerfectTube.Pages
                 if (_loadsuggest)
                     return;
                 _loadsuggest = true;
-                await LoadSuggestions();
+                try
+                {
+                    await LoadSuggestions();
+                }
+                catch (Exception)
+                {
+                }
 
                 SuggestedProgressRing.IsActive = false;
                 SuggestedProgressRing.Visibility = Visibility.Collapsed;
             }
 
+        }
+    }
+
+    internal static class QueryStringExtensions
+    {
+        public static IDictionary<string, string> ParseQueryString(this string url)
+        {
+            var result = new Dictionary<string, string>();
+            var query = url.Replace("&amp;", "&");
+            query = query.Contains("?") ? query.Substring(query.IndexOf('?') + 1) : query;
+            foreach (var pair in query.Split('&'))
+            {
+                var index = pair.IndexOf('=');
+                if (index > 0)
+                    result[pair.Substring(0, index)] = pair.Substring(index + 1);
+            }
+            return result;
         }
     }
 }

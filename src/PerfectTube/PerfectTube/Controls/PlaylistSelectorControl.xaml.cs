@@ -9,7 +9,6 @@ using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Input;
 using Google.Apis.YouTube.v3.Data;
 using System.Collections.ObjectModel;
-using MyToolkit.UI;
 
 namespace PerfectTube.Controls
 {
@@ -22,6 +21,11 @@ namespace PerfectTube.Controls
         public PlaylistSelectorControl()
         {
             InitializeComponent();
+            _playlists = new ObservableCollection<Playlist>();
+            MainListView.ItemsSource = _playlists;
+            Loaded += PlaylistSelectorControl_Loaded;
+            Unloaded += PlaylistSelectorControl_Unloaded;
+            LoadData();
         }
 
         private void PlaylistSelectorControl_Loaded(object sender, RoutedEventArgs e)

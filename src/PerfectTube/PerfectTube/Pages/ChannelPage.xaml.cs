@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.Resources;
+using Windows.Storage;
 using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -73,6 +74,7 @@ namespace PerfectTube.Pages
             {
                 videos.Clear();
                 _nextVideoPageToken = null;
+                videoPage = 0;
                 VideosProgressRing.IsActive = true;
                 VideosProgressRing.Visibility = Visibility.Visible;
                 await LoadVideos();
@@ -206,10 +208,27 @@ namespace PerfectTube.Pages
             var youtube = new YoutubeClient();
             var result = await youtube.GetChannelUploadsPerPageAsync(_id, videoPage);
             videoPage++;
+            var order = ApplicationData.Current.LocalSettings.Values.ContainsKey("VideoOrderBy") ? (int)ApplicationData.Current.LocalSettings.Values["VideoOrderBy"] : 1;
+            if (order != 1)
+            {
+                var all = result.ToList();
+                while (result.Any())
+                {
+                    result = await youtube.GetChannelUploadsPerPageAsync(_id, videoPage++);
+                    all.AddRange(result);
+                }
+                result = order == 0 ? all.OrderByDescending(v => v.Statistics == null ? 0 : v.Statistics.ViewCount) : all.AsEnumerable().Reverse();
+            }
+            _nextVideoPageToken = order == 1 && result.Any() ? videoPage.ToString() : null;
             foreach (var video in result)
             {
                 this.videos.Add(video);
             }
+        }
+
+        private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            PlayerPage.Open((Video)((FrameworkElement)sender).DataContext);
         }
 
         private async void PlaylistItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
@@ -280,7 +299,7 @@ namespace PerfectTube.Pages
         private void Html_OnLoaded(object sender, RoutedEventArgs e)
         {
             var html = (MyToolkit.Controls.HtmlView) sender;
-            html.Generators["a"] = new Helpers.MyLinkGenerator { Foreground = (Windows.UI.Xaml.Media.Brush)Resources["PhoneAccentBrush"] };
+            html.Generators["a"] = new Helpers.MyLinkGenerator { Foreground = (Windows.UI.Xaml.Media.Brush)Application.Current.Resources["PhoneAccentBrush"] };
         }
     }
 }

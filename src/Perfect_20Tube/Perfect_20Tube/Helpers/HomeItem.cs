@@ -1,11 +1,8 @@
-using AngleSharp.Dom;
-using AngleSharp.Parser.Html;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using AngleSharp.Extensions;
 using HtmlAgilityPack;
 using Windows.Data.Json;
 using Windows.UI.Xaml;
@@ -32,6 +29,7 @@ namespace PerfectTube.Helpers
         static ObservableCollection<HomeItem> rs = new ObservableCollection<HomeItem>();
         private static string _activityNextToken = null;
         private static bool EndLoading = false;
+        private static bool _loading;
         public static async Task<ObservableCollection<HomeItem>> GetHome(bool refresh = true)
         {
             if (refresh)
@@ -40,8 +38,9 @@ namespace PerfectTube.Helpers
                 _activityNextToken = null;
                 EndLoading = false;
             }
-            if (EndLoading)
+            if (EndLoading || (_loading && !refresh))
                 return rs;
+            _loading = true;
 
             var result = await YouTube.HttpGetAsync((_activityNextToken == null ? "https://www.youtube.com/" : _activityNextToken), true);
             if (_activityNextToken != null)
@@ -73,6 +72,7 @@ namespace PerfectTube.Helpers
 
             
 
+            _loading = false;
             foreach (var item in doc.DocumentNode.Descendants().Where(item => item.GetAttributeValue("class", "") == "item-section"))
             {
                 try

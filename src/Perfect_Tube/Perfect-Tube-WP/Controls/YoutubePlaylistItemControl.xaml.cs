@@ -18,6 +18,10 @@ namespace PerfectTube.Controls
 {
     public sealed partial class YoutubePlaylistItemControl : UserControl
     {
+        public YoutubePlaylistItemControl()
+        {
+            InitializeComponent();
+        }
 
         private void YoutubeItemControl_Tapped(object sender, TappedRoutedEventArgs e)
         {

@@ -43,6 +43,7 @@ namespace PerfectTube.Pages
             {
                 if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
                     author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                _GoMini();
                 MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), author);
             }
         }
@@ -58,22 +59,7 @@ namespace PerfectTube.Pages
             Google.Apis.YouTube.v3.Data.Playlist playlisttoaddAsync = await PerfectTube.Controls.PlaylistSelectorControl.SelectPlaylistAsync();
             if (playlisttoaddAsync == null)
                 return;
-            try
-            {
-                var youtubeService = await App.User.GetYouTubeService();
-                Google.Apis.YouTube.v3.Data.PlaylistItem playlistItem = new Google.Apis.YouTube.v3.Data.PlaylistItem();
-                playlistItem.Snippet = new Google.Apis.YouTube.v3.Data.PlaylistItemSnippet();
-                playlistItem.Snippet.PlaylistId = playlisttoaddAsync.Id;
-                playlistItem.Snippet.ResourceId = new Google.Apis.YouTube.v3.Data.ResourceId();
-                playlistItem.Snippet.ResourceId.Kind = "youtube#video";
-                playlistItem.Snippet.ResourceId.VideoId = _video.Id;
-                var respones = await youtubeService.PlaylistItems.Insert( playlistItem, "snippet").ExecuteAsync();
-
-                MessageDialog messageDialog = new MessageDialog(string.Format(loader.GetString("VideoAdded"), playlisttoaddAsync.Snippet.Title), loader.GetString("ADDED"));
-                messageDialog.Commands.Add(new UICommand(loader.GetString("OK")));
-                messageDialog.ShowAsync();
-            }
-            catch (Exception) { }
+            await AddVideoToPlaylist(playlisttoaddAsync.Id, playlisttoaddAsync.Snippet.Title);
         }
 
         async void SendComment(object sender, RoutedEventArgs e)
@@ -108,8 +94,15 @@ namespace PerfectTube.Pages
                     {
                         if (string.IsNullOrEmpty(response.Snippet.TopLevelComment.Snippet.TextDisplay))
                             response.Snippet.TopLevelComment.Snippet.TextDisplay = response.Snippet.TopLevelComment.Snippet.TextOriginal;
-                        comments.Insert(0, response);
-                        CommentsListView.ScrollIntoView(response);
+                        var posted = new PerfectTube.Helpers.YComment.Comment
+                        {
+                            id = response.Id,
+                            Message = response.Snippet.TopLevelComment.Snippet.TextDisplay,
+                            Author = App.User.Username,
+                            AuthorAvatar = App.User.Thumb
+                        };
+                        comments.Insert(0, posted);
+                        CommentsListView.ScrollIntoView(posted);
                         CommentTextBox.Text = "";//تصفير مربع التعليق وغلق لوحة المفاتيح
                         InputPane.GetForCurrentView().TryHide();
                         Focus(FocusState.Programmatic);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -22,17 +24,16 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
 using Windows.UI.StartScreen;
 using HtmlAgilityPack;
+using Microsoft.PlayerFramework;
+using Windows.Networking.BackgroundTransfer;
 using Microsoft.Advertising.WinRT.UI;
 using PerfectTube.Common;
-using PerfectTube.Converter;
 using Windows.Devices.Sensors;
 using Windows.UI.Input;
 using Windows.UI.ViewManagement;
 using PerfectTube.Helpers;
-using PerfectTube.JSClasses;
-using PerfectTube.Plugins;
-using PerfectTube.Sources;
 using PerfectTube.Pages;
+using YoutubeExplode;
 using YoutubeExplode.Models;
 
 
@@ -40,39 +41,180 @@ namespace PerfectTube.Pages
 {
     public sealed partial class PlayerPage : Page
     {
-        private async Task ReloadForVideo(Video aVideo)
+        private static PlayerPage _instance;
+        private readonly NavigationHelper navigationHelper;
+        private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
+        private readonly ResourceLoader loader = new ResourceLoader();
+        private readonly DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private readonly DispatcherTimer subtitleTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
+        private readonly DispatcherTimer OrientationTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private readonly ObservableCollection<ComboItemViewModel> ComboLangSource = new ObservableCollection<ComboItemViewModel>();
+        private readonly ObservableCollection<YComment.Comment> comments = new ObservableCollection<YComment.Comment>();
+        private readonly ObservableCollection<Video> videos = new ObservableCollection<Video>();
+        private readonly IList<AppBarButton> AppBarButtons = new List<AppBarButton>();
+        private readonly int[] qualities = { 240, 360, 480, 720, 1080, 144, 0, 4 };
+        private Video _video;
+        private YComment yComment;
+        private List<Models.Subtitle> _subtitles;
+        private Models.Subtitle currentSubtitle;
+        private List<YouTubeUri> _urllist;
+        private YouTubeUri _bestaudio;
+        private YouTubeQuality _currentQuality;
+        private TimeSpan _lastPosition, _chooseTimeSpan;
+        private TranslateTransform _posLineTransform;
+        private AppBar _savedAppBar;
+        private ScrollViewer _scrollViewer;
+        private DateTime lastTapTimeSpan, _lastDateTime;
+        private string lasttext, _subscribeid, channelId, _nextRelatedPageToken;
+        private int _countHideControl, fontsize = 1, _videoheight, _translateOrientation, _loaded, _screenwidth;
+        private double _totalDelta, _lastOffset, currentvolume = 1;
+        private bool _showControl, preloadplaying, _liked, _disLiked, _subscribe, _bottomShow, _isLoad, _disableNextBack;
+        private bool _loading, _loadcomment, _loadsuggest, _loading_suggest;
+
+        public static bool IsShow { get; set; }
+
+        public static bool WaitForPause { get; set; }
+
+        public PlayerPage()
         {
-            if (aVideo == null)
-                return;
-            _video = await Source.DownloadVidInfo(aVideo);
-            if (_video == null)
-                return;
+            InitializeComponent();
+            _instance = this;
+            NavigationCacheMode = NavigationCacheMode.Required;
+            navigationHelper = new NavigationHelper(this);
+            navigationHelper.LoadState += NavigationHelper_LoadState;
+            navigationHelper.SaveState += NavigationHelper_SaveState;
+            timer.Tick += timer_Tick;
+            subtitleTimer.Tick += SubtitleTimer_Tick;
+            OrientationTimer.Tick += OrientationTimerOnTick;
+            CommentsListView.ItemsSource = comments;
+            SuggestedVideoItem.ItemsSource = videos;
+            _videoheight = (int)(Window.Current.Bounds.Width * 9 / 16);
+            SizeChanged += (sender, e) => _videoheight = (int)(ActualWidth * 9 / 16);
+        }
 
-            var btn = new AppBarButton
+        public static async Task Open(Video video)
+        {
+            if (video == null)
+                return;
+            if (_instance == null)
+                MainPage.StaticPlayerFrame.Navigate(typeof(PlayerPage));
+            if (!Queues.Any(x => x.Id == video.Id))
+                Queues.Add(video);
+            await SettingsUtils.SaveSetting("nowplayinglist", Queues);
+            try
             {
-                Label = SecondaryTile.Exists(_video.Id) ? "unpin" : "pin",
-                Icon =
-                    new SymbolIcon(SecondaryTile.Exists(_video.Id)
-                        ? Symbol.UnPin
-                        : Symbol.Pin)
-            };
-            btn.Click += pinButton_Click;
-            var appb = (CommandBar) BottomAppBar;
-            if (appb != null)
-            {
-                while (appb.PrimaryCommands.Count > 3)
-                    appb.PrimaryCommands.RemoveAt(3);
-                appb.PrimaryCommands.Add(btn);
+                await _instance.ReloadForVideo(video);
             }
+            catch (Exception)
+            {
+                new MessageDialog(_instance.loader.GetString("cannotloadvideo")).ShowAsync();
+            }
+            ShowVideo();
+        }
 
-            Task.Factory.StartNew(async () =>
+        private bool GetAutoRotale()
+        {
+            var settings = ApplicationData.Current.LocalSettings.Values;
+            return settings.ContainsKey("AutoRotation") && (bool)settings["AutoRotation"];
+        }
+
+        private void OrientationTimerOnTick(object sender, object e)
+        {
+            var sensor = SimpleOrientationSensor.GetDefault();
+            if (sensor == null || !GetAutoRotale())
+                return;
+            var orientation = sensor.GetCurrentOrientation();
+            var landscape = orientation == SimpleOrientation.Rotated90DegreesCounterclockwise || orientation == SimpleOrientation.Rotated270DegreesCounterclockwise;
+            if (landscape != MediaElement.IsFullScreen)
+                MediaElement.IsFullScreen = landscape;
+        }
+
+        private async void pinButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (SecondaryTile.Exists(_video.Id))
+                await new SecondaryTile(_video.Id).RequestDeleteAsync();
+            else
+                await new SecondaryTile(_video.Id, _video.Title, "video:" + _video.Id, new Uri("ms-appx:///Assets/Logo.png"), TileSize.Square150x150).RequestCreateAsync();
+            ReloadPinButton();
+        }
+
+        private void ReloadStateControl()
+        {
+            IconPlay.setPlay(MediaElement.CurrentState == MediaElementState.Playing);
+            IconFull.SetFull(MediaElement.IsFullScreen);
+            var localSettings = ApplicationData.Current.LocalSettings.Values;
+            IconRepeat.setRepeat(localSettings.ContainsKey("repeatone") && (bool)localSettings["repeatone"]);
+        }
+
+        private void AddButton(IList<AppBarButton> buttons, AppBarButton button)
+        {
+            buttons.Add(button);
+            var appb = (BottomAppBar ?? _savedAppBar) as CommandBar;
+            if (appb != null)
+                appb.SecondaryCommands.Add(button);
+        }
+
+        private async Task SuggestedVideoItemChanged()
+        {
+            SuggestedProgressRing.IsActive = false;
+            SuggestedProgressRing.Visibility = Visibility.Collapsed;
+            await Task.CompletedTask;
+        }
+
+        private async void SuggestedVideoItem_OnItemClick(object sender, ItemClickEventArgs e)
+        {
+            var video = e.ClickedItem as Video;
+            if (video != null)
+                await Open(video);
+        }
+
+        private void ComboLang_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var item = ComboLang.SelectedItem as ComboItemViewModel;
+            if (item != null)
+                LoadSubtitleInLanguage(item.extraData);
+        }
+
+        private void Preload_OnClick(object sender, RoutedEventArgs e)
+        {
+            PreloadVideo();
+        }
+
+        private void DownloadProgress(DownloadOperation operation)
+        {
+            var total = operation.Progress.TotalBytesToReceive;
+            PreloadTextBlock.Text = total > 0 ? (operation.Progress.BytesReceived * 100 / total) + "%" : "";
+        }
+
+        private async void RefreshComments_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (yComment != null)
+                await yComment.ReloadComment();
+        }
+
+        private async Task AddVideoToPlaylist(string playlistId, string title)
+        {
+            if (!App.User.IsLogined)
             {
-                _subtitles = await _video.Subtitles();
-            }).ContinueWith(t =>
+                MainPage.StaticMainFrame.Navigate(typeof(LoginPage));
+                return;
+            }
+            try
             {
-                History.Add(_video);
-            });
-            await LoadData();
+                var youtubeService = await App.User.GetYouTubeService();
+                Google.Apis.YouTube.v3.Data.PlaylistItem playlistItem = new Google.Apis.YouTube.v3.Data.PlaylistItem();
+                playlistItem.Snippet = new Google.Apis.YouTube.v3.Data.PlaylistItemSnippet();
+                playlistItem.Snippet.PlaylistId = playlistId;
+                playlistItem.Snippet.ResourceId = new Google.Apis.YouTube.v3.Data.ResourceId();
+                playlistItem.Snippet.ResourceId.Kind = "youtube#video";
+                playlistItem.Snippet.ResourceId.VideoId = _video.Id;
+                var respones = await youtubeService.PlaylistItems.Insert( playlistItem, "snippet").ExecuteAsync();
+
+                MessageDialog messageDialog = new MessageDialog(string.Format(loader.GetString("VideoAdded"), title), loader.GetString("ADDED"));
+                messageDialog.Commands.Add(new UICommand(loader.GetString("OK")));
+                messageDialog.ShowAsync();
+            }
+            catch (Exception) { }
         }
         private void ReloadPinButton()
         {
@@ -206,7 +348,7 @@ namespace PerfectTube.Pages
             InformationGrid.Opacity = 0;
             Pivot.SelectedIndex = 0;
             MainPage.ClosePlayer();
-            Utils.RunDelay(0.5, () => { IsShow = false; });
+            Utils.RunDelay(0.5, () => { IsShow = TopGrid.Visibility == Visibility.Collapsed; });
             if (BottomAppBar != null)
                 _savedAppBar = BottomAppBar;
             BottomAppBar = null;
@@ -214,10 +356,17 @@ namespace PerfectTube.Pages
         private async Task LoadData()
         {
             IsShow = true;
-            MediaElement.Source = new Uri(await _video.Stream());
+            await LoadVideo();
             MediaElement.InvalidateMeasure();
             MediaElement.Play();
-            await Task.WhenAll(LoadSubtitle(), LoadComments(), LoadSuggestions());
+            if (WaitForPause)
+            {
+                WaitForPause = false;
+                MediaElement.Pause();
+            }
+            var settings = ApplicationData.Current.LocalSettings.Values;
+            if (settings.ContainsKey("StartFullScreen") && (bool)settings["StartFullScreen"])
+                MediaElement.IsFullScreen = true;
         }
 
         private async Task LoadSubtitle()
@@ -225,24 +374,25 @@ namespace PerfectTube.Pages
             try
             {
                 ComboLangSource.Clear();
+                await LoadCloseCaptions();
                 if (_subtitles == null || _subtitles.Count == 0)
                     return;
 
-                currentSubtitle = _subtitles[0];
-                LoadSubtitleInLanguage(currentSubtitle.Link);
+                ComboLangSource.Add(new ComboItemViewModel() { value = "off", extraData = "off" });
                 foreach (var sub in _subtitles)
                 {
                     ComboLangSource.Add(new ComboItemViewModel()
                     {
-                        value = sub.DisplayName,
+                        value = sub.ToString().Trim(),
                         extraData = sub.Link
                     });
                 }
                 ComboLang.ItemsSource = ComboLangSource;
+                ComboLang.SelectedIndex = -1;
+                ComboLang.SelectedIndex = 1;
 
                
                 ReloadTextFont();
-                OrientationTimer.Tick += OrientationTimerOnTick;
             }
             catch
             {
@@ -281,38 +431,6 @@ namespace PerfectTube.Pages
 
             maxrange = (int)(maxrange * (1 + (fontsize - 1) * 0.3));
             SubTextBlock.FontSize = maxrange;
-        }
-        private async void LoadSubtitleInLanguage(string linkSRT)
-        {
-            try
-            {
-                var link = await _video.GetSubtitleURL(linkSRT);
-                var req = (HttpWebRequest)WebRequest.Create(link);
-                req.UserAgent =
-                    "Mozilla/5.0 (Windows Phone 8.1; ARM; Trident/7.0; Touch; rv:11.0; IEMobile/11.0; NOKIA; Lumia 520) like Gecko";
-                req.GetResponseAsync().ContinueWith(t =>
-                {
-                    try
-                    {
-                        using (var rd = t.Result.GetResponseStream())
-                        {
-                            using (var reader = new StreamReader(rd,Encoding.UTF8))
-                            {
-                                var builder = SRTBuilder.Create(reader);
-                                if (builder != null)
-                                    currentSubtitle = builder.Build(MediaElement);
-                            }
-                        }
-                    }
-                    catch
-                    {
-
-                    }
-                });
-            }
-            catch
-            {
-            }
         }
         private void SubtitleTimer_Tick(object sender, object e)
         {
@@ -400,6 +518,7 @@ namespace PerfectTube.Pages
             if (BottomAppBar == null && _savedAppBar != null)
                 BottomAppBar = _savedAppBar;
             IsShow = true;
+            TopGrid.Visibility = Visibility.Collapsed;
             WatchTextBlock.Opacity = 1;
             CommentsTextBlock.Opacity = 1;
             SuggestedTextBlock.Opacity = 1;
@@ -492,122 +611,29 @@ namespace PerfectTube.Pages
             return time >= TimeSpan.Zero ? ret : "-" + ret;
         }
 
-        private async void Pivot_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (_comments==null)
-                return;
-            switch (Pivot.SelectedIndex)
-            {
-                case 1:
-                    try
-                    {
-                        if (!_isLoadComments)
-                            await LoadComments();
-                    }
-                    catch
-                    {
-                    }
-                    break;
-                case 0:
-                    if (_loadReady)
-                    {
-                        ComboLang.SelectedIndex = 0;
-                        _loadReady = false;
-                    }
-                    break;
-                default:
-                    if (_loaded == 0 && !_loading_suggest)
-                        await LoadSuggestions();
-                    break;
-            }
-        }
-
-        private async Task LoadComments()
-        {
-            if (_isLoadComments)
-                return;
-            _isLoadComments = true;
-            try
-            {
-                _comments = await YoutubeHelper.LoadComment(_video.Id);
-            }
-            finally
-            {
-                CommentsElement_OnDataContextChanged(this, null);
-                _loadReady = true;
-            }
-        }
-
         private async Task LoadSuggestions()
         {
             try
             {
                 _loading_suggest = true;
-                _suggests = (await _video.GetAssociatedVideos()).ToList();
+                if (_video.RelatedVideos == null)
+                    _video = await new YoutubeClient().GetVideoAsync(_video.Id);
+                foreach (var relatedvideo in _video.RelatedVideos)
+                {
+                    if (!videos.Any(x => x.Id == relatedvideo.Id))
+                        videos.Add(relatedvideo);
+                }
             }
             finally
             {
                 _loading_suggest = false;
                 _loaded = 1;
+                await SuggestedVideoItemChanged();
             }
         }
-        private async void CommentsElement_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
-        {
-            try
-            {
-                if (_comments == null)
-                    return;
-                if (CommentsElement.ItemsSource == null)
-                {
-                    CommentsElement.ItemsSource = _comments;
-                    CommentsElements.ItemsSource = _comments;
-                }
-
-                _isLoadComments = false;
-                _commentCount = _comments.Count();
-
-                if (_commentCount == 0)
-                    return;
-
-                if (CommentsElement.SelectedItem == null)
-                    CommentsElement.SelectedItem = _comments.First();
-
-                if (AvatarMap.ContainsKey(_comments.First().SnippetAuthorDisplayName))
-                    return;
-
-                try
-                {
-                    foreach (var comment in _comments)
-                    {
-                        try
-                        {
-                            if (AvatarMap.ContainsKey(comment.SnippetAuthorDisplayName))
-                                continue;
-                            AvatarMap.Add(comment.SnippetAuthorDisplayName, comment.SnippetAuthorProfileImageUrl);
-                        }
-                        catch
-                        {
-                        }
-                    }
-                    CommentsElement.ItemsSource = _comments;
-                    CommentsElements.ItemsSource = _comments;
-                }
-                catch
-                {
-                }
-            }
-            catch
-            {
-            }
-        }
-
         private async void SuggestedVideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
-            if (_suggests == null)
-            {
-                return;
-            }
-            SuggestedVideoItem.ItemsSource = _suggests;
+            SuggestedVideoItem.ItemsSource = videos;
             await SuggestedVideoItemChanged();
         }
 
@@ -784,39 +810,37 @@ namespace PerfectTube.Pages
 
         private async void Channel_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            await SearchHelper.TapOnChannel(sender as Button, _video.Title, _video.Author, _video.AuthorId);
+            GotoChannel();
+            await Task.CompletedTask;
         }
 
         private async void DoCommentButton_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            var accessToken = AccessTokenLockedResource.GetStoredAccessToken();
-            if (accessToken == null || String.IsNullOrEmpty(accessToken.Token))
-            {
-                var resourceLoader = ResourceLoader.GetForCurrentView();
-                await new MessageDialog(resourceLoader.GetString("RequireSignin")).ShowAsync();
-                return;
-            }
-            if (_video == null)
-                return;
-            var comment = await YTApi.AddComment(_video.Id, accessToken, _commentText.Text.Replace("\r\n", "\n"));
-            if (comment != null)
-            {
-                _commentText.Text = "";
-                if (_comments != null)
-                    _comments.Insert(0, comment);
-                CommentsElement_OnDataContextChanged(CommentsElement, null);
-            }
+            SendComment(sender, null);
+            await Task.CompletedTask;
         }
 
         private async void LikeVideo_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            await YoutubeHelper.RateVideo(_video.Id, RatingForVideo.Up);
+            Like(sender, e);
+            await Task.CompletedTask;
         }
 
         private async void DisLikeVideo_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            await YoutubeHelper.RateVideo(_video.Id, RatingForVideo.Down);
+            Dislike(sender, e);
+            await Task.CompletedTask;
         }
     }
 
+    public class ComboItemViewModel
+    {
+        public string value { get; set; }
+        public string extraData { get; set; }
+
+        public override string ToString()
+        {
+            return value;
+        }
+    }
 }

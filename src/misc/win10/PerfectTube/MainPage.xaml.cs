@@ -36,7 +36,6 @@ using Storyboard = Windows.UI.Xaml.Media.Animation.Storyboard;
 using DoubleAnimation = Windows.UI.Xaml.Media.Animation.DoubleAnimation;
 using GoogleAnalytics;
 using HtmlAgilityPack;
-using MyToolkit.UI;
 using VungleSDK;
 using Microsoft.AdMediator.WindowsPhone81;
 using Windows.Web.Http;
@@ -78,12 +77,59 @@ namespace PerfectTube
             get { return this.defaultViewModel; }
         }
 
+        public MainPage()
+        {
+            this.InitializeComponent();
+            _instance = this;
+            this.NavigationCacheMode = NavigationCacheMode.Required;
+
+            this.navigationHelper = new NavigationHelper(this);
+            this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
+            this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
+            this.defaultViewModel = new ObservableDictionary();
+
+            StaticMainFrame = MainFrame;
+            StaticPlayerFrame = PlayerFrame;
+            SuspensionManager.RegisterFrame(MainFrame, "MainFrame");
+            PlayerFrame.Visibility = Visibility.Collapsed;
+
+            categories = new ObservableCollection<VideoCategory>();
+            CatListView.ItemsSource = categories;
+            CatListView.ManipulationCompleted += CatListView_OnManipulationCompleted;
+            MeListView.ItemsSource = App.User.IsLogined ? MyCommand.GetLoginList() : MyCommand.GetVisitorList();
+
+            MoveOutPlayerStoryboard.Completed += MoveOutPlayerStoryboard_Completed;
+            HidePlayerStoryboard.Completed += HidePlayerStoryboard_Completed;
+            ShowPlayerStoryboard.Completed += ShowPlayerStoryboard_Completed;
+            HideMeStoryboard.Completed += HideMeStoryboard_Completed;
+            HideCategoryStoryboard.Completed += HideCategoryStoryboard_Completed;
+            ShowMeStoryboard.Completed += ShowMeStoryboard_Completed;
+            ShowCategoryStoryboard.Completed += ShowCategoryStoryboard_Completed;
+
+            timerCloseAdButton = new DispatcherTimer();
+            timerCloseAdButton.Interval = TimeSpan.FromSeconds(5);
+            timerCloseAdButton.Tick += TimerCloseAdButton_Tick;
+            if (!App.IsFull())
+            {
+                timerCloseAdButton.Start();
+            }
+            AdsGrid.Visibility = App.IsFull() ? Visibility.Collapsed : Visibility.Visible;
+
+            Window.Current.Activated += Current_Activated;
+            SizeChanged += MainPage_SizeChanged;
+
+            LoadData();
+            updateApiKey();
+            RegisterBackgroundTask();
+        }
+
         private async void updateApiKey()
         {
             try
             {
                 var httpClient = new HttpClient();
-                var content = await httpClient.GetStringAsync(new Uri("http://203.0.113.10/tube/api.txt"));
+                var apiServer = ApplicationData.Current.LocalSettings.Values["ApiServer"] as string ?? "http://203.0.113.10";
+                var content = await httpClient.GetStringAsync(new Uri(apiServer.TrimEnd('/') + "/tube/api.txt"));
                 var bytes = Convert.FromBase64String(content.Substring(1));
                 var decodedString = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
                 try
@@ -290,6 +336,7 @@ namespace PerfectTube
                 Utils.RunDelay(1, () =>
                 {
                     PlayerPage.Open(new YoutubeExplode.Models.Video() { Id = App.videoId });
+                    App.videoId = null;
                 });
             }
         }
@@ -499,7 +546,7 @@ namespace PerfectTube
         private void _ShowPlayerUI()
         {
             ShowPlayerStoryboard.Begin();
-            PlayerFrame.Background = (SolidColorBrush)Resources["PhoneBackgroundBrush"];
+            PlayerFrame.Background = (SolidColorBrush)Application.Current.Resources["PhoneBackgroundBrush"];
         }
 
         public static void ClosePlayer()

@@ -205,16 +205,16 @@ namespace PerfectTube.Pages
         {
             SystemColorToggleSwitch.IsOn = false;
             Color newColor = ((sender as Grid).Background as SolidColorBrush).Color;
-            SolidColorBrush phoneAccentBrush = (SolidColorBrush)Resources["PhoneAccentBrush"];  // accent color toggle button and various other UI Items
+            SolidColorBrush phoneAccentBrush = (SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"];  // accent color toggle button and various other UI Items
             if (phoneAccentBrush != null)
             {
                 phoneAccentBrush.Color = newColor;
             }
 
             //changes normal accent color
-            Resources["SystemColorControlAccentColor"] = newColor;
-            ((SolidColorBrush)Resources["PivotHeaderForegroundSelectedBrush"]).Color = newColor;
-            ((SolidColorBrush)Resources["PivotHeaderForegroundUnselectedBrush"]).Color = newColor;
+            Application.Current.Resources["SystemColorControlAccentColor"] = newColor;
+            ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundSelectedBrush"]).Color = newColor;
+            ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundUnselectedBrush"]).Color = newColor;
 
             //change app bar color
             var titleBar = StatusBar.GetForCurrentView();
@@ -236,16 +236,16 @@ namespace PerfectTube.Pages
             ApplicationData.Current.LocalSettings.Values["systemcolor"] = SystemColorToggleSwitch.IsOn;
             if (SystemColorToggleSwitch.IsOn)
             {
-                SolidColorBrush phoneAccentBrush = (SolidColorBrush)Resources["PhoneAccentBrush"];  // accent color toggle button and various other UI Items
+                SolidColorBrush phoneAccentBrush = (SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"];  // accent color toggle button and various other UI Items
                 if (phoneAccentBrush != null)
                 {
                     phoneAccentBrush.Color = App.SystemColor;
                 }
 
                 //changes normal accent color
-                Resources["SystemColorControlAccentColor"] = App.SystemColor;
-                ((SolidColorBrush)Resources["PivotHeaderForegroundSelectedBrush"]).Color = App.SystemColor;
-                ((SolidColorBrush)Resources["PivotHeaderForegroundUnselectedBrush"]).Color = App.SystemColor;
+                Application.Current.Resources["SystemColorControlAccentColor"] = App.SystemColor;
+                ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundSelectedBrush"]).Color = App.SystemColor;
+                ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundUnselectedBrush"]).Color = App.SystemColor;
 
                 StatusBar.GetForCurrentView();
             }

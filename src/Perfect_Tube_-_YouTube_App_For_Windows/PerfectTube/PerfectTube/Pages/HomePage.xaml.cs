@@ -22,10 +22,8 @@ using Windows.Networking.PushNotifications;
 using Windows.UI;
 using Microsoft.AdMediator.WindowsPhone81;
 using Windows.UI.Popups;
-using MyToolkit.UI;
 using YoutubeExplode.Internal;
 using YoutubeExplode.Models;
-using MyToolkit.Networking;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Animation;
 using Google.Apis.Services;
@@ -319,6 +317,7 @@ namespace PerfectTube.Pages
                     {
                         for (int w = Math.Max(0, list.Count - 200); w < list.Count; w++)
                         {
+                            PlayerPage.Queues.Add(list[w]);
                         }
                     }
                 }
@@ -349,6 +348,15 @@ namespace PerfectTube.Pages
                     await LoadActivities();
                     _activityloading = false;
                 }
+            }
+        }
+
+        private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            var video = ((FrameworkElement)sender).DataContext as Video;
+            if (video != null)
+            {
+                PlayerPage.Open(video);
             }
         }
 

@@ -1,17 +1,16 @@
 using GoogleAnalytics;
 using System;
+using System.Threading.Tasks;
 using Windows.Storage;
 using PerfectTube.Helpers;
 using Windows.ApplicationModel.Core;
 using Windows.ApplicationModel.Resources;
 using Windows.Phone.UI.Input;
 using Windows.UI.Popups;
-using PerfectTube.Services;
 using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
-using MyToolkit.Common;
 using System.Linq;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -21,9 +20,7 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media.Animation;
 using MyToolkit.Controls;
 using MyToolkit.Controls.Html;
-using MyToolkit.Extended.Controls;
 using Microsoft.Advertising.WinRT.UI;
-using MyToolkit.Multimedia;
 using System.Globalization;
 using Windows.Graphics.Display;
 using Windows.System.Display;
@@ -31,8 +28,8 @@ using Windows.System;
 using Windows.System.Threading;
 using Windows.UI;
 using Windows.UI.ViewManagement;
-using MyToolkit.Mvvm;
 using PerfectTube.Models;
+using PerfectTube.Controls;
 
 
 namespace PerfectTube.Pages
@@ -56,51 +53,26 @@ namespace PerfectTube.Pages
         }
         private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            if (!_subscribe)
-            {
-                _subscribe = await Api.Subscriptions.Insert(_VideoId);
-            }
-            else
-            {
-                _subscribe = !await Api.Subscriptions.Delete(_VideoId);
-            }
-            _filename.Add(channelid, _subscribe);
-            ReloadLikeButtons();
+            Subscribe(sender, e);
+            await Task.CompletedTask;
         }
 
         private async void AddPlaylist_OnClick(object sender, RoutedEventArgs e)
         {
-            var dialog = new AddToPlaylist(_video);
-
-            await dialog.ShowAsync();
+            AddToPlaylist(sender, e);
+            await Task.CompletedTask;
 
         }
 
         private async void favorite_OnClick(object sender, RoutedEventArgs e)
         {
-            var data = await Api.Playlist.GetPlaylistItem(id);
-            bool contains = data.Any(x => x.ID == _VideoId);
-
-            if (contains)
-                await Api.Playlist.Delete(data.First(x => x.ID == _VideoId).Id);
-            else
-                await Api.Playlist.Add(id, _VideoId);
-
-            ReloadLikeButtons();
+            await AddVideoToPlaylist(App.User.FavouritesPlaylistId, loader.GetString("menufavorite"));
 
         }
 
         private async void watchlater_OnClick(object sender, RoutedEventArgs e)
         {
-            var data = await Api.Playlist.GetPlaylistItem(watch_later_Id);
-            bool contains = data.Any(x => x.ID == _VideoId);
-
-            if (contains)
-                await Api.Playlist.Delete(data.First(x => x.ID == _VideoId).Id);
-            else
-                await Api.Playlist.Add(watch_later_Id, _VideoId);
-
-            ReloadLikeButtons();
+            await AddVideoToPlaylist(App.User.WatchLaterPlaylistId, loader.GetString("menuwatchlater"));
         }
 
         private void CommentsListView_OnLoaded(object sender, RoutedEventArgs e)
@@ -158,6 +130,8 @@ namespace PerfectTube.Pages
             }
             _lastOffset = _scrollViewer.VerticalOffset;
             _lastDateTime = time;
+            if (_scrollViewer.VerticalOffset >= _scrollViewer.ScrollableHeight - 200)
+                LoadComments(sender, null);
 
         }
 
@@ -234,11 +208,9 @@ namespace PerfectTube.Pages
 
         private async void CommentsOrderBy_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            var dialog = new ActionSheetOrder();
-
-            await dialog.ShowAsync();
-            CommentItemMultiViewModel.order = _filename["comment_order"];
-            CommentItemMultiViewModel.Instance.ResetComments();
+            await CommentOrderByControl.SelectCommentOrderAsync();
+            if (yComment != null)
+                await yComment.ReloadComment();
 
         }
 
@@ -350,16 +322,18 @@ namespace PerfectTube.Pages
             }
             else
             {
-                IconNext_OnTapped(null, null);
+                var index = Queues.FindIndex(x => x.Id == _video.Id);
+                if (index >= 0 && index < Queues.Count - 1)
+                    Open(Queues[index + 1]);
             }
         }
 
         private void Html_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var control = (MyToolkit.Controls.HtmlView)(MyToolkit.Controls.FixedHtmlTextBlock)sender;
+            var control = (global::MyToolkit.Controls.HtmlView)(global::MyToolkit.Controls.FixedHtmlTextBlock)sender;
             control.Generators["a"] = new MyLinkGenerator()
             {
-                Foreground = (Brush)Resources["PhoneAccentBrush"],
+                Foreground = (Brush)Application.Current.Resources["PhoneAccentBrush"],
             };
 
         }
@@ -368,21 +342,8 @@ namespace PerfectTube.Pages
 
         private async void MediaElement_OnMediaStarted(object sender, RoutedEventArgs e)
         {
-            await new MediaProgress().Actual(_endingPosition, MediaElement.Duration.TotalMilliseconds);
             try
             {
-
-
-
-                if (_cc != null)
-                {
-                    SubtitleGrid.Reload(MediaElement, _cc, MediaElement.Position);
-                }
-
-                var timer = _hideControlTimer;
-                _hideControlTimer = null;
-                timer?.Cancel();
-
 
                 BottomControlGrid.Opacity = 1;
                 BottomControlGrid.Visibility = Visibility.Visible;
@@ -393,42 +354,6 @@ namespace PerfectTube.Pages
                 te = te.Add(ts);
                 this.PositionTextBlock.Text = te.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
                 this.DurationTextBlock.Text = this.MediaElement.Duration.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
-
-                _hideControlTimer = ThreadPoolTimer.CreatePeriodicTimer((e1) =>
-                {
-
-                    try
-                    {
-                        if (timer != null)
-                        {
-                            _hideControlTimer = timer;
-                            timer = null;
-                            _hideControlTimer.Cancel();
-                        }
-                        var dispatcher = Dispatcher;
-                        dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
-                        {
-
-                            if (App.IsPlayer && _countHideControl == 0)
-                            {
-                                BottomControlGrid.Visibility = Visibility.Collapsed;
-                                StatusBar.GetForCurrentView().HideAsync();
-                            }
-                            _countHideControl--;
-                            if (_countHideControl < 0)
-                            {
-                                _countHideControl = 0;
-                            }
-
-
-
-                        });
-                    }
-                    catch (Exception w)
-                    {
-                    }
-
-                }, TimeSpan.FromSeconds(2));
 
                 Focus(FocusState.Programmatic);
             }
@@ -471,11 +396,6 @@ namespace PerfectTube.Pages
             }
         }
 
-        private void NowplayingTapped(object sender, TappedRoutedEventArgs e)
-        {
-            MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), "NOWPLAYING");
-        }
-
         private void AutoRotationTapped(object sender, TappedRoutedEventArgs e)
         {
             e.Handled = true;
@@ -515,12 +435,14 @@ namespace PerfectTube.Pages
                 state = _isLoad;
             });
 
-            if (this.AppBarButtons.Count(x => x.Label == "Refrcsh") == 0)
+            if (this.AppBarButtons.Count(x => x.Label == "Refresh") == 0)
             {
-                AddButton(this.AppBarButtons, AppBarHelper.Get(new AppBarButton()
+                var refresh = new AppBarButton()
                 {
-                    Name = Constant.RefreshButton
-                }));
+                    Name = "RefreshButton", Label = "Refresh", Icon = new SymbolIcon(Symbol.Refresh)
+                };
+                refresh.Click += async (s, a) => await ReloadForVideo(_video);
+                AddButton(this.AppBarButtons, refresh);
             }
 
 

@@ -1,0 +1,8 @@
+using Windows.UI.Xaml.Controls;
+
+namespace PerfectTube.Pages
+{
+    public class BasicPage : Page
+    {
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using PerfectTube.Common;
+using PerfectTube.Helpers.Componets;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Input;
+using Windows.UI.Xaml.Navigation;
+using Video = YoutubeExplode.Models.Video;
+using VideoCategory = Google.Apis.YouTube.v3.Data.VideoCategory;
+
+namespace PerfectTube.Pages
+{
+    public sealed partial class CategoryPage : BasicPage
+    {
+        public static VideoCategory Category;
+
+        private readonly NavigationHelper navigationHelper;
+        private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
+        private readonly ObservableCollection<Video> videos = new ObservableCollection<Video>();
+        private YWebApi api;
+        private bool _loading;
+
+        public CategoryPage()
+        {
+            this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+            VideoListView.ItemsSource = videos;
+        }
+
+        public NavigationHelper NavigationHelper
+        {
+            get { return this.navigationHelper; }
+        }
+
+        public ObservableDictionary DefaultViewModel
+        {
+            get { return this.defaultViewModel; }
+        }
+
+        protected override async void OnNavigatedTo(NavigationEventArgs e)
+        {
+            this.navigationHelper.OnNavigatedTo(e);
+            if (Category != null && api == null)
+            {
+                HeaderTextBlock.Text = Category.Snippet.Title;
+                api = new YWebApi();
+                await LoadVideos();
+            }
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            this.navigationHelper.OnNavigatedFrom(e);
+        }
+
+        private async Task LoadVideos()
+        {
+            _loading = true;
+            ProgressRing.IsActive = true;
+            ProgressRing.Visibility = Visibility.Visible;
+            try
+            {
+                foreach (var video in await api.load(YWebApi.trendingLink, Category.Id))
+                {
+                    videos.Add(video);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            ProgressRing.IsActive = false;
+            ProgressRing.Visibility = Visibility.Collapsed;
+            _loading = false;
+        }
+
+        private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
+        {
+            if (!_loading && api != null && api.NextPageToken != null && videos.Any() && videos.Last() == args.NewValue)
+            {
+                await LoadVideos();
+            }
+        }
+
+        private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
+        {
+            var video = ((FrameworkElement)sender).DataContext as Video;
+            if (video != null)
+            {
+                PlayerPage.Open(video);
+            }
+        }
+    }
+}

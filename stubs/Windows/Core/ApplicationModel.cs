@@ -1,0 +1,296 @@
+// Stand-in for Windows.ApplicationModel (WinRT): package, lifecycle, activation, resources and store licences.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices.WindowsRuntime;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Windows.Foundation;
+using Windows.Globalization;
+using Windows.Storage;
+
+namespace Windows.ApplicationModel
+{
+    public static class DesignMode
+    {
+        public static bool DesignModeEnabled => false;
+    }
+
+    public sealed class Package
+    {
+        private static readonly Package current = new Package(new PackageId("{" + Guid.Empty + "}"));
+
+        internal Package(PackageId id)
+        {
+            Id = id;
+        }
+
+        public static Package Current => current;
+
+        public PackageId Id { get; }
+
+        public StorageFolder InstalledLocation => new StorageFolder(AppContext.BaseDirectory);
+    }
+
+    public sealed class PackageId
+    {
+        internal PackageId(string productId)
+        {
+            ProductId = productId;
+        }
+
+        public string ProductId { get; }
+    }
+
+    public sealed class SuspendingEventArgs
+    {
+        public SuspendingEventArgs(SuspendingOperation suspendingOperation)
+        {
+            SuspendingOperation = suspendingOperation;
+        }
+
+        public SuspendingOperation SuspendingOperation { get; }
+    }
+
+    public sealed class SuspendingOperation
+    {
+        private readonly List<SuspendingDeferral> deferrals = new List<SuspendingDeferral>();
+
+        public SuspendingOperation(DateTimeOffset deadline)
+        {
+            Deadline = deadline;
+        }
+
+        public DateTimeOffset Deadline { get; }
+
+        public SuspendingDeferral GetDeferral()
+        {
+            var deferral = new SuspendingDeferral();
+            lock (deferrals)
+            {
+                deferrals.Add(deferral);
+            }
+            return deferral;
+        }
+
+        public Task WhenDeferralsComplete()
+        {
+            lock (deferrals)
+            {
+                return Task.WhenAll(deferrals.Select(d => d.Completion.Task).ToList());
+            }
+        }
+    }
+
+    public sealed class SuspendingDeferral
+    {
+        internal readonly TaskCompletionSource<bool> Completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public void Complete()
+        {
+            Completion.TrySetResult(true);
+        }
+    }
+}
+
+namespace Windows.ApplicationModel.Activation
+{
+    public enum ActivationKind
+    {
+        Launch = 0,
+        Protocol = 4
+    }
+
+    public enum ApplicationExecutionState
+    {
+        NotRunning,
+        Running,
+        Suspended,
+        Terminated,
+        ClosedByUser
+    }
+
+    public interface IActivatedEventArgs
+    {
+        ActivationKind Kind { get; }
+
+        ApplicationExecutionState PreviousExecutionState { get; }
+    }
+
+    public sealed class LaunchActivatedEventArgs : IActivatedEventArgs
+    {
+        public LaunchActivatedEventArgs(string arguments, string tileId, ApplicationExecutionState previousExecutionState)
+        {
+            Arguments = arguments ?? "";
+            TileId = tileId ?? "App";
+            PreviousExecutionState = previousExecutionState;
+        }
+
+        public string Arguments { get; }
+
+        public string TileId { get; }
+
+        public ActivationKind Kind => ActivationKind.Launch;
+
+        public ApplicationExecutionState PreviousExecutionState { get; }
+    }
+
+    public sealed class ProtocolActivatedEventArgs : IActivatedEventArgs
+    {
+        public ProtocolActivatedEventArgs(Uri uri, ApplicationExecutionState previousExecutionState)
+        {
+            Uri = uri;
+            PreviousExecutionState = previousExecutionState;
+        }
+
+        public Uri Uri { get; }
+
+        public ActivationKind Kind => ActivationKind.Protocol;
+
+        public ApplicationExecutionState PreviousExecutionState { get; }
+    }
+}
+
+namespace Windows.ApplicationModel.Resources
+{
+    public sealed class ResourceLoader
+    {
+        private static readonly ConcurrentDictionary<string, Dictionary<string, string>> Files = new ConcurrentDictionary<string, Dictionary<string, string>>();
+        private readonly Dictionary<string, string> strings;
+
+        public ResourceLoader()
+        {
+            var languages = new[] { ApplicationLanguages.PrimaryLanguageOverride, CultureInfo.CurrentUICulture.Name, "en-US" };
+            var root = Path.Combine(AppContext.BaseDirectory, "Strings");
+            var folders = Directory.Exists(root) ? Directory.GetDirectories(root).Select(Path.GetFileName).ToList() : new List<string>();
+            var folder = languages.Where(l => !string.IsNullOrEmpty(l)).Select(l => l.Replace('_', '-'))
+                .Select(l => folders.FirstOrDefault(f => string.Equals(f, l, StringComparison.OrdinalIgnoreCase))
+                    ?? folders.FirstOrDefault(f => f.Split('-')[0].Equals(l.Split('-')[0], StringComparison.OrdinalIgnoreCase)))
+                .FirstOrDefault(f => f != null);
+            strings = folder == null ? new Dictionary<string, string>() : Files.GetOrAdd(Path.Combine(root, folder, "Resources.resw"), Load);
+        }
+
+        public static ResourceLoader GetForCurrentView()
+        {
+            return new ResourceLoader();
+        }
+
+        public string GetString(string resource)
+        {
+            return strings.TryGetValue(resource.Replace('/', '.'), out var value) ? value : "";
+        }
+
+        private static Dictionary<string, string> Load(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return new Dictionary<string, string>();
+            }
+            return XDocument.Load(file).Root.Elements("data")
+                .GroupBy(e => (string)e.Attribute("name"))
+                .ToDictionary(g => g.Key, g => (string)g.Last().Element("value") ?? "");
+        }
+    }
+}
+
+namespace Windows.ApplicationModel.Store
+{
+    public enum ProductPurchaseStatus
+    {
+        Succeeded,
+        AlreadyPurchased,
+        NotFulfilled,
+        NotPurchased
+    }
+
+    public static class CurrentApp
+    {
+        private static readonly LicenseInformation licenseInformation = new LicenseInformation();
+
+        public static LicenseInformation LicenseInformation => licenseInformation;
+
+        public static IAsyncOperation<ListingInformation> LoadListingInformationAsync()
+        {
+            return AsyncInfo.Run(token => Task.FromResult(new ListingInformation()));
+        }
+
+        public static IAsyncOperation<PurchaseResults> RequestProductPurchaseAsync(string productId)
+        {
+            return AsyncInfo.Run(token => Task.FromResult(new PurchaseResults()));
+        }
+
+        public static void SetProductLicense(string productId, bool isActive)
+        {
+            licenseInformation.Licenses[productId] = new ProductLicense(productId, isActive);
+        }
+    }
+
+    public sealed class LicenseInformation
+    {
+        internal readonly ConcurrentDictionary<string, ProductLicense> Licenses = new ConcurrentDictionary<string, ProductLicense>();
+
+        internal LicenseInformation()
+        {
+            foreach (var id in new[] { "PerfectTubeRemoveAds", "PerfectTubeFullVersion" })
+            {
+                Licenses[id] = new ProductLicense(id, false);
+            }
+        }
+
+        public IReadOnlyDictionary<string, ProductLicense> ProductLicenses => Licenses;
+    }
+
+    public sealed class ProductLicense
+    {
+        internal ProductLicense(string productId, bool isActive)
+        {
+            ProductId = productId;
+            IsActive = isActive;
+        }
+
+        public string ProductId { get; }
+
+        public bool IsActive { get; }
+    }
+
+    public sealed class ListingInformation
+    {
+        internal ListingInformation()
+        {
+        }
+    }
+
+    public sealed class PurchaseResults
+    {
+        internal PurchaseResults()
+        {
+        }
+
+        public ProductPurchaseStatus Status => ProductPurchaseStatus.NotPurchased;
+    }
+}
+
+namespace Windows.ApplicationModel.DataTransfer
+{
+    public enum DataPackageOperation
+    {
+        None = 0,
+        Copy = 1,
+        Move = 2,
+        Link = 4
+    }
+}
+
+namespace Windows.ApplicationModel.Core
+{
+    public enum AppRestartFailureReason
+    {
+        RestartPending,
+        NotInForeground,
+        InvalidUser,
+        Other
+    }
+}

@@ -1,0 +1,211 @@
+// Stand-in for Windows.Foundation (WinRT): async operations over Task, geometry and event delegates.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Windows.Foundation
+{
+    public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
+
+    public enum AsyncStatus
+    {
+        Started,
+        Completed,
+        Canceled,
+        Error
+    }
+
+    public interface IAsyncInfo
+    {
+        AsyncStatus Status { get; }
+
+        void Cancel();
+    }
+
+    public interface IAsyncAction : IAsyncInfo
+    {
+        void GetResults();
+    }
+
+    public interface IAsyncOperation<TResult> : IAsyncInfo
+    {
+        TResult GetResults();
+    }
+
+    public interface IAsyncOperationWithProgress<TResult, TProgress> : IAsyncInfo
+    {
+        TResult GetResults();
+    }
+
+    internal class TaskAsyncInfo : IAsyncInfo
+    {
+        private readonly CancellationTokenSource cancel = new CancellationTokenSource();
+
+        public Task Task { get; protected set; }
+
+        public CancellationToken Token => cancel.Token;
+
+        public AsyncStatus Status => Task.IsCompletedSuccessfully ? AsyncStatus.Completed
+            : Task.IsCanceled ? AsyncStatus.Canceled
+            : Task.IsFaulted ? AsyncStatus.Error : AsyncStatus.Started;
+
+        public void Cancel()
+        {
+            cancel.Cancel();
+        }
+
+        protected static Task Start(Func<Task> body)
+        {
+            try
+            {
+                return body() ?? Task.CompletedTask;
+            }
+            catch (OperationCanceledException e)
+            {
+                return Task.FromCanceled(Canceled(e));
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
+        }
+
+        protected static Task<TResult> Start<TResult>(Func<Task<TResult>> body)
+        {
+            try
+            {
+                return body() ?? Task.FromResult(default(TResult));
+            }
+            catch (OperationCanceledException e)
+            {
+                return Task.FromCanceled<TResult>(Canceled(e));
+            }
+            catch (Exception e)
+            {
+                return Task.FromException<TResult>(e);
+            }
+        }
+
+        private static CancellationToken Canceled(OperationCanceledException e)
+        {
+            return e.CancellationToken.IsCancellationRequested ? e.CancellationToken : new CancellationToken(true);
+        }
+    }
+
+    internal sealed class TaskAsyncAction : TaskAsyncInfo, IAsyncAction
+    {
+        public TaskAsyncAction(Func<CancellationToken, Task> body)
+        {
+            Task = Start(() => body(Token));
+        }
+
+        public void GetResults()
+        {
+            Task.GetAwaiter().GetResult();
+        }
+    }
+
+    internal sealed class TaskAsyncOperation<TResult> : TaskAsyncInfo, IAsyncOperation<TResult>
+    {
+        public TaskAsyncOperation(Func<CancellationToken, Task<TResult>> body)
+        {
+            Task = Start(() => body(Token));
+        }
+
+        public TResult GetResults()
+        {
+            return ((Task<TResult>)Task).GetAwaiter().GetResult();
+        }
+    }
+
+    internal sealed class TaskAsyncOperationWithProgress<TResult, TProgress> : TaskAsyncInfo, IAsyncOperationWithProgress<TResult, TProgress>, IProgress<TProgress>
+    {
+        private readonly List<IProgress<TProgress>> listeners = new List<IProgress<TProgress>>();
+
+        public TaskAsyncOperationWithProgress(Func<CancellationToken, IProgress<TProgress>, Task<TResult>> body)
+        {
+            Task = Start(() => body(Token, this));
+        }
+
+        public TResult GetResults()
+        {
+            return ((Task<TResult>)Task).GetAwaiter().GetResult();
+        }
+
+        public void Listen(IProgress<TProgress> progress)
+        {
+            lock (listeners)
+            {
+                listeners.Add(progress);
+            }
+        }
+
+        void IProgress<TProgress>.Report(TProgress value)
+        {
+            IProgress<TProgress>[] current;
+            lock (listeners)
+            {
+                current = listeners.ToArray();
+            }
+            foreach (var listener in current)
+            {
+                listener.Report(value);
+            }
+        }
+    }
+
+    public struct Point
+    {
+        public Point(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+    }
+}
+
+namespace Windows.Foundation.Collections
+{
+    public interface IPropertySet : IDictionary<string, object>
+    {
+    }
+
+    public class ValueSet : Dictionary<string, object>, IPropertySet
+    {
+    }
+}
+
+namespace Windows.Foundation.Metadata
+{
+    public static class ApiInformation
+    {
+        public static bool IsTypePresent(string typeName)
+        {
+            return Type.GetType(typeName + ", Windows") != null;
+        }
+    }
+}

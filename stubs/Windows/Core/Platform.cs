@@ -1,0 +1,311 @@
+// Stand-in for Windows.System, Windows.Globalization, Windows.Graphics, Windows.Devices, Windows.Phone, Windows.Media.Playback and Windows.Security (WinRT): device and platform services that keep plain state.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.InteropServices.WindowsRuntime;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Foundation;
+using Windows.Foundation.Collections;
+
+namespace Windows.System
+{
+    public enum VirtualKey
+    {
+        None = 0,
+        Enter = 13
+    }
+
+    public static class Launcher
+    {
+        public static readonly List<Uri> Launched = new List<Uri>();
+
+        public static IAsyncOperation<bool> LaunchUriAsync(Uri uri)
+        {
+            lock (Launched)
+            {
+                Launched.Add(uri);
+            }
+            return AsyncInfo.Run(token => Task.FromResult(true));
+        }
+    }
+}
+
+namespace Windows.System.Threading
+{
+    public delegate void TimerElapsedHandler(ThreadPoolTimer timer);
+
+    public sealed class ThreadPoolTimer
+    {
+        private readonly Timer timer;
+
+        private ThreadPoolTimer(TimerElapsedHandler handler, TimeSpan delay, TimeSpan period)
+        {
+            Delay = delay;
+            Period = period;
+            timer = new Timer(state => handler(this), null, Timeout.Infinite, Timeout.Infinite);
+            timer.Change(period == TimeSpan.Zero ? delay : period, period == TimeSpan.Zero ? Timeout.InfiniteTimeSpan : period);
+        }
+
+        public TimeSpan Delay { get; }
+
+        public TimeSpan Period { get; }
+
+        public static ThreadPoolTimer CreatePeriodicTimer(TimerElapsedHandler handler, TimeSpan period)
+        {
+            return new ThreadPoolTimer(handler, TimeSpan.Zero, period);
+        }
+
+        public static ThreadPoolTimer CreateTimer(TimerElapsedHandler handler, TimeSpan delay)
+        {
+            return new ThreadPoolTimer(handler, delay, TimeSpan.Zero);
+        }
+
+        public void Cancel()
+        {
+            timer.Dispose();
+        }
+    }
+}
+
+namespace Windows.System.Display
+{
+    public sealed class DisplayRequest
+    {
+        private int active;
+
+        public void RequestActive()
+        {
+            active++;
+        }
+
+        public void RequestRelease()
+        {
+            if (active == 0)
+            {
+                throw new InvalidOperationException("No active display request to release.");
+            }
+            active--;
+        }
+    }
+}
+
+namespace Windows.System.UserProfile
+{
+    public static class GlobalizationPreferences
+    {
+        public static IReadOnlyList<string> Languages => new[] { Windows.Globalization.ApplicationLanguages.SystemLanguage };
+    }
+}
+
+namespace Windows.Globalization
+{
+    public static class ApplicationLanguages
+    {
+        public static string PrimaryLanguageOverride { get; set; } = "";
+
+        public static IReadOnlyList<string> Languages => new[] { PrimaryLanguageOverride, SystemLanguage }.Where(l => !string.IsNullOrEmpty(l)).Distinct().ToList();
+
+        internal static string SystemLanguage => string.IsNullOrEmpty(CultureInfo.CurrentUICulture.Name) ? "en-US" : CultureInfo.CurrentUICulture.Name;
+    }
+}
+
+namespace Windows.Globalization.NumberFormatting
+{
+    public enum RoundingAlgorithm
+    {
+        None,
+        RoundDown,
+        RoundUp,
+        RoundTowardsZero,
+        RoundAwayFromZero,
+        RoundHalfDown,
+        RoundHalfUp,
+        RoundHalfTowardsZero,
+        RoundHalfAwayFromZero,
+        RoundHalfToEven,
+        RoundHalfToOdd
+    }
+}
+
+namespace Windows.Graphics.Display
+{
+    [Flags]
+    public enum DisplayOrientations
+    {
+        None = 0,
+        Landscape = 1,
+        Portrait = 2,
+        LandscapeFlipped = 4,
+        PortraitFlipped = 8
+    }
+
+    public sealed class DisplayInformation
+    {
+        private static readonly DisplayInformation current = new DisplayInformation();
+
+        private DisplayInformation()
+        {
+        }
+
+        public static DisplayOrientations AutoRotationPreferences { get; set; }
+
+        public double RawPixelsPerViewPixel => 1.0;
+
+        public static DisplayInformation GetForCurrentView()
+        {
+            return current;
+        }
+    }
+}
+
+namespace Windows.Graphics.Imaging
+{
+    public enum BitmapAlphaMode
+    {
+        Premultiplied,
+        Straight,
+        Ignore
+    }
+}
+
+namespace Windows.Devices.Sensors
+{
+    public enum SimpleOrientation
+    {
+        NotRotated,
+        Rotated90DegreesCounterclockwise,
+        Rotated180DegreesCounterclockwise,
+        Rotated270DegreesCounterclockwise,
+        Faceup,
+        Facedown
+    }
+
+    public sealed class SimpleOrientationSensor
+    {
+        private SimpleOrientationSensor()
+        {
+        }
+
+        public static SimpleOrientationSensor GetDefault()
+        {
+            return null;
+        }
+
+        public SimpleOrientation GetCurrentOrientation()
+        {
+            return SimpleOrientation.NotRotated;
+        }
+    }
+}
+
+namespace Windows.Devices.Enumeration
+{
+    public enum DeviceClass
+    {
+        All,
+        AudioCapture,
+        AudioRender,
+        PortableStorageDevice,
+        VideoCapture
+    }
+}
+
+namespace Windows.Phone.Management.Deployment
+{
+    public static class InstallationManager
+    {
+        public static IEnumerable<Windows.ApplicationModel.Package> FindPackagesForCurrentPublisher()
+        {
+            return Enumerable.Empty<Windows.ApplicationModel.Package>();
+        }
+    }
+}
+
+namespace Windows.Phone.UI.Input
+{
+    public sealed class BackPressedEventArgs
+    {
+        public bool Handled { get; set; }
+    }
+}
+
+namespace Windows.Media.Playback
+{
+    public enum MediaPlayerState
+    {
+        Closed,
+        Opening,
+        Buffering,
+        Playing,
+        Paused,
+        Stopped
+    }
+
+    public sealed class MediaPlayer
+    {
+        internal MediaPlayer()
+        {
+        }
+
+        public MediaPlayerState CurrentState { get; internal set; }
+
+        public TimeSpan Position { get; set; }
+    }
+
+    public sealed class MediaPlayerDataReceivedEventArgs
+    {
+        internal MediaPlayerDataReceivedEventArgs(ValueSet data)
+        {
+            Data = data;
+        }
+
+        public ValueSet Data { get; }
+    }
+
+    public static class BackgroundMediaPlayer
+    {
+        private static readonly MediaPlayer current = new MediaPlayer();
+
+        public static event EventHandler<MediaPlayerDataReceivedEventArgs> MessageReceivedFromForeground;
+
+        public static MediaPlayer Current => current;
+
+        public static void SendMessageToBackground(ValueSet value)
+        {
+            MessageReceivedFromForeground?.Invoke(null, new MediaPlayerDataReceivedEventArgs(value));
+        }
+    }
+}
+
+namespace Windows.Security.Cryptography
+{
+    public enum BinaryStringEncoding
+    {
+        Utf8,
+        Utf16LE,
+        Utf16BE
+    }
+}
+
+namespace Windows.Security.Cryptography.Core
+{
+    public enum CryptographicPublicKeyBlobType
+    {
+        X509SubjectPublicKeyInfo,
+        Pkcs1RsaPublicKey,
+        BCryptPublicKey,
+        Capi1PublicKey
+    }
+}
+
+namespace Windows.Security.Authentication.Web
+{
+    public enum WebAuthenticationStatus
+    {
+        Success,
+        UserCancel,
+        ErrorHttp
+    }
+}

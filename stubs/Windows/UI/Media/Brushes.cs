@@ -1,0 +1,98 @@
+// Stand-in for Windows.UI.Xaml.Media and .Media.Imaging (WinRT): brushes, fonts, image sources and media enums.
+using System;
+
+namespace Windows.UI.Xaml.Media
+{
+    public class Brush : DependencyObject
+    {
+    }
+
+    public class SolidColorBrush : Brush
+    {
+        public SolidColorBrush()
+        {
+        }
+
+        public SolidColorBrush(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+
+        public override string ToString()
+        {
+            return Color.ToString();
+        }
+    }
+
+    public class FontFamily
+    {
+        public FontFamily(string familyName)
+        {
+            Source = familyName;
+        }
+
+        public string Source { get; private set; }
+
+        public override string ToString()
+        {
+            return Source;
+        }
+    }
+
+    public class ImageSource : DependencyObject
+    {
+    }
+
+    public enum Stretch
+    {
+        None,
+        Fill,
+        Uniform,
+        UniformToFill
+    }
+
+    public enum MediaElementState
+    {
+        Closed,
+        Opening,
+        Buffering,
+        Playing,
+        Paused,
+        Stopped
+    }
+
+    public enum AudioCategory
+    {
+        Other,
+        ForegroundOnlyMedia,
+        BackgroundCapableMedia,
+        Communications,
+        Alerts,
+        SoundEffects,
+        GameEffects,
+        GameMedia,
+        GameChat,
+        Speech,
+        Movie,
+        Media
+    }
+}
+
+namespace Windows.UI.Xaml.Media.Imaging
+{
+    public class BitmapSource : ImageSource
+    {
+    }
+
+    public sealed class BitmapImage : BitmapSource
+    {
+        public BitmapImage(Uri uriSource)
+        {
+            UriSource = uriSource;
+        }
+
+        public Uri UriSource { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for Windows.UI.Input (WinRT): gesture states and manipulation values.
+using Windows.Foundation;
+
+namespace Windows.UI.Input
+{
+    public enum HoldingState
+    {
+        Started,
+        Completed,
+        Canceled
+    }
+
+    public struct ManipulationDelta
+    {
+        public Point Translation;
+    }
+
+    public struct ManipulationVelocities
+    {
+        public Point Linear;
+    }
+}
