@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Windows.UI.Xaml;
@@ -13,8 +12,6 @@ namespace PerfectTube.Helpers
             RunDelay(TimeSpan.FromSeconds(seconds), action);
         }
 
-        private static readonly HashSet<DispatcherTimer> Pending = new HashSet<DispatcherTimer>();
-
         public static void RunDelay(TimeSpan delay, Action action)
         {
             var timer = new DispatcherTimer();
@@ -22,10 +19,8 @@ namespace PerfectTube.Helpers
             timer.Tick += (sender, args) =>
             {
                 timer.Stop();
-                Pending.Remove(timer);
                 action();
             };
-            Pending.Add(timer);
             timer.Start();
         }
 

@@ -160,9 +160,9 @@ namespace Windows.UI.Xaml
 
     public static class ApplicationHost
     {
-        public static Task LaunchAsync(string arguments, string tileId = "App")
+        public static Task LaunchAsync(string arguments, string tileId = "App", ApplicationExecutionState previousState = ApplicationExecutionState.NotRunning)
         {
-            var args = new LaunchActivatedEventArgs(arguments, tileId, ApplicationExecutionState.NotRunning);
+            var args = new LaunchActivatedEventArgs(arguments, tileId, previousState);
             return RunAsync(() =>
             {
                 Application.Current.Launch(args);

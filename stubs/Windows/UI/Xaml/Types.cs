@@ -244,6 +244,7 @@ namespace Windows.UI.Xaml
 
     public class DispatcherTimer
     {
+        private static readonly HashSet<DispatcherTimer> Running = new HashSet<DispatcherTimer>();
         private Timer _timer;
         private int _generation;
 
@@ -257,12 +258,20 @@ namespace Windows.UI.Xaml
         {
             Stop();
             IsEnabled = true;
+            lock (Running)
+            {
+                Running.Add(this);
+            }
             Schedule(++_generation);
         }
 
         public void Stop()
         {
             IsEnabled = false;
+            lock (Running)
+            {
+                Running.Remove(this);
+            }
             _generation++;
             _timer?.Dispose();
             _timer = null;

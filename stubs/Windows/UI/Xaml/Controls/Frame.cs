@@ -51,15 +51,15 @@ namespace Windows.UI.Xaml.Controls
             {
                 return;
             }
-            var entry = BackStack[BackStack.Count - 1];
-            if (Go(entry, NavigationMode.Back))
-            {
-                BackStack.Remove(entry);
-            }
+            Go(BackStack[BackStack.Count - 1], NavigationMode.Back);
         }
 
         public string GetNavigationState()
         {
+            if (Content is Page page && _current != null)
+            {
+                page.NavigatedFrom(new NavigationEventArgs(page, _current.Parameter, _current.SourcePageType, NavigationMode.Forward));
+            }
             return string.Join("\n", BackStack.Concat(_current != null ? new[] { _current } : new PageStackEntry[0]).Select(e => e.SourcePageType.AssemblyQualifiedName + "|" + (e.Parameter as string ?? string.Empty)));
         }
 
@@ -112,6 +112,10 @@ namespace Windows.UI.Xaml.Controls
                     _current.Page = oldPage.NavigationCacheMode == NavigationCacheMode.Disabled ? null : oldPage;
                     BackStack.Add(_current);
                 }
+            }
+            if (mode == NavigationMode.Back)
+            {
+                BackStack.Remove(entry);
             }
             if (page.NavigationCacheMode == NavigationCacheMode.Required || (page.NavigationCacheMode == NavigationCacheMode.Enabled && _cache.Count < CacheSize))
             {

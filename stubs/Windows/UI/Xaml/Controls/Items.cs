@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using Windows.Foundation;
+using Windows.UI.Core;
 using Windows.UI.Xaml.Controls.Primitives;
 
 namespace Windows.UI.Xaml.Controls
@@ -92,7 +93,9 @@ namespace Windows.UI.Xaml.Controls
     {
         private object _itemsSource;
         private DataTemplate _itemTemplate;
-        private bool _mirroring;
+        private readonly List<UIElement> _containers = new List<UIElement>();
+        private bool _deferring;
+        private bool _layoutQueued;
 
         public ItemsControl()
         {
@@ -163,7 +166,7 @@ namespace Windows.UI.Xaml.Controls
 
         public DependencyObject ContainerFromIndex(int index)
         {
-            return index >= 0 && index < ItemsHost.Children.Count ? ItemsHost.Children[index] : null;
+            return index >= 0 && index < _containers.Count ? _containers[index] : null;
         }
 
         public DependencyObject ContainerFromItem(object item)
@@ -200,44 +203,73 @@ namespace Windows.UI.Xaml.Controls
                         }
                         break;
                 }
-            });
+            }, e.Action == NotifyCollectionChangedAction.Add && CoreDispatcher.Main != null);
         }
 
-        private void Mirror(Action action)
+        private void Mirror(Action action, bool deferred = false)
         {
-            _mirroring = true;
+            _deferring = deferred;
             try
             {
                 action();
             }
             finally
             {
-                _mirroring = false;
+                _deferring = false;
             }
         }
 
         internal virtual void ItemInserted(int index, object item)
         {
-            ItemsHost.Children.Insert(index, ContainerFor(item));
+            _containers.Insert(index, null);
+            if (!_deferring)
+            {
+                Realise(index);
+            }
+            else if (!_layoutQueued)
+            {
+                _layoutQueued = true;
+                CoreDispatcher.Main.Post(() =>
+                {
+                    _layoutQueued = false;
+                    for (var i = 0; i < _containers.Count; i++)
+                    {
+                        if (_containers[i] == null)
+                        {
+                            Realise(i);
+                        }
+                    }
+                });
+            }
         }
 
         internal virtual void ItemRemoved(int index)
         {
-            ItemsHost.Children.RemoveAt(index);
+            ItemsHost.Children.Remove(_containers[index]);
+            _containers.RemoveAt(index);
         }
 
         internal virtual void ItemsCleared()
         {
+            _containers.Clear();
             ItemsHost.Children.Clear();
         }
 
         private void Rebuild()
         {
+            _containers.Clear();
             ItemsHost.Children.Clear();
             for (var i = 0; i < Items.Count; i++)
             {
-                ItemsHost.Children.Add(ContainerFor(Items[i]));
+                _containers.Add(null);
+                Realise(i);
             }
+        }
+
+        private void Realise(int index)
+        {
+            _containers[index] = ContainerFor(Items[index]);
+            ItemsHost.Children.Insert(_containers.Take(index).Count(c => c != null), _containers[index]);
         }
 
         internal virtual ContentControl CreateContainer()

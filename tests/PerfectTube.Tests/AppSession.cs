@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using PerfectTube.Pages;
+using PerfectTube.Stubs.Server;
+using Windows.Foundation.Collections;
+using Windows.Storage;
+using Windows.UI.Popups;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PerfectTube.Tests
+{
+    public sealed class AppSession : IDisposable
+    {
+        private readonly string _root;
+
+        private AppSession(string root, StandInServer server)
+        {
+            _root = root;
+            Server = server;
+        }
+
+        public StandInServer Server { get; }
+
+        public static async Task<AppSession> StartAsync(string arguments = "", Action<IPropertySet> settings = null)
+        {
+            var root = Path.Combine(Path.GetTempPath(), "PerfectTubeTests", Guid.NewGuid().ToString("N"));
+            ApplicationData.DataRoot = root;
+            MessageDialog.NextAnswers.Clear();
+            MessageDialog.Shown.Clear();
+            var session = new AppSession(root, StandInServer.Start());
+            var values = ApplicationData.Current.LocalSettings.Values;
+            values["ApiServer"] = session.Server.BaseUrl;
+            settings?.Invoke(values);
+            Application.Start(p => new App());
+            await ApplicationHost.LaunchAsync(arguments);
+            await session.Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens");
+            return session;
+        }
+
+        public static async Task<AppSession> StartSignedInAsync(string arguments = "")
+        {
+            var session = await StartAsync(arguments);
+            await session.SignInAsync();
+            return session;
+        }
+
+        public async Task SignInAsync()
+        {
+            await Ui(() => MainPage.StaticMainFrame.Navigate(typeof(LoginPage)));
+            await Until(() => App.User.IsLogined && App.User.UserId != null, "the user is signed in", 30000);
+        }
+
+        public Task<T> Ui<T>(Func<T> action)
+        {
+            return ApplicationHost.RunAsync(action);
+        }
+
+        public Task Ui(Func<Task> action)
+        {
+            return ApplicationHost.RunAsync(action);
+        }
+
+        public Task Ui(Action action)
+        {
+            return ApplicationHost.RunAsync(() =>
+            {
+                action();
+                return true;
+            });
+        }
+
+        public async Task Until(Func<bool> condition, string what, int timeoutMs = 15000)
+        {
+            Assert.True(await ApplicationHost.WaitForAsync(condition, timeoutMs), "timed out waiting until " + what);
+        }
+
+        public T Page<T>() where T : Page
+        {
+            return MainPage.StaticMainFrame.Content as T;
+        }
+
+        public Task<T> NavigateAsync<T>(object parameter = null) where T : Page
+        {
+            return Ui(() =>
+            {
+                MainPage.StaticMainFrame.Navigate(typeof(T), parameter);
+                return (T)MainPage.StaticMainFrame.Content;
+            });
+        }
+
+        public T Find<T>(FrameworkElement scope, string name) where T : class
+        {
+            return scope.FindName(name) as T;
+        }
+
+        public Task Call(object target, string method, params object[] args)
+        {
+            return Ui(async () =>
+            {
+                var info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                    .First(m => m.Name == method && m.GetParameters().Length == args.Length);
+                if (info.Invoke(info.IsStatic ? null : target, args) is Task task)
+                {
+                    await task;
+                }
+            });
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            var type = target as Type ?? target.GetType();
+            for (; type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                {
+                    return (T)field.GetValue(target is Type ? null : target);
+                }
+                var property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (property != null)
+                {
+                    return (T)property.GetValue(target is Type ? null : target);
+                }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        public void Dispose()
+        {
+            ApplicationHost.Stop();
+            Server.Dispose();
+            try
+            {
+                Directory.Delete(_root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
