@@ -6,7 +6,6 @@ using YoutubeExplode.Models;
 using PerfectTube.Helpers;
 using Microsoft.AdMediator.Core;
 using Windows.Storage;
-using Windows.System.Display;
 using Windows.UI.Xaml;
 using Windows.System.Threading;
 using Microsoft.PlayerFramework;
@@ -15,7 +14,6 @@ using Windows.UI.Xaml.Input;
 using Newtonsoft.Json.Linq;
 using HtmlAgilityPack;
 using System.Net.Http;
-using Windows.Globalization.NumberFormatting;
 using Windows.UI.Xaml.Media;
 namespace PerfectTube.Pages
 {

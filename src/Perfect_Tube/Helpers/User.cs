@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Windows.Security.Authentication.Web;
 using Windows.Storage;
 using System.Net.Http;
 using Windows.UI.Xaml.Controls;

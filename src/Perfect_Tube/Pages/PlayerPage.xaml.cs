@@ -6,7 +6,6 @@ using Microsoft.PlayerFramework;
 using Windows.Networking.BackgroundTransfer;
 using PerfectTube.Helpers;
 using Windows.Foundation;
-using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Popups;

@@ -3,7 +3,6 @@ using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.Activation;
-using Windows.Foundation.Metadata;
 using Windows.Globalization;
 using Windows.Storage;
 using Windows.UI;

@@ -273,24 +273,3 @@ namespace Windows.ApplicationModel.Store
     }
 }
 
-namespace Windows.ApplicationModel.DataTransfer
-{
-    public enum DataPackageOperation
-    {
-        None = 0,
-        Copy = 1,
-        Move = 2,
-        Link = 4
-    }
-}
-
-namespace Windows.ApplicationModel.Core
-{
-    public enum AppRestartFailureReason
-    {
-        RestartPending,
-        NotInForeground,
-        InvalidUser,
-        Other
-    }
-}

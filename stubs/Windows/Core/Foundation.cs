@@ -199,13 +199,3 @@ namespace Windows.Foundation.Collections
     }
 }
 
-namespace Windows.Foundation.Metadata
-{
-    public static class ApiInformation
-    {
-        public static bool IsTypePresent(string typeName)
-        {
-            return Type.GetType(typeName + ", Windows") != null;
-        }
-    }
-}

@@ -69,28 +69,6 @@ namespace Windows.System.Threading
     }
 }
 
-namespace Windows.System.Display
-{
-    public sealed class DisplayRequest
-    {
-        private int active;
-
-        public void RequestActive()
-        {
-            active++;
-        }
-
-        public void RequestRelease()
-        {
-            if (active == 0)
-            {
-                throw new InvalidOperationException("No active display request to release.");
-            }
-            active--;
-        }
-    }
-}
-
 namespace Windows.System.UserProfile
 {
     public static class GlobalizationPreferences
@@ -108,24 +86,6 @@ namespace Windows.Globalization
         public static IReadOnlyList<string> Languages => new[] { PrimaryLanguageOverride, SystemLanguage }.Where(l => !string.IsNullOrEmpty(l)).Distinct().ToList();
 
         internal static string SystemLanguage => string.IsNullOrEmpty(CultureInfo.CurrentUICulture.Name) ? "en-US" : CultureInfo.CurrentUICulture.Name;
-    }
-}
-
-namespace Windows.Globalization.NumberFormatting
-{
-    public enum RoundingAlgorithm
-    {
-        None,
-        RoundDown,
-        RoundUp,
-        RoundTowardsZero,
-        RoundAwayFromZero,
-        RoundHalfDown,
-        RoundHalfUp,
-        RoundHalfTowardsZero,
-        RoundHalfAwayFromZero,
-        RoundHalfToEven,
-        RoundHalfToOdd
     }
 }
 
@@ -160,16 +120,6 @@ namespace Windows.Graphics.Display
     }
 }
 
-namespace Windows.Graphics.Imaging
-{
-    public enum BitmapAlphaMode
-    {
-        Premultiplied,
-        Straight,
-        Ignore
-    }
-}
-
 namespace Windows.Devices.Sensors
 {
     public enum SimpleOrientation
@@ -200,18 +150,6 @@ namespace Windows.Devices.Sensors
     }
 }
 
-namespace Windows.Devices.Enumeration
-{
-    public enum DeviceClass
-    {
-        All,
-        AudioCapture,
-        AudioRender,
-        PortableStorageDevice,
-        VideoCapture
-    }
-}
-
 namespace Windows.Phone.Management.Deployment
 {
     public static class InstallationManager
@@ -220,14 +158,6 @@ namespace Windows.Phone.Management.Deployment
         {
             return Enumerable.Empty<Windows.ApplicationModel.Package>();
         }
-    }
-}
-
-namespace Windows.Phone.UI.Input
-{
-    public sealed class BackPressedEventArgs
-    {
-        public bool Handled { get; set; }
     }
 }
 
@@ -279,33 +209,3 @@ namespace Windows.Media.Playback
     }
 }
 
-namespace Windows.Security.Cryptography
-{
-    public enum BinaryStringEncoding
-    {
-        Utf8,
-        Utf16LE,
-        Utf16BE
-    }
-}
-
-namespace Windows.Security.Cryptography.Core
-{
-    public enum CryptographicPublicKeyBlobType
-    {
-        X509SubjectPublicKeyInfo,
-        Pkcs1RsaPublicKey,
-        BCryptPublicKey,
-        Capi1PublicKey
-    }
-}
-
-namespace Windows.Security.Authentication.Web
-{
-    public enum WebAuthenticationStatus
-    {
-        Success,
-        UserCancel,
-        ErrorHttp
-    }
-}

@@ -527,14 +527,3 @@ namespace Windows.Storage.FileProperties
     }
 }
 
-namespace Windows.Storage.AccessCache
-{
-    public enum AccessCacheOptions
-    {
-        None = 0,
-        DisallowUserInput = 1,
-        FastLocationsOnly = 2,
-        UseReadOnlyCachedCopy = 4,
-        SuppressAccessTimeUpdate = 8
-    }
-}

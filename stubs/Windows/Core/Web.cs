@@ -275,25 +275,3 @@ namespace Windows.Networking.BackgroundTransfer
     }
 }
 
-namespace Windows.Networking.Connectivity
-{
-    public enum NetworkConnectivityLevel
-    {
-        None,
-        LocalAccess,
-        ConstrainedInternetAccess,
-        InternetAccess
-    }
-}
-
-namespace Windows.Networking.PushNotifications
-{
-    public enum PushNotificationType
-    {
-        Toast,
-        Tile,
-        Badge,
-        Raw,
-        TileFlyout
-    }
-}

@@ -18,7 +18,6 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
 using HtmlAgilityPack;
-using Windows.Networking.PushNotifications;
 using Windows.UI;
 using Microsoft.AdMediator.WindowsPhone81;
 using Windows.UI.Popups;
@@ -471,6 +470,7 @@ namespace PerfectTube.Pages
 
                     if (home.Link == "/feed/recommended" || home.Link == "/feed/trending" || home.Link == "/feed/subscriptions")
                     {
+                        FeedDetailsPage.Title = home.Title;
                         MainPage.StaticMainFrame.Navigate(typeof(FeedDetailsPage), home.Link);
                     }
 
