@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using Windows.UI.Xaml;
+using PerfectTube.MyApps;
 
 namespace PerfectTube.Helpers
 {
@@ -9,19 +9,7 @@ namespace PerfectTube.Helpers
     {
         public static void RunDelay(double seconds, Action action)
         {
-            RunDelay(TimeSpan.FromSeconds(seconds), action);
-        }
-
-        public static void RunDelay(TimeSpan delay, Action action)
-        {
-            var timer = new DispatcherTimer();
-            timer.Interval = delay;
-            timer.Tick += (sender, args) =>
-            {
-                timer.Stop();
-                action();
-            };
-            timer.Start();
+            PromoteControl.RunDelay(TimeSpan.FromSeconds(seconds), action);
         }
 
         public static string MakeValidFileName(string name)
