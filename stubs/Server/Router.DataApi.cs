@@ -307,7 +307,7 @@ namespace PerfectTube.Stubs.Server
             {
                 return Error(400, "missingRequiredParameter", "No filter selected. Expected one of: id, chart, myRating", "youtube.parameter");
             }
-            return List("youtube#videoListResponse", videos.Select(v => VideoJson(v, r)), r);
+            return List("youtube#videoListResponse", videos.Select(v => VideoJson(v, r)), r, ids.Length > 0 ? 50 : 5);
         }
 
         private Response Rate(Request r, string user)

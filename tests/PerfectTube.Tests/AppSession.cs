@@ -3,10 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using PerfectTube.Helpers;
 using PerfectTube.Pages;
 using PerfectTube.Stubs.Server;
+using Windows.ApplicationModel.Activation;
 using Windows.Foundation.Collections;
 using Windows.Storage;
+using Windows.UI;
 using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -34,27 +37,72 @@ namespace PerfectTube.Tests
             ApplicationData.DataRoot = root;
             MessageDialog.NextAnswers.Clear();
             MessageDialog.Shown.Clear();
+            ForgetProcessState();
             var session = new AppSession(root, StandInServer.Start());
-            var values = ApplicationData.Current.LocalSettings.Values;
-            values["ApiServer"] = session.Server.BaseUrl;
-            settings?.Invoke(values);
-            Application.Start(p => new App());
-            await ApplicationHost.LaunchAsync(arguments);
-            await session.Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens");
-            return session;
+            try
+            {
+                var values = ApplicationData.Current.LocalSettings.Values;
+                values["ApiServer"] = session.Server.BaseUrl;
+                settings?.Invoke(values);
+                Application.Start(p => new App());
+                await ApplicationHost.LaunchAsync(arguments);
+                await session.Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens");
+                return session;
+            }
+            catch
+            {
+                session.Dispose();
+                throw;
+            }
         }
 
         public static async Task<AppSession> StartSignedInAsync(string arguments = "")
         {
             var session = await StartAsync(arguments);
-            await session.SignInAsync();
-            return session;
+            try
+            {
+                await session.SignInAsync();
+                return session;
+            }
+            catch
+            {
+                session.Dispose();
+                throw;
+            }
         }
 
         public async Task SignInAsync()
         {
             await Ui(() => MainPage.StaticMainFrame.Navigate(typeof(LoginPage)));
             await Until(() => App.User.IsLogined && App.User.UserId != null, "the user is signed in", 30000);
+        }
+
+        public async Task RestartAsync(ApplicationExecutionState previousState = ApplicationExecutionState.Terminated)
+        {
+            await ApplicationHost.SuspendAsync();
+            ApplicationHost.Stop();
+            ForgetProcessState();
+            Application.Start(p => new App());
+            await ApplicationHost.LaunchAsync("", "App", previousState);
+            await Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens again");
+        }
+
+        private static void ForgetProcessState()
+        {
+            var suspension = typeof(App).Assembly.GetType("PerfectTube.Common.SuspensionManager");
+            foreach (var name in new[] { "_sessionState", "_registeredFrames", "_frameKeys", "_frameStates" })
+            {
+                var value = Field<object>(suspension, name);
+                value.GetType().GetMethod("Clear").Invoke(value, null);
+            }
+            MainPage.StaticMainFrame = null;
+            MainPage.StaticPlayerFrame = null;
+            typeof(PlayerPage).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            PlayerPage.Queues.Clear();
+            App.SystemColor = Colors.White;
+            YoutubeService.ClientId = null;
+            YoutubeService.ClientSecret = null;
+            YoutubeService.ApiKey = null;
         }
 
         public Task<T> Ui<T>(Func<T> action)

@@ -83,8 +83,8 @@ namespace Windows.UI.Xaml.Controls
             {
                 Current = null;
             }
-            SetLive(false);
             showing.TrySetResult(result);
+            SetLive(false);
         }
     }
 }
