@@ -73,6 +73,7 @@ namespace PerfectTube.Tests
 
         public async Task SignInAsync()
         {
+            await Until(() => ApplicationData.Current.LocalSettings.Values["SaveClientId"] != null, "the app has its api keys");
             await Ui(() => MainPage.StaticMainFrame.Navigate(typeof(LoginPage)));
             await Until(() => App.User.IsLogined && App.User.UserId != null, "the user is signed in", 30000);
         }

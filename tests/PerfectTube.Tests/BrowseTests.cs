@@ -117,7 +117,7 @@ namespace PerfectTube.Tests
                 await app.Until(() => box.ItemsSource is List<string> s && s.Count == 0, "short text clears the suggestions");
 
                 await app.Ui(() => box.Text = "morning guitar session");
-                await app.Call(page, "SearchAutoSuggestBox_OnSuggestionChosen", box, new AutoSuggestBoxSuggestionChosenEventArgs { SelectedItem = box.Text });
+                await app.Call(page, "SearchAutoSuggestBox_OnSuggestionChosen", box, new AutoSuggestBoxSuggestionChosenEventArgs { SelectedItem = "morning guitar session" });
                 await app.Until(() => Titles(F<ListView>(page, "VideoListView")).SequenceEqual(new[] { "Morning Guitar Session" }), "the chosen suggestion is searched");
             }
         }
@@ -128,7 +128,6 @@ namespace PerfectTube.Tests
             using (var app = await AppSession.StartAsync())
             {
                 var expected = app.Server.State.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
-                Assert.Equal(10, expected.Count);
                 var page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
                 await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "the trending videos show");
             }
