@@ -22,7 +22,7 @@ namespace Example
                 Application.Start(p => new App());
                 await ApplicationHost.LaunchAsync(string.Join(" ", args));
                 await ApplicationHost.WaitForAsync(() => MainPage.StaticMainFrame?.Content != null, 20000);
-                await Task.Delay(500);
+                await Task.Delay(3000);
                 await ApplicationHost.WaitForAsync(() => !Busy(Window.Current.Content), 20000);
                 Console.Write(await ApplicationHost.RunAsync(() => Screen(Window.Current.Content)));
                 ApplicationHost.Stop();

@@ -33,18 +33,18 @@ namespace PerfectTube.BackgroundNotify81
             }
         }
 
-        public static async Task<int> CheckNewVideosAsync()
+        private static async Task CheckNewVideosAsync()
         {
             var settings = ApplicationData.Current.LocalSettings.Values;
             if (settings.ContainsKey("NotifyMe") && (int)settings["NotifyMe"] != 0)
             {
-                return 0;
+                return;
             }
             var user = new User();
             await user.InitialiseUser();
             if (!user.IsLogined)
             {
-                return 0;
+                return;
             }
             var token = await user.GetTokenResponse();
             var html = await YouTube.HttpGetAsync("https://www.youtube.com/feed/subscriptions", token != null ? token.AccessToken : null);
@@ -70,7 +70,7 @@ namespace PerfectTube.BackgroundNotify81
             }
             if (newVideos.Count == 0)
             {
-                return 0;
+                return;
             }
             settings[LastVideoKey] = newVideos[0].Key;
 
@@ -82,7 +82,6 @@ namespace PerfectTube.BackgroundNotify81
                             SecurityElement.Escape(video.Value) + "</text></binding></visual></toast>");
                 notifier.Show(new ToastNotification(xml));
             }
-            return Math.Min(newVideos.Count, MaxToasts);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace PerfectTube.Common
             }
             if (this.LoadState != null)
             {
-                this.LoadState(this, new LoadStateEventArgs(e.Parameter, pageState));
+                this.LoadState(this, new LoadStateEventArgs(pageState));
             }
         }
 
@@ -108,13 +108,10 @@ namespace PerfectTube.Common
 
     public class LoadStateEventArgs : EventArgs
     {
-        public object NavigationParameter { get; private set; }
-
         public Dictionary<string, object> PageState { get; private set; }
 
-        public LoadStateEventArgs(object navigationParameter, Dictionary<string, object> pageState)
+        public LoadStateEventArgs(Dictionary<string, object> pageState)
         {
-            this.NavigationParameter = navigationParameter;
             this.PageState = pageState;
         }
     }

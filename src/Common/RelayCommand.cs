@@ -17,8 +17,6 @@ namespace PerfectTube.Common
 
         public RelayCommand(Action execute, Func<bool> canExecute)
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
             _execute = execute;
             _canExecute = canExecute;
         }
@@ -31,15 +29,6 @@ namespace PerfectTube.Common
         public void Execute(object parameter)
         {
             _execute();
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
     }
 }

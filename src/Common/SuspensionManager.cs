@@ -11,21 +11,10 @@ namespace PerfectTube.Common
     internal sealed class SuspensionManager
     {
         private static Dictionary<string, object> _sessionState = new Dictionary<string, object>();
-        private static List<Type> _knownTypes = new List<Type>();
         private static readonly List<WeakReference<Frame>> _registeredFrames = new List<WeakReference<Frame>>();
         private static readonly Dictionary<Frame, string> _frameKeys = new Dictionary<Frame, string>();
         private static readonly Dictionary<Frame, Dictionary<string, object>> _frameStates = new Dictionary<Frame, Dictionary<string, object>>();
         private const string SessionStateFilename = "_sessionState.xml";
-
-        public static Dictionary<string, object> SessionState
-        {
-            get { return _sessionState; }
-        }
-
-        public static List<Type> KnownTypes
-        {
-            get { return _knownTypes; }
-        }
 
         public static async Task SaveAsync()
         {
@@ -41,7 +30,7 @@ namespace PerfectTube.Common
                 }
 
                 var sessionData = new MemoryStream();
-                var serializer = new DataContractSerializer(typeof(Dictionary<string, object>), _knownTypes);
+                var serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
                 serializer.WriteObject(sessionData, _sessionState);
 
                 StorageFile file = await ApplicationData.Current.LocalFolder.CreateFileAsync(SessionStateFilename, CreationCollisionOption.ReplaceExisting);
@@ -67,7 +56,7 @@ namespace PerfectTube.Common
                 StorageFile file = await ApplicationData.Current.LocalFolder.GetFileAsync(SessionStateFilename);
                 using (var inStream = (await file.OpenReadAsync()).AsStreamForRead())
                 {
-                    var serializer = new DataContractSerializer(typeof(Dictionary<string, object>), _knownTypes);
+                    var serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
                     _sessionState = (Dictionary<string, object>)serializer.ReadObject(inStream);
                 }
 
@@ -76,7 +65,6 @@ namespace PerfectTube.Common
                     Frame frame;
                     if (weakFrameReference.TryGetTarget(out frame))
                     {
-                        _frameStates.Remove(frame);
                         RestoreFrameNavigationState(frame);
                     }
                 }
@@ -89,34 +77,9 @@ namespace PerfectTube.Common
 
         public static void RegisterFrame(Frame frame, string sessionStateKey)
         {
-            if (_frameKeys.ContainsKey(frame))
-            {
-                throw new InvalidOperationException("Frames can only be registered to one session state key");
-            }
-            if (_sessionState.ContainsKey("_Frame-" + sessionStateKey) && !(_sessionState["_Frame-" + sessionStateKey] is Dictionary<string, object>))
-            {
-                throw new InvalidOperationException("Frames can only be registered to one session state key");
-            }
-
             _frameKeys[frame] = sessionStateKey;
             _registeredFrames.Add(new WeakReference<Frame>(frame));
             RestoreFrameNavigationState(frame);
-        }
-
-        public static void UnregisterFrame(Frame frame)
-        {
-            string key;
-            if (_frameKeys.TryGetValue(frame, out key))
-            {
-                SessionState.Remove("_Frame-" + key);
-                _frameKeys.Remove(frame);
-            }
-            _frameStates.Remove(frame);
-            _registeredFrames.RemoveAll(weakFrameReference =>
-            {
-                Frame testFrame;
-                return !weakFrameReference.TryGetTarget(out testFrame) || testFrame == frame;
-            });
         }
 
         public static Dictionary<string, object> SessionStateForFrame(Frame frame)
@@ -163,10 +126,6 @@ namespace PerfectTube.Common
 
     public class SuspensionManagerException : Exception
     {
-        public SuspensionManagerException()
-        {
-        }
-
         public SuspensionManagerException(Exception e)
             : base("SuspensionManager failed", e)
         {

@@ -7,6 +7,7 @@ using Windows.System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
+using YoutubeExplode.Internal;
 
 namespace PerfectTube.Helpers
 {
@@ -31,12 +32,12 @@ namespace PerfectTube.Helpers
             {
                 if (link.Contains("watch?v="))
                 {
-                    var id = link.Substring(link.IndexOf("watch?v=") + 8).Split('&', '#').First();
+                    var id = link.SubstringAfter("watch?v=").Split('&', '#').First();
                     PlayerPage.Open(new YoutubeExplode.Models.Video { Id = id });
                 }
                 else if (link.Contains("/channel/"))
                 {
-                    MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), link.Substring(link.IndexOf("/channel/") + 9).Split('/', '?').First());
+                    MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), link.SubstringAfter("/channel/").Split('/', '?').First());
                 }
                 else if (Uri.IsWellFormedUriString(link, UriKind.Absolute))
                 {

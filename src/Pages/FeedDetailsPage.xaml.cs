@@ -204,7 +204,7 @@ namespace PerfectTube.Pages
         private void VideoItem_OnTapped(object sender, Windows.UI.Xaml.Input.TappedRoutedEventArgs e)
         {
             var video = (Video)((FrameworkElement)sender).DataContext;
-            PlayerPage.Open(new YoutubeExplode.Models.Video { Id = video.Id, Title = video.Snippet.Title, Author = video.Snippet.ChannelTitle, AuthorUsername = video.Snippet.ChannelId });
+            PlayerPage.Open(PerfectTube.Helpers.Componets.YWebApi.ToVideo(video));
         }
 
         private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)

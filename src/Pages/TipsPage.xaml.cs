@@ -1,37 +1,10 @@
-using PerfectTube.Common;
-using Windows.UI.Xaml.Navigation;
-
 namespace PerfectTube.Pages
 {
     public sealed partial class TipsPage : BasicPage
     {
-        private readonly NavigationHelper navigationHelper;
-        private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
-
         public TipsPage()
         {
             this.InitializeComponent();
-            this.navigationHelper = new NavigationHelper(this);
-        }
-
-        public NavigationHelper NavigationHelper
-        {
-            get { return this.navigationHelper; }
-        }
-
-        public ObservableDictionary DefaultViewModel
-        {
-            get { return this.defaultViewModel; }
-        }
-
-        protected override void OnNavigatedTo(NavigationEventArgs e)
-        {
-            this.navigationHelper.OnNavigatedTo(e);
-        }
-
-        protected override void OnNavigatedFrom(NavigationEventArgs e)
-        {
-            this.navigationHelper.OnNavigatedFrom(e);
         }
     }
 }

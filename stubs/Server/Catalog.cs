@@ -65,11 +65,6 @@ namespace PerfectTube.Stubs.Server
             return Videos.FirstOrDefault(v => v.Id == id);
         }
 
-        internal CommentInfo Comment(string id)
-        {
-            return Comments.Concat(Comments.SelectMany(c => c.Replies)).FirstOrDefault(c => c.Id == id);
-        }
-
         internal string Suffix => User.ChannelId.Substring(2);
         internal string LikesId => "LL" + Suffix;
         internal string FavoritesId => "FL" + Suffix;

@@ -52,7 +52,7 @@ namespace PerfectTube.Stubs.Server
             {
                 return Error(403, "forbidden", "The request is missing a valid API key.", "global");
             }
-            var needsUser = r.Method != "GET" || r.Q("mine") == "true" || r.Q("myRating") != null || r.Q("home") == "true" || r.Path.EndsWith("/getRating");
+            var needsUser = r.Method != "GET" || r.Q("mine") == "true" || r.Q("myRating") != null || r.Path.EndsWith("/getRating");
             if (needsUser && user == null)
             {
                 return Error(401, "required", "Login Required.", "global");
@@ -102,7 +102,7 @@ namespace PerfectTube.Stubs.Server
                         : ids.Select(i => _c.Channels.FirstOrDefault(c => c.Id == i)).Where(c => c != null);
                     return List("youtube#channelListResponse", chans.Select(c => ChannelJson(c, r)), r);
                 case "GET activities":
-                    var acts = r.Q("home") == "true" ? _c.SubscriptionFeed() : _c.Uploads(r.Q("mine") == "true" ? user : r.Q("channelId")).OrderByDescending(v => v.Published);
+                    var acts = _c.Uploads(r.Q("mine") == "true" ? user : null).OrderByDescending(v => v.Published);
                     return List("youtube#activityListResponse", acts.Select(v => (JsonNode)new JsonObject
                     {
                         ["kind"] = "youtube#activity", ["etag"] = Etag("a" + v.Id), ["id"] = "AC" + v.Id,
@@ -137,7 +137,6 @@ namespace PerfectTube.Stubs.Server
                     return _c.Subscriptions.RemoveAll(s => s.Id == r.Q("id")) > 0 ? Response.NoContent() : Error(404, "subscriptionNotFound", "The subscription that you are trying to delete cannot be found.");
                 case "GET playlists":
                     var pls = r.Q("mine") == "true" ? _c.PlaylistsOf(user)
-                        : r.Q("channelId") != null ? _c.PlaylistsOf(r.Q("channelId")).Where(p => p.Privacy == "public" || p.ChannelId == user)
                         : ids.Select(_c.Playlist).Where(p => p != null && (p.Privacy == "public" || p.ChannelId == user));
                     return List("youtube#playlistListResponse", pls.Select(PlaylistJson), r);
                 case "POST playlists":
@@ -167,9 +166,6 @@ namespace PerfectTube.Stubs.Server
                     }
                     owner.Items.RemoveAll(i => i.Id == r.Q("id"));
                     return Response.NoContent();
-                case "GET commentThreads":
-                    var threads = _c.Comments.Where(c => ids.Length > 0 ? ids.Contains(c.Id) : c.VideoId == r.Q("videoId"));
-                    return List("youtube#commentThreadListResponse", threads.Select(c => ThreadJson(c, r)), r, 20);
                 case "POST commentThreads":
                     var top = body?["snippet"]?["topLevelComment"]?["snippet"];
                     var on = _c.Video((string)body?["snippet"]?["videoId"] ?? "");
@@ -179,11 +175,7 @@ namespace PerfectTube.Stubs.Server
                     }
                     var thread = NewComment(user, (string)top?["textOriginal"] ?? (string)top?["textDisplay"] ?? "", on.Id, null);
                     _c.Comments.Insert(0, thread);
-                    return Response.Json(ThreadJson(thread, r).ToJsonString());
-                case "GET comments":
-                    var parent = _c.Comments.FirstOrDefault(c => c.Id == r.Q("parentId"));
-                    var comments = parent != null ? parent.Replies : ids.Select(_c.Comment).Where(c => c != null);
-                    return List("youtube#commentListResponse", comments.Select(CommentJson), r, 20);
+                    return Response.Json(ThreadJson(thread).ToJsonString());
                 case "POST comments":
                     var parentId = (string)body?["snippet"]?["parentId"] ?? "";
                     var to = _c.Comments.FirstOrDefault(c => c.Id == parentId);
@@ -214,11 +206,6 @@ namespace PerfectTube.Stubs.Server
             {
                 o["nextPageToken"] = "CAUQ" + (from + pageSize);
             }
-            if (from > 0)
-            {
-                o["prevPageToken"] = "CAUQ" + Math.Max(0, from - pageSize);
-            }
-            o["pageInfo"] = new JsonObject { ["totalResults"] = items.Count, ["resultsPerPage"] = pageSize };
             o["items"] = new JsonArray(items.Skip(from).Take(pageSize).Select(i => i.DeepClone()).ToArray());
             return Response.Json(o.ToJsonString());
         }
@@ -269,16 +256,14 @@ namespace PerfectTube.Stubs.Server
             {
                 o["contentDetails"] = new JsonObject
                 {
-                    ["duration"] = XmlConvert.ToString(TimeSpan.FromSeconds(v.Duration)), ["dimension"] = "2d", ["definition"] = v.Itags.Any(i => Itags[i].Height >= 720) ? "hd" : "sd",
-                    ["caption"] = v.Captions.Count > 0 ? "true" : "false", ["licensedContent"] = false, ["projection"] = "rectangular",
+                    ["duration"] = XmlConvert.ToString(TimeSpan.FromSeconds(v.Duration)),
                 };
             }
             if (Wants(r, "statistics"))
             {
                 o["statistics"] = new JsonObject
                 {
-                    ["viewCount"] = v.Views.ToString(), ["likeCount"] = v.Likes.ToString(), ["dislikeCount"] = v.Dislikes.ToString(), ["favoriteCount"] = "0",
-                    ["commentCount"] = _c.Comments.Where(c => c.VideoId == v.Id).Sum(c => 1 + c.Replies.Count).ToString(),
+                    ["viewCount"] = v.Views.ToString(), ["likeCount"] = v.Likes.ToString(), ["dislikeCount"] = v.Dislikes.ToString(),
                 };
             }
             if (Wants(r, "status"))
@@ -381,23 +366,6 @@ namespace PerfectTube.Stubs.Server
                 }
                 o["contentDetails"] = new JsonObject { ["relatedPlaylists"] = rel };
             }
-            if (Wants(r, "statistics"))
-            {
-                var uploads = _c.Uploads(c.Id).ToList();
-                o["statistics"] = new JsonObject
-                {
-                    ["viewCount"] = uploads.Sum(v => v.Views).ToString(), ["subscriberCount"] = c.Subscribers.ToString(), ["hiddenSubscriberCount"] = false,
-                    ["videoCount"] = uploads.Count.ToString(),
-                };
-            }
-            if (Wants(r, "brandingSettings"))
-            {
-                o["brandingSettings"] = new JsonObject
-                {
-                    ["channel"] = new JsonObject { ["title"] = c.Title, ["description"] = c.Description },
-                    ["image"] = new JsonObject { ["bannerImageUrl"] = c.Thumb + "?banner", ["bannerMobileImageUrl"] = c.Thumb + "?banner" },
-                };
-            }
             return o;
         }
 
@@ -491,7 +459,7 @@ namespace PerfectTube.Stubs.Server
             {
                 ["authorDisplayName"] = c.Author, ["authorProfileImageUrl"] = ch?.Thumb ?? "https://yt3.ggpht.com/" + c.AuthorChannelId + "/photo.jpg",
                 ["authorChannelUrl"] = "http://www.youtube.com/channel/" + c.AuthorChannelId, ["authorChannelId"] = new JsonObject { ["value"] = c.AuthorChannelId },
-                ["videoId"] = c.VideoId ?? _c.Comment(c.ParentId)?.VideoId, ["textDisplay"] = c.Text, ["textOriginal"] = c.Text, ["canRate"] = true, ["viewerRating"] = "none",
+                ["textDisplay"] = c.Text, ["textOriginal"] = c.Text, ["canRate"] = true, ["viewerRating"] = "none",
                 ["likeCount"] = c.Likes, ["publishedAt"] = Now, ["updatedAt"] = Now,
             };
             if (c.ParentId != null)
@@ -501,10 +469,10 @@ namespace PerfectTube.Stubs.Server
             return new JsonObject { ["kind"] = "youtube#comment", ["etag"] = Etag(c.Id), ["id"] = c.Id, ["snippet"] = s };
         }
 
-        private JsonNode ThreadJson(CommentInfo c, Request r)
+        private JsonNode ThreadJson(CommentInfo c)
         {
             var v = _c.Video(c.VideoId);
-            var o = new JsonObject
+            return new JsonObject
             {
                 ["kind"] = "youtube#commentThread", ["etag"] = Etag("t" + c.Id), ["id"] = c.Id,
                 ["snippet"] = new JsonObject
@@ -512,11 +480,6 @@ namespace PerfectTube.Stubs.Server
                     ["channelId"] = v?.ChannelId, ["videoId"] = c.VideoId, ["topLevelComment"] = CommentJson(c), ["canReply"] = true, ["totalReplyCount"] = c.Replies.Count, ["isPublic"] = true,
                 },
             };
-            if (Wants(r, "replies") && c.Replies.Count > 0)
-            {
-                o["replies"] = new JsonObject { ["comments"] = new JsonArray(c.Replies.Select(x => (JsonNode)CommentJson(x)).ToArray()) };
-            }
-            return o;
         }
 
         private Response Search(Request r)
@@ -527,16 +490,7 @@ namespace PerfectTube.Stubs.Server
             var results = new List<JsonNode>();
             if (types.Contains("video"))
             {
-                var videos = _c.Search(q).Where(v => r.Q("channelId") == null || v.ChannelId == r.Q("channelId"));
-                if (r.Q("order") == "date")
-                {
-                    videos = videos.OrderByDescending(v => v.Published);
-                }
-                else if (r.Q("order") == "viewCount")
-                {
-                    videos = videos.OrderByDescending(v => v.Views);
-                }
-                results.AddRange(videos.Select(v => (JsonNode)new JsonObject
+                results.AddRange(_c.Search(q).Select(v => (JsonNode)new JsonObject
                 {
                     ["kind"] = "youtube#searchResult", ["etag"] = Etag("s" + v.Id), ["id"] = new JsonObject { ["kind"] = "youtube#video", ["videoId"] = v.Id },
                     ["snippet"] = Snippet(v, new JsonObject { ["liveBroadcastContent"] = "none" }),

@@ -59,10 +59,6 @@ namespace PerfectTube.Stubs.Server
                 var v = _c.Video(r.Q("video_id") ?? "");
                 return v == null ? Response.Text(200, "status=fail&errorcode=2&reason=Invalid+parameters.", "application/x-www-form-urlencoded") : Response.Text(200, VideoInfoForm(v), "application/x-www-form-urlencoded");
             }
-            if (p == "/api/timedtext")
-            {
-                return TimedText(r);
-            }
             if (p == "/list_ajax")
             {
                 var pl = _c.Playlist(r.Q("list"));
@@ -71,7 +67,7 @@ namespace PerfectTube.Stubs.Server
                     return Response.Text(400, "Bad Request");
                 }
                 int.TryParse(r.Q("index"), out var index);
-                var o = new JsonObject { ["title"] = pl.Title, ["author"] = _c.Channel(pl.ChannelId)?.Title ?? "", ["description"] = pl.Description, ["views"] = 0, ["likes"] = 0, ["dislikes"] = 0 };
+                var o = new JsonObject { ["title"] = pl.Title, ["author"] = _c.Channel(pl.ChannelId)?.Title ?? "", ["description"] = pl.Description };
                 o["video"] = new JsonArray(_c.VideosOf(pl).Skip(Math.Max(0, index)).Take(200).Select(AjaxVideo).ToArray());
                 return Response.Json(o.ToJsonString());
             }
@@ -79,7 +75,7 @@ namespace PerfectTube.Stubs.Server
             {
                 int.TryParse(r.Q("page"), out var page);
                 var found = _c.Search(r.Q("search_query")).Skip(Math.Max(0, page - 1) * 20).Take(20);
-                return Response.Json(new JsonObject { ["hits"] = _c.Search(r.Q("search_query")).Count(), ["video"] = new JsonArray(found.Select(AjaxVideo).ToArray()) }.ToJsonString());
+                return Response.Json(new JsonObject { ["video"] = new JsonArray(found.Select(AjaxVideo).ToArray()) }.ToJsonString());
             }
             var parts = p.Split('/', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length >= 2 && (parts[0] == "channel" || parts[0] == "user"))
@@ -117,8 +113,8 @@ namespace PerfectTube.Stubs.Server
         {
             var shelves = new List<(string Link, string Title, string Sub, string Icon, IEnumerable<VideoInfo> Videos)>
             {
-                ("/feed/recommended", "Recommended", "", "https://yt3.ggpht.com/" + _c.Channels[0].Id + "/photo.jpg", Recommended(user)),
-                ("/feed/trending", "Trending", "Popular right now", "https://yt3.ggpht.com/" + _c.Channels[0].Id + "/photo.jpg", Trending()),
+                ("/feed/recommended", "Recommended", "", _c.Channels[0].Thumb, Recommended(user)),
+                ("/feed/trending", "Trending", "Popular right now", _c.Channels[0].Thumb, Trending()),
             };
             if (user != null && _c.Subscriptions.Count > 0)
             {
@@ -199,105 +195,43 @@ namespace PerfectTube.Stubs.Server
 
         private JsonNode AjaxVideo(VideoInfo v)
         {
-            var ch = _c.Channel(v.ChannelId);
             var added = DateTime.Parse(v.Published, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
             return new JsonObject
             {
-                ["encrypted_id"] = v.Id, ["title"] = v.Title, ["author"] = ch.Title, ["channel_id"] = ch.Id, ["user_id"] = ch.Id.Substring(2),
-                ["added"] = added.ToString("M/d/yy", CultureInfo.InvariantCulture), ["time_created"] = new DateTimeOffset(added).ToUnixTimeSeconds(),
-                ["description"] = v.Description, ["length_seconds"] = v.Duration, ["keywords"] = string.Join(" ", v.Tags),
-                ["views"] = v.Views.ToString("N0", CultureInfo.InvariantCulture), ["likes"] = v.Likes, ["dislikes"] = v.Dislikes,
-                ["thumbnail"] = "https://i.ytimg.com/vi/" + v.Id + "/default.jpg",
+                ["encrypted_id"] = v.Id, ["title"] = v.Title, ["author"] = _c.Channel(v.ChannelId).Title, ["added"] = added.ToString("M/d/yy", CultureInfo.InvariantCulture),
+                ["description"] = v.Description, ["length_seconds"] = v.Duration, ["views"] = v.Views.ToString("N0", CultureInfo.InvariantCulture), ["likes"] = v.Likes, ["dislikes"] = v.Dislikes,
             };
         }
 
         private JsonObject PlayerResponse(VideoInfo v)
         {
             var ch = _c.Channel(v.ChannelId);
-            var formats = new JsonArray();
-            var adaptive = new JsonArray();
-            foreach (var itag in v.Itags)
-            {
-                var t = Itags[itag];
-                var f = new JsonObject
-                {
-                    ["itag"] = itag, ["url"] = StreamUrl(v, itag), ["mimeType"] = t.Mime + "; codecs=\"" + t.Codecs + "\"", ["bitrate"] = t.Size * 8,
-                    ["contentLength"] = t.Size.ToString(), ["approxDurationMs"] = (v.Duration * 1000).ToString(),
-                };
-                if (t.Height > 0)
-                {
-                    f["width"] = t.Height * 16 / 9;
-                    f["height"] = t.Height;
-                    f["qualityLabel"] = t.Height + "p";
-                    f["fps"] = 30;
-                }
-                else
-                {
-                    f["audioQuality"] = "AUDIO_QUALITY_MEDIUM";
-                    f["audioSampleRate"] = "44100";
-                }
-                (Muxed(itag) ? formats : adaptive).Add(f);
-            }
-            var o = new JsonObject
+            return new JsonObject
             {
                 ["playabilityStatus"] = new JsonObject { ["status"] = "OK" },
                 ["videoDetails"] = new JsonObject
                 {
-                    ["videoId"] = v.Id, ["title"] = v.Title, ["lengthSeconds"] = v.Duration.ToString(), ["keywords"] = new JsonArray(v.Tags.Select(x => (JsonNode)x).ToArray()),
-                    ["channelId"] = ch.Id, ["shortDescription"] = v.Description, ["author"] = ch.Title, ["viewCount"] = v.Views.ToString(), ["averageRating"] = 4.8, ["isLiveContent"] = false,
-                    ["thumbnail"] = new JsonObject { ["thumbnails"] = new JsonArray(new JsonObject { ["url"] = "https://i.ytimg.com/vi/" + v.Id + "/hqdefault.jpg", ["width"] = 480, ["height"] = 360 }) },
+                    ["title"] = v.Title, ["lengthSeconds"] = v.Duration.ToString(), ["channelId"] = ch.Id, ["shortDescription"] = v.Description, ["author"] = ch.Title, ["viewCount"] = v.Views.ToString(),
                 },
-                ["streamingData"] = new JsonObject { ["expiresInSeconds"] = "21540", ["formats"] = formats, ["adaptiveFormats"] = adaptive },
-                ["microformat"] = new JsonObject { ["playerMicroformatRenderer"] = new JsonObject { ["uploadDate"] = v.Published.Substring(0, 10), ["publishDate"] = v.Published.Substring(0, 10), ["category"] = _c.Categories.FirstOrDefault(c => c.Id == v.CategoryId)?.Title ?? "", ["ownerProfileUrl"] = "https://www.youtube.com/channel/" + ch.Id } },
             };
-            if (v.Captions.Count > 0)
-            {
-                var tracks = v.Captions.Keys.Select(l => (JsonNode)new JsonObject
-                {
-                    ["baseUrl"] = "https://www.youtube.com/api/timedtext?v=" + v.Id + "&lang=" + l, ["name"] = new JsonObject { ["simpleText"] = new CultureInfo(l).EnglishName },
-                    ["vssId"] = "." + l, ["languageCode"] = l, ["isTranslatable"] = true,
-                });
-                o["captions"] = new JsonObject { ["playerCaptionsTracklistRenderer"] = new JsonObject { ["captionTracks"] = new JsonArray(tracks.ToArray()) } };
-            }
-            return o;
         }
 
         private static string FmtMap(VideoInfo v, bool muxed)
         {
-            return string.Join(",", v.Itags.Where(i => Muxed(i) == muxed).Select(i => "itag=" + i + "&type=" + Uri.EscapeDataString(Itags[i].Mime) + "&quality=" + (Itags[i].Height > 0 ? Itags[i].Height + "p" : "medium")
-                + "&clen=" + Itags[i].Size + "&url=" + Uri.EscapeDataString(StreamUrl(v, i))));
-        }
-
-        private string Rvs(VideoInfo v)
-        {
-            return string.Join(",", Related(v).Select(x => "id=" + x.Id + "&title=" + Uri.EscapeDataString(x.Title) + "&author=" + Uri.EscapeDataString(_c.Channel(x.ChannelId).Title) + "&ucid=" + x.ChannelId + "&length_seconds=" + x.Duration + "&view_count=" + x.Views));
+            return string.Join(",", v.Itags.Where(i => Muxed(i) == muxed).Select(i => "itag=" + i + "&type=" + Uri.EscapeDataString(Itags[i].Mime) + "&url=" + Uri.EscapeDataString(StreamUrl(v, i))));
         }
 
         private string VideoInfoForm(VideoInfo v)
         {
-            var ch = _c.Channel(v.ChannelId);
-            var fields = new Dictionary<string, string>
-            {
-                ["status"] = "ok", ["video_id"] = v.Id, ["title"] = v.Title, ["author"] = ch.Title, ["ucid"] = ch.Id, ["length_seconds"] = v.Duration.ToString(), ["view_count"] = v.Views.ToString(),
-                ["keywords"] = string.Join(",", v.Tags), ["player_response"] = PlayerResponse(v).ToJsonString(), ["url_encoded_fmt_stream_map"] = FmtMap(v, true), ["adaptive_fmts"] = FmtMap(v, false), ["rvs"] = Rvs(v),
-            };
-            return string.Join("&", fields.Select(f => f.Key + "=" + Uri.EscapeDataString(f.Value)));
+            return "status=ok&player_response=" + Uri.EscapeDataString(PlayerResponse(v).ToJsonString());
         }
 
         private string WatchPage(VideoInfo v)
         {
-            var ch = _c.Channel(v.ChannelId);
-            var args = new JsonObject
-            {
-                ["video_id"] = v.Id, ["title"] = v.Title, ["author"] = ch.Title, ["ucid"] = ch.Id, ["length_seconds"] = v.Duration.ToString(), ["player_response"] = PlayerResponse(v).ToJsonString(),
-                ["url_encoded_fmt_stream_map"] = FmtMap(v, true), ["adaptive_fmts"] = FmtMap(v, false), ["rvs"] = Rvs(v),
-            };
-            var config = new JsonObject { ["assets"] = new JsonObject { ["js"] = "/yts/jsbin/player-standin/base.js" }, ["args"] = args };
+            var args = new JsonObject { ["url_encoded_fmt_stream_map"] = FmtMap(v, true), ["adaptive_fmts"] = FmtMap(v, false) };
             var sb = new StringBuilder("<html><head><title>" + H(v.Title) + " - YouTube</title>");
-            sb.Append("<meta property=\"og:title\" content=\"").Append(H(v.Title)).Append("\"><meta property=\"og:url\" content=\"https://www.youtube.com/watch?v=").Append(v.Id).Append("\">");
-            sb.Append("<meta itemprop=\"channelId\" content=\"").Append(ch.Id).Append("\"><meta itemprop=\"datePublished\" content=\"").Append(v.Published.Substring(0, 10)).Append("\">");
-            sb.Append("<meta itemprop=\"interactionCount\" content=\"").Append(v.Views).Append("\"></head><body><div id=\"watch-header\"><h1 id=\"eow-title\" class=\"watch-title\" title=\"").Append(H(v.Title)).Append("\">").Append(H(v.Title)).Append("</h1>");
-            sb.Append("<div class=\"yt-user-info\"><a href=\"/channel/").Append(ch.Id).Append("\">").Append(H(ch.Title)).Append("</a></div>");
+            sb.Append("<meta itemprop=\"datePublished\" content=\"").Append(v.Published.Substring(0, 10)).Append("\">");
+            sb.Append("<meta itemprop=\"interactionCount\" content=\"").Append(v.Views).Append("\"></head><body><div>");
             sb.Append("<button class=\"yt-uix-button like-button-renderer-like-button\"><span class=\"yt-uix-button-content\">").Append(v.Likes.ToString("N0", CultureInfo.InvariantCulture)).Append("</span></button>");
             sb.Append("<button class=\"yt-uix-button like-button-renderer-dislike-button\"><span class=\"yt-uix-button-content\">").Append(v.Dislikes.ToString("N0", CultureInfo.InvariantCulture)).Append("</span></button></div>");
             sb.Append("<p id=\"eow-description\">").Append(H(v.Description)).Append("</p><ul id=\"watch-related\">");
@@ -306,23 +240,8 @@ namespace PerfectTube.Stubs.Server
                 sb.Append("<li class=\"video-list-item related-list-item\" data-video-ids=\"").Append(x.Id).Append("\"><a href=\"/watch?v=").Append(x.Id).Append("\" title=\"").Append(H(x.Title)).Append("\">").Append(H(x.Title)).Append("</a>");
                 sb.Append("<span class=\"stat attribution\"><span data-ytid=\"").Append(x.ChannelId).Append("\">").Append(H(_c.Channel(x.ChannelId).Title)).Append("</span></span><span class=\"video-time\">").Append(x.Duration / 60).Append(':').Append((x.Duration % 60).ToString("00")).Append("</span></li>");
             }
-            sb.Append("</ul><script>var ytplayer = ytplayer || {};ytplayer.config = ").Append(config.ToJsonString()).Append(";ytplayer.load = function() {};</script></body></html>");
+            sb.Append("</ul><script>var ytplayer = ytplayer || {};ytplayer.config = ").Append(new JsonObject { ["args"] = args }.ToJsonString()).Append(";ytplayer.load = function() {};</script></body></html>");
             return sb.ToString();
-        }
-
-        private Response TimedText(Request r)
-        {
-            var v = _c.Video(r.Q("v") ?? "");
-            if (v == null || !v.Captions.TryGetValue(r.Q("lang") ?? "", out var lines))
-            {
-                return Response.NotFound();
-            }
-            var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\" ?><timedtext format=\"3\"><body>");
-            for (var i = 0; i < lines.Count; i++)
-            {
-                sb.Append("<p t=\"").Append(i * 3000).Append("\" d=\"3000\">").Append(H(lines[i])).Append("</p>");
-            }
-            return Response.Text(200, sb.Append("</body></timedtext>").ToString(), "text/xml; charset=utf-8");
         }
 
         private string ChannelPage(ChannelInfo ch)

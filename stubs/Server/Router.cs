@@ -11,12 +11,10 @@ namespace PerfectTube.Stubs.Server
     {
         private static readonly byte[] Gif = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7");
         private readonly Catalog _c;
-        private readonly string _baseUrl;
 
-        public Router(Catalog catalog, string baseUrl)
+        public Router(Catalog catalog)
         {
             _c = catalog;
-            _baseUrl = baseUrl;
         }
 
         public Response Handle(Request r)
@@ -200,15 +198,15 @@ namespace PerfectTube.Stubs.Server
             return known ? new Response { ContentType = "image/gif", Body = Gif } : Response.NotFound();
         }
 
-        private static readonly Dictionary<int, (string Mime, string Codecs, int Height, int Size)> Itags = new Dictionary<int, (string, string, int, int)>
+        private static readonly Dictionary<int, (string Mime, int Size)> Itags = new Dictionary<int, (string, int)>
         {
-            [18] = ("video/mp4", "avc1.42001E, mp4a.40.2", 360, 6000),
-            [22] = ("video/mp4", "avc1.64001F, mp4a.40.2", 720, 12000),
-            [133] = ("video/mp4", "avc1.4d4015", 240, 4000),
-            [134] = ("video/mp4", "avc1.4d401e", 360, 6000),
-            [135] = ("video/mp4", "avc1.4d401f", 480, 8000),
-            [136] = ("video/mp4", "avc1.4d401f", 720, 10000),
-            [140] = ("audio/mp4", "mp4a.40.2", 0, 3000),
+            [18] = ("video/mp4", 6000),
+            [22] = ("video/mp4", 12000),
+            [133] = ("video/mp4", 4000),
+            [134] = ("video/mp4", 6000),
+            [135] = ("video/mp4", 8000),
+            [136] = ("video/mp4", 10000),
+            [140] = ("audio/mp4", 3000),
         };
 
         private static bool Muxed(int itag)

@@ -32,9 +32,7 @@ namespace PerfectTube.Stubs.Server
         private readonly IWebProxy _oldWebProxy;
         private bool _disposed;
 
-        public int Port { get; }
-
-        public string BaseUrl => "http://127.0.0.1:" + Port;
+        public string BaseUrl { get; }
 
         public Catalog State { get; }
 
@@ -43,8 +41,8 @@ namespace PerfectTube.Stubs.Server
             State = Catalog.Load(Path.Combine(AppContext.BaseDirectory, "catalog.json"));
             _listener = new TcpListener(IPAddress.Loopback, 0);
             _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _router = new Router(State, BaseUrl);
+            BaseUrl = "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port;
+            _router = new Router(State);
             lock (s_caLock)
             {
                 s_ca ??= CreateCa();

@@ -7,6 +7,7 @@ using PerfectTube.Helpers;
 using PerfectTube.Pages;
 using PerfectTube.Stubs.Server;
 using Windows.ApplicationModel.Activation;
+using Windows.Devices.Sensors;
 using Windows.Foundation.Collections;
 using Windows.Storage;
 using Windows.UI;
@@ -100,6 +101,7 @@ namespace PerfectTube.Tests
             MainPage.StaticPlayerFrame = null;
             typeof(PlayerPage).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerPage.Queues.Clear();
+            SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.NotRotated;
             App.SystemColor = Colors.White;
             YoutubeService.ClientId = null;
             YoutubeService.ClientSecret = null;

@@ -8,6 +8,7 @@ using PerfectTube.Controls;
 using PerfectTube.Helpers;
 using PerfectTube.Pages;
 using PerfectTube.Paths;
+using Windows.Devices.Sensors;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.Storage;
@@ -163,6 +164,11 @@ namespace PerfectTube.Tests
                 var settings = ApplicationData.Current.LocalSettings.Values;
                 Assert.True((bool)settings["repeatone"] && (bool)settings["AutoRotation"]);
                 await app.Ui(() => Assert.True(Get<RepeatIcon>(page, "IconRepeat").IsOn));
+                await app.Call(page, "OrientationTimerOnTick", null, null);
+                await app.Ui(() => Assert.False(media.IsFullScreen));
+                SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.Rotated90DegreesCounterclockwise;
+                await app.Call(page, "OrientationTimerOnTick", null, null);
+                await app.Ui(() => Assert.True(media.IsFullScreen));
             }
         }
 

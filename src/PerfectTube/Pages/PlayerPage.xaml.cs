@@ -7,7 +7,6 @@ using PerfectTube.Helpers;
 using Microsoft.AdMediator.Core;
 using Windows.Storage;
 using Windows.UI.Xaml;
-using Windows.System.Threading;
 using Microsoft.PlayerFramework;
 using Newtonsoft.Json;
 using Windows.UI.Xaml.Input;

@@ -40,10 +40,6 @@ namespace PerfectTube {
             return CurrentApp.LicenseInformation.ProductLicenses[ProductId].IsActive || CurrentApp.LicenseInformation.ProductLicenses[ProductId2].IsActive;
         }
 
-        public static bool IsPlayer {
-            get { return PlayerPage.IsShow; }
-        }
-
         bool playbackground = false;
 
         public App() {

@@ -10,7 +10,6 @@ namespace Microsoft.AdMediator.Core.Events
 {
     public class AdSdkEventArgs : EventArgs
     {
-        public string Name { get; set; }
     }
 
     public class AdFailedEventArgs : AdSdkEventArgs
@@ -53,7 +52,7 @@ namespace Microsoft.AdMediator.WindowsPhone81
         private void NoFill()
         {
             var error = new InvalidOperationException("No ad available.");
-            AdSdkError?.Invoke(this, new AdFailedEventArgs { Name = "None", Error = error });
+            AdSdkError?.Invoke(this, new AdFailedEventArgs { Error = error });
             AdMediatorError?.Invoke(this, new AdMediatorFailedEventArgs { Error = error });
         }
     }

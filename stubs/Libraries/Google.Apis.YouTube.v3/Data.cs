@@ -5,25 +5,15 @@ using Newtonsoft.Json;
 
 namespace Google.Apis.YouTube.v3.Data
 {
-    public class PageInfo
-    {
-        [JsonProperty("totalResults")] public virtual int? TotalResults { get; set; }
-        [JsonProperty("resultsPerPage")] public virtual int? ResultsPerPage { get; set; }
-    }
-
     public abstract class ListResponse<T> : IDirectResponseSchema
     {
-        [JsonProperty("kind")] public virtual string Kind { get; set; }
         [JsonProperty("etag")] public virtual string ETag { get; set; }
         [JsonProperty("items")] public virtual IList<T> Items { get; set; }
         [JsonProperty("nextPageToken")] public virtual string NextPageToken { get; set; }
-        [JsonProperty("prevPageToken")] public virtual string PrevPageToken { get; set; }
-        [JsonProperty("pageInfo")] public virtual PageInfo PageInfo { get; set; }
     }
 
     public abstract class Resource : IDirectResponseSchema
     {
-        [JsonProperty("kind")] public virtual string Kind { get; set; }
         [JsonProperty("etag")] public virtual string ETag { get; set; }
         [JsonProperty("id")] public virtual string Id { get; set; }
     }
@@ -71,17 +61,12 @@ namespace Google.Apis.YouTube.v3.Data
     public class Thumbnail
     {
         [JsonProperty("url")] public virtual string Url { get; set; }
-        [JsonProperty("width")] public virtual long? Width { get; set; }
-        [JsonProperty("height")] public virtual long? Height { get; set; }
     }
 
     public class ThumbnailDetails
     {
         [JsonProperty("default")] public virtual Thumbnail Default__ { get; set; }
-        [JsonProperty("medium")] public virtual Thumbnail Medium { get; set; }
         [JsonProperty("high")] public virtual Thumbnail High { get; set; }
-        [JsonProperty("standard")] public virtual Thumbnail Standard { get; set; }
-        [JsonProperty("maxres")] public virtual Thumbnail Maxres { get; set; }
     }
 
     public class ResourceId
@@ -99,22 +84,13 @@ namespace Google.Apis.YouTube.v3.Data
     public class Channel : Resource
     {
         [JsonProperty("snippet")] public virtual ChannelSnippet Snippet { get; set; }
-        [JsonProperty("statistics")] public virtual ChannelStatistics Statistics { get; set; }
         [JsonProperty("contentDetails")] public virtual ChannelContentDetails ContentDetails { get; set; }
     }
 
     public class ChannelSnippet
     {
         [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("description")] public virtual string Description { get; set; }
         [JsonProperty("thumbnails")] public virtual ThumbnailDetails Thumbnails { get; set; }
-    }
-
-    public class ChannelStatistics
-    {
-        [JsonProperty("viewCount")] public virtual ulong? ViewCount { get; set; }
-        [JsonProperty("subscriberCount")] public virtual ulong? SubscriberCount { get; set; }
-        [JsonProperty("videoCount")] public virtual ulong? VideoCount { get; set; }
     }
 
     public class ChannelContentDetails
@@ -139,11 +115,8 @@ namespace Google.Apis.YouTube.v3.Data
     public class CommentSnippet
     {
         [JsonProperty("parentId")] public virtual string ParentId { get; set; }
-        [JsonProperty("videoId")] public virtual string VideoId { get; set; }
         [JsonProperty("textOriginal")] public virtual string TextOriginal { get; set; }
         [JsonProperty("textDisplay")] public virtual string TextDisplay { get; set; }
-        [JsonProperty("authorDisplayName")] public virtual string AuthorDisplayName { get; set; }
-        [JsonProperty("authorProfileImageUrl")] public virtual string AuthorProfileImageUrl { get; set; }
     }
 
     public class CommentThread : Resource
@@ -166,7 +139,6 @@ namespace Google.Apis.YouTube.v3.Data
     public class GuideCategorySnippet
     {
         [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
     }
 
     public class Playlist : Resource
@@ -178,9 +150,6 @@ namespace Google.Apis.YouTube.v3.Data
     public class PlaylistSnippet
     {
         [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("description")] public virtual string Description { get; set; }
-        [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
-        [JsonProperty("thumbnails")] public virtual ThumbnailDetails Thumbnails { get; set; }
     }
 
     public class PlaylistStatus
@@ -197,13 +166,10 @@ namespace Google.Apis.YouTube.v3.Data
     {
         [JsonProperty("playlistId")] public virtual string PlaylistId { get; set; }
         [JsonProperty("resourceId")] public virtual ResourceId ResourceId { get; set; }
-        [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("position")] public virtual long? Position { get; set; }
     }
 
     public class SearchResult : IDirectResponseSchema
     {
-        [JsonProperty("kind")] public virtual string Kind { get; set; }
         [JsonProperty("etag")] public virtual string ETag { get; set; }
         [JsonProperty("id")] public virtual ResourceId Id { get; set; }
         [JsonProperty("snippet")] public virtual SearchResultSnippet Snippet { get; set; }
@@ -212,7 +178,6 @@ namespace Google.Apis.YouTube.v3.Data
     public class SearchResultSnippet
     {
         [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("description")] public virtual string Description { get; set; }
         [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
         [JsonProperty("channelTitle")] public virtual string ChannelTitle { get; set; }
         [JsonProperty("thumbnails")] public virtual ThumbnailDetails Thumbnails { get; set; }
@@ -225,10 +190,7 @@ namespace Google.Apis.YouTube.v3.Data
 
     public class SubscriptionSnippet
     {
-        [JsonProperty("title")] public virtual string Title { get; set; }
-        [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
         [JsonProperty("resourceId")] public virtual ResourceId ResourceId { get; set; }
-        [JsonProperty("thumbnails")] public virtual ThumbnailDetails Thumbnails { get; set; }
     }
 
     public class Video : Resource
@@ -247,7 +209,6 @@ namespace Google.Apis.YouTube.v3.Data
         [JsonProperty("categoryId")] public virtual string CategoryId { get; set; }
         [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
         [JsonProperty("channelTitle")] public virtual string ChannelTitle { get; set; }
-        [JsonProperty("thumbnails")] public virtual ThumbnailDetails Thumbnails { get; set; }
     }
 
     public class VideoStatistics
@@ -255,7 +216,6 @@ namespace Google.Apis.YouTube.v3.Data
         [JsonProperty("viewCount")] public virtual ulong? ViewCount { get; set; }
         [JsonProperty("likeCount")] public virtual ulong? LikeCount { get; set; }
         [JsonProperty("dislikeCount")] public virtual ulong? DislikeCount { get; set; }
-        [JsonProperty("commentCount")] public virtual ulong? CommentCount { get; set; }
     }
 
     public class VideoContentDetails
@@ -277,12 +237,10 @@ namespace Google.Apis.YouTube.v3.Data
     {
         [JsonProperty("title")] public virtual string Title { get; set; }
         [JsonProperty("assignable")] public virtual bool? Assignable { get; set; }
-        [JsonProperty("channelId")] public virtual string ChannelId { get; set; }
     }
 
     public class VideoRating
     {
-        [JsonProperty("videoId")] public virtual string VideoId { get; set; }
         [JsonProperty("rating")] public virtual string Rating { get; set; }
     }
 }

@@ -33,15 +33,6 @@ namespace Google.Apis.YouTube.v3
 
             [RequestParameter("mine", RequestParameterType.Query)]
             public virtual bool? Mine { get; set; }
-
-            [RequestParameter("channelId", RequestParameterType.Query)]
-            public virtual string ChannelId { get; set; }
-
-            [RequestParameter("maxResults", RequestParameterType.Query)]
-            public virtual long? MaxResults { get; set; }
-
-            [RequestParameter("pageToken", RequestParameterType.Query)]
-            public virtual string PageToken { get; set; }
         }
     }
 
@@ -80,9 +71,6 @@ namespace Google.Apis.YouTube.v3
 
             [RequestParameter("mine", RequestParameterType.Query)]
             public virtual bool? Mine { get; set; }
-
-            [RequestParameter("maxResults", RequestParameterType.Query)]
-            public virtual long? MaxResults { get; set; }
 
             [RequestParameter("pageToken", RequestParameterType.Query)]
             public virtual string PageToken { get; set; }
@@ -164,9 +152,6 @@ namespace Google.Apis.YouTube.v3
 
             [RequestParameter("part", RequestParameterType.Query)]
             public virtual string Part { get; private set; }
-
-            [RequestParameter("id", RequestParameterType.Query)]
-            public virtual string Id { get; set; }
 
             [RequestParameter("regionCode", RequestParameterType.Query)]
             public virtual string RegionCode { get; set; }
@@ -277,12 +262,6 @@ namespace Google.Apis.YouTube.v3
             [RequestParameter("part", RequestParameterType.Query)]
             public virtual string Part { get; private set; }
 
-            [RequestParameter("id", RequestParameterType.Query)]
-            public virtual string Id { get; set; }
-
-            [RequestParameter("channelId", RequestParameterType.Query)]
-            public virtual string ChannelId { get; set; }
-
             [RequestParameter("mine", RequestParameterType.Query)]
             public virtual bool? Mine { get; set; }
 
@@ -346,30 +325,11 @@ namespace Google.Apis.YouTube.v3
             [RequestParameter("type", RequestParameterType.Query)]
             public virtual string Type { get; set; }
 
-            [RequestParameter("channelId", RequestParameterType.Query)]
-            public virtual string ChannelId { get; set; }
-
-            [RequestParameter("order", RequestParameterType.Query)]
-            public virtual OrderEnum? Order { get; set; }
-
-            [RequestParameter("regionCode", RequestParameterType.Query)]
-            public virtual string RegionCode { get; set; }
-
             [RequestParameter("maxResults", RequestParameterType.Query)]
             public virtual long? MaxResults { get; set; }
 
             [RequestParameter("pageToken", RequestParameterType.Query)]
             public virtual string PageToken { get; set; }
-
-            public enum OrderEnum
-            {
-                [StringValue("date")] Date,
-                [StringValue("rating")] Rating,
-                [StringValue("relevance")] Relevance,
-                [StringValue("title")] Title,
-                [StringValue("videoCount")] VideoCount,
-                [StringValue("viewCount")] ViewCount
-            }
         }
     }
 
@@ -412,9 +372,6 @@ namespace Google.Apis.YouTube.v3
 
             [RequestParameter("forChannelId", RequestParameterType.Query)]
             public virtual string ForChannelId { get; set; }
-
-            [RequestParameter("maxResults", RequestParameterType.Query)]
-            public virtual long? MaxResults { get; set; }
 
             [RequestParameter("pageToken", RequestParameterType.Query)]
             public virtual string PageToken { get; set; }
@@ -466,9 +423,6 @@ namespace Google.Apis.YouTube.v3
 
             [RequestParameter("part", RequestParameterType.Query)]
             public virtual string Part { get; private set; }
-
-            [RequestParameter("id", RequestParameterType.Query)]
-            public virtual string Id { get; set; }
 
             [RequestParameter("regionCode", RequestParameterType.Query)]
             public virtual string RegionCode { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for Google.Apis.YouTube.v3 (YouTubeService): the Data API v3 client on the served Google.Apis core.
-using System.Collections.Generic;
 using System;
+using System.Collections.Generic;
 using Google.Apis.Discovery;
 using Google.Apis.Requests;
 using Google.Apis.Services;
@@ -10,12 +10,6 @@ namespace Google.Apis.YouTube.v3
 {
     public class YouTubeService : BaseClientService
     {
-        public const string Version = "v3";
-
-        public YouTubeService() : this(new Initializer())
-        {
-        }
-
         public YouTubeService(Initializer initializer) : base(initializer)
         {
             Activities = new ActivitiesResource(this);

@@ -1,6 +1,4 @@
-// Stand-in for GoogleAnalytics (Google Analytics SDK for Windows Phone): the tracker keeps the hits it is given in memory.
-using System.Collections.Generic;
-
+// Stand-in for GoogleAnalytics (Google Analytics SDK for Windows Phone): a tracker whose hits go nowhere, as nothing here reads them.
 namespace GoogleAnalytics
 {
     public static class EasyTracker
@@ -15,25 +13,8 @@ namespace GoogleAnalytics
 
     public class Tracker
     {
-        private readonly List<string> _hits = new List<string>();
-
-        public IReadOnlyList<string> Hits
-        {
-            get
-            {
-                lock (_hits)
-                {
-                    return _hits.ToArray();
-                }
-            }
-        }
-
         public void SendEvent(string category, string action, string label, long value)
         {
-            lock (_hits)
-            {
-                _hits.Add($"event/{category}/{action}/{label}/{value}");
-            }
         }
     }
 }

@@ -15,14 +15,12 @@ namespace MyToolkit.Html
 {
     public class HtmlNode
     {
-        public HtmlNode(string value)
+        private HtmlNode(string value)
         {
             Value = value;
         }
 
         public string Value { get; private set; }
-
-        public HtmlNode Parent { get; private set; }
 
         public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
 
@@ -30,11 +28,10 @@ namespace MyToolkit.Html
 
         public bool IsText { get; private set; }
 
-        internal static HtmlNode From(HtmlAgilityPack.HtmlNode source, HtmlNode parent)
+        internal static HtmlNode From(HtmlAgilityPack.HtmlNode source)
         {
             var node = new HtmlNode(source.NodeType == HtmlAgilityPack.HtmlNodeType.Text ? WebUtility.HtmlDecode(source.InnerText) : source.Name)
             {
-                Parent = parent,
                 IsText = source.NodeType == HtmlAgilityPack.HtmlNodeType.Text
             };
             foreach (var attribute in source.Attributes)
@@ -43,7 +40,7 @@ namespace MyToolkit.Html
             }
             foreach (var child in source.ChildNodes.Where(c => c.NodeType != HtmlAgilityPack.HtmlNodeType.Comment))
             {
-                node.Children.Add(From(child, node));
+                node.Children.Add(From(child));
             }
             return node;
         }
@@ -54,11 +51,6 @@ namespace MyToolkit.Controls.Html
 {
     public interface IHtmlView
     {
-        string Html { get; }
-
-        Uri HtmlBaseUri { get; }
-
-        IDictionary<string, IControlGenerator> Generators { get; }
     }
 
     public interface IControlGenerator
@@ -68,7 +60,6 @@ namespace MyToolkit.Controls.Html
 
     public interface ISizeDependentControl
     {
-        void Update(double actualWidth);
     }
 }
 
@@ -115,7 +106,6 @@ namespace MyToolkit.Controls
         private void Generate()
         {
             Items.Clear();
-            SizeDependentControls.Clear();
             if (string.IsNullOrEmpty(_html))
             {
                 return;
@@ -123,7 +113,7 @@ namespace MyToolkit.Controls
             var document = new HtmlAgilityPack.HtmlDocument();
             document.LoadHtml(_html);
             var text = new StringBuilder();
-            Walk(HtmlNode.From(document.DocumentNode, null), text);
+            Walk(HtmlNode.From(document.DocumentNode), text);
             Flush(text);
         }
 
@@ -140,10 +130,6 @@ namespace MyToolkit.Controls
                 foreach (var control in generator.CreateControls(node, this) ?? new DependencyObject[0])
                 {
                     Items.Add(control);
-                    if (control is ISizeDependentControl sizeDependent)
-                    {
-                        SizeDependentControls.Add(sizeDependent);
-                    }
                 }
                 return;
             }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,12 +13,8 @@ using Windows.UI.Xaml.Media;
 
 namespace Microsoft.PlayerFramework
 {
-    [Flags]
     public enum InteractionType
     {
-        None = 0,
-        Soft = 1,
-        Hard = 2,
         All = 3
     }
 
@@ -30,13 +25,10 @@ namespace Microsoft.PlayerFramework
 
     public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
     {
-        public RoutedPropertyChangedEventArgs(T oldValue, T newValue)
+        public RoutedPropertyChangedEventArgs(T newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
-
-        public T OldValue { get; private set; }
 
         public T NewValue { get; private set; }
     }
@@ -66,11 +58,9 @@ namespace Microsoft.PlayerFramework
         public MediaPlayer()
         {
             _context = SynchronizationContext.Current;
-            Plugins.CollectionChanged += Plugins_CollectionChanged;
         }
 
         public event RoutedEventHandler CurrentStateChanged;
-        public event RoutedEventHandler MediaOpened;
         public event RoutedEventHandler MediaStarted;
         public event MediaPlayerActionEventHandler MediaEnded;
         public event ExceptionRoutedEventHandler MediaFailed;
@@ -95,15 +85,9 @@ namespace Microsoft.PlayerFramework
 
         public TimeSpan Duration { get; set; }
 
-        public bool AutoPlay { get; set; } = true;
-
-        public bool AutoHide { get; set; } = true;
-
         public TimeSpan AutoHideInterval { get; set; } = TimeSpan.FromSeconds(3);
 
         public double Volume { get; set; } = 1;
-
-        public bool IsMuted { get; set; }
 
         public double BufferingProgress { get; private set; }
 
@@ -185,7 +169,7 @@ namespace Microsoft.PlayerFramework
                 _position = value;
                 if (old != value)
                 {
-                    PositionChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<TimeSpan>(old, value) { OriginalSource = this });
+                    PositionChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<TimeSpan>(value) { OriginalSource = this });
                 }
                 if (_state == MediaElementState.Playing && Duration > TimeSpan.Zero && value >= Duration)
                 {
@@ -202,7 +186,7 @@ namespace Microsoft.PlayerFramework
                 if (_isFullScreen != value)
                 {
                     _isFullScreen = value;
-                    IsFullScreenChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<bool>(!value, value) { OriginalSource = this });
+                    IsFullScreenChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<bool>(value) { OriginalSource = this });
                 }
             }
         }
@@ -255,21 +239,11 @@ namespace Microsoft.PlayerFramework
             }
         }
 
-        public void Stop()
-        {
-            if (_source != null || _stream != null)
-            {
-                _playWhenOpened = false;
-                Position = TimeSpan.Zero;
-                SetState(MediaElementState.Stopped);
-            }
-        }
-
         private void Open(bool hasMedia)
         {
             var generation = ++_generation;
             _started = false;
-            _playWhenOpened = AutoPlay;
+            _playWhenOpened = true;
             BufferingProgress = 0;
             DownloadProgress = 0;
             Position = StartupPosition ?? TimeSpan.Zero;
@@ -294,7 +268,6 @@ namespace Microsoft.PlayerFramework
                 }
                 BufferingProgress = 1;
                 DownloadProgress = 1;
-                MediaOpened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
                 BufferingProgressChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
                 DownloadProgressChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
                 if (_playWhenOpened)
@@ -380,24 +353,6 @@ namespace Microsoft.PlayerFramework
             else
             {
                 ThreadPool.QueueUserWorkItem(_ => action());
-            }
-        }
-
-        private void Plugins_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.NewItems != null)
-            {
-                foreach (IPlugin plugin in e.NewItems)
-                {
-                    plugin.MediaPlayer = this;
-                }
-            }
-            if (e.OldItems != null)
-            {
-                foreach (IPlugin plugin in e.OldItems)
-                {
-                    plugin.MediaPlayer = null;
-                }
             }
         }
     }

@@ -25,21 +25,6 @@ namespace YoutubeExplode
             _httpClient = new HttpClient();
         }
 
-        public static bool ValidateVideoId(string videoId)
-        {
-            return !string.IsNullOrWhiteSpace(videoId) && videoId.Length == 11 && !Regex.IsMatch(videoId, "[^0-9a-zA-Z_\\-]");
-        }
-
-        public static string ParseVideoId(string videoUrl)
-        {
-            var match = Regex.Match(videoUrl ?? string.Empty, "(?:youtube\\..+?/watch.*?v=|youtu\\.be/|youtube\\..+?/embed/)([0-9a-zA-Z_\\-]{11})");
-            if (!match.Success)
-            {
-                throw new FormatException($"Could not parse video ID from given string [{videoUrl}].");
-            }
-            return match.Groups[1].Value;
-        }
-
         public static bool ValidateChannelId(string channelId)
         {
             return !string.IsNullOrWhiteSpace(channelId) && channelId.StartsWith("UC", StringComparison.Ordinal) && channelId.Length == 24
@@ -69,7 +54,6 @@ namespace YoutubeExplode
                 Title = details["title"]?.Value<string>(),
                 Author = details["author"]?.Value<string>(),
                 AuthorUsername = channelId,
-                AuthorId = channelId,
                 Description = details["shortDescription"]?.Value<string>(),
                 Duration = TimeSpan.FromSeconds(details["lengthSeconds"]?.Value<double>() ?? 0),
                 Thumbnails = new ThumbnailSet(videoId),
@@ -101,12 +85,7 @@ namespace YoutubeExplode
             return video;
         }
 
-        public async Task<Playlist> GetPlaylistAsync(string playlistId)
-        {
-            return await GetPlaylistAsync(playlistId, int.MaxValue);
-        }
-
-        public async Task<Playlist> GetPlaylistAsync(string playlistId, int maxVideos)
+        public async Task<Playlist> GetPlaylistAsync(string playlistId, int maxVideos = int.MaxValue)
         {
             var playlist = new Playlist { Id = playlistId };
             var videos = new List<Video>();
@@ -283,7 +262,6 @@ namespace YoutubeExplode
                     Title = WebUtility.HtmlDecode(title ?? string.Empty),
                     Author = WebUtility.HtmlDecode(author?.InnerText.Trim() ?? string.Empty),
                     AuthorUsername = authorId,
-                    AuthorId = authorId,
                     Duration = ParseDuration(time),
                     Thumbnails = new ThumbnailSet(id),
                     Statistics = new Statistics(0, 0, 0)

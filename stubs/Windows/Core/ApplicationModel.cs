@@ -59,12 +59,9 @@ namespace Windows.ApplicationModel
     {
         private readonly List<SuspendingDeferral> deferrals = new List<SuspendingDeferral>();
 
-        public SuspendingOperation(DateTimeOffset deadline)
+        internal SuspendingOperation()
         {
-            Deadline = deadline;
         }
-
-        public DateTimeOffset Deadline { get; }
 
         public SuspendingDeferral GetDeferral()
         {
@@ -76,7 +73,7 @@ namespace Windows.ApplicationModel
             return deferral;
         }
 
-        public Task WhenDeferralsComplete()
+        internal Task WhenDeferralsComplete()
         {
             lock (deferrals)
             {
@@ -106,11 +103,8 @@ namespace Windows.ApplicationModel.Activation
 
     public enum ApplicationExecutionState
     {
-        NotRunning,
-        Running,
-        Suspended,
-        Terminated,
-        ClosedByUser
+        NotRunning = 0,
+        Terminated = 3
     }
 
     public interface IActivatedEventArgs
@@ -200,10 +194,7 @@ namespace Windows.ApplicationModel.Store
 {
     public enum ProductPurchaseStatus
     {
-        Succeeded,
-        AlreadyPurchased,
-        NotFulfilled,
-        NotPurchased
+        NotPurchased = 3
     }
 
     public static class CurrentApp

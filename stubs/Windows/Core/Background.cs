@@ -11,18 +11,7 @@ namespace Windows.ApplicationModel.Background
 {
     public enum BackgroundAccessStatus
     {
-        Unspecified,
-        AllowedWithAlwaysOnRealTimeConnectivity,
-        AllowedMayUseActiveRealTimeConnectivity,
-        Denied
-    }
-
-    public delegate void BackgroundTaskCanceledEventHandler(IBackgroundTaskInstance sender, BackgroundTaskCancellationReason reason);
-
-    public enum BackgroundTaskCancellationReason
-    {
-        Abort,
-        Terminating
+        AllowedMayUseActiveRealTimeConnectivity = 2
     }
 
     public interface IBackgroundTrigger
@@ -40,12 +29,6 @@ namespace Windows.ApplicationModel.Background
 
     public interface IBackgroundTaskInstance
     {
-        Guid InstanceId { get; }
-
-        BackgroundTaskRegistration Task { get; }
-
-        event BackgroundTaskCanceledEventHandler Canceled;
-
         BackgroundTaskDeferral GetDeferral();
     }
 
@@ -75,7 +58,7 @@ namespace Windows.ApplicationModel.Background
     {
         public static IAsyncOperation<BackgroundAccessStatus> RequestAccessAsync()
         {
-            return AsyncInfo.Run(token => global::System.Threading.Tasks.Task.FromResult(BackgroundAccessStatus.AllowedMayUseActiveRealTimeConnectivity));
+            return AsyncInfo.Run(token => Task.FromResult(BackgroundAccessStatus.AllowedMayUseActiveRealTimeConnectivity));
         }
     }
 
@@ -145,7 +128,7 @@ namespace Windows.ApplicationModel.Background
         {
             var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(TaskEntryPoint)).FirstOrDefault(t => t != null)
                 ?? throw new TypeLoadException("Background task entry point not found: " + TaskEntryPoint);
-            var instance = new BackgroundTaskInstance(this);
+            var instance = new BackgroundTaskInstance();
             ((IBackgroundTask)Activator.CreateInstance(type)).Run(instance);
             return instance.Finish();
         }
@@ -153,17 +136,6 @@ namespace Windows.ApplicationModel.Background
         private sealed class BackgroundTaskInstance : IBackgroundTaskInstance
         {
             private readonly List<BackgroundTaskDeferral> deferrals = new List<BackgroundTaskDeferral>();
-
-            public BackgroundTaskInstance(BackgroundTaskRegistration task)
-            {
-                Task = task;
-            }
-
-            public Guid InstanceId { get; } = Guid.NewGuid();
-
-            public BackgroundTaskRegistration Task { get; }
-
-            public event BackgroundTaskCanceledEventHandler Canceled;
 
             public BackgroundTaskDeferral GetDeferral()
             {
@@ -179,7 +151,7 @@ namespace Windows.ApplicationModel.Background
             {
                 lock (deferrals)
                 {
-                    return global::System.Threading.Tasks.Task.WhenAll(deferrals.Select(d => d.Completion.Task).ToList());
+                    return Task.WhenAll(deferrals.Select(d => d.Completion.Task).ToList());
                 }
             }
         }

@@ -8,34 +8,21 @@ namespace Windows.Foundation
 {
     public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
 
-    public enum AsyncStatus
-    {
-        Started,
-        Completed,
-        Canceled,
-        Error
-    }
-
     public interface IAsyncInfo
     {
-        AsyncStatus Status { get; }
-
         void Cancel();
     }
 
     public interface IAsyncAction : IAsyncInfo
     {
-        void GetResults();
     }
 
     public interface IAsyncOperation<TResult> : IAsyncInfo
     {
-        TResult GetResults();
     }
 
     public interface IAsyncOperationWithProgress<TResult, TProgress> : IAsyncInfo
     {
-        TResult GetResults();
     }
 
     internal class TaskAsyncInfo : IAsyncInfo
@@ -45,10 +32,6 @@ namespace Windows.Foundation
         public Task Task { get; protected set; }
 
         public CancellationToken Token => cancel.Token;
-
-        public AsyncStatus Status => Task.IsCompletedSuccessfully ? AsyncStatus.Completed
-            : Task.IsCanceled ? AsyncStatus.Canceled
-            : Task.IsFaulted ? AsyncStatus.Error : AsyncStatus.Started;
 
         public void Cancel()
         {
@@ -99,11 +82,6 @@ namespace Windows.Foundation
         {
             Task = Start(() => body(Token));
         }
-
-        public void GetResults()
-        {
-            Task.GetAwaiter().GetResult();
-        }
     }
 
     internal sealed class TaskAsyncOperation<TResult> : TaskAsyncInfo, IAsyncOperation<TResult>
@@ -111,11 +89,6 @@ namespace Windows.Foundation
         public TaskAsyncOperation(Func<CancellationToken, Task<TResult>> body)
         {
             Task = Start(() => body(Token));
-        }
-
-        public TResult GetResults()
-        {
-            return ((Task<TResult>)Task).GetAwaiter().GetResult();
         }
     }
 
@@ -126,11 +99,6 @@ namespace Windows.Foundation
         public TaskAsyncOperationWithProgress(Func<CancellationToken, IProgress<TProgress>, Task<TResult>> body)
         {
             Task = Start(() => body(Token, this));
-        }
-
-        public TResult GetResults()
-        {
-            return ((Task<TResult>)Task).GetAwaiter().GetResult();
         }
 
         public void Listen(IProgress<TProgress> progress)

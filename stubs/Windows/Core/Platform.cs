@@ -1,4 +1,4 @@
-// Stand-in for Windows.System, Windows.Globalization, Windows.Graphics, Windows.Devices, Windows.Phone, Windows.Media.Playback and Windows.Security (WinRT): device and platform services that keep plain state.
+// Stand-in for Windows.System, Windows.Globalization, Windows.Graphics, Windows.Devices, Windows.Phone and Windows.Media.Playback (WinRT): device and platform services that keep plain state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,43 +32,6 @@ namespace Windows.System
     }
 }
 
-namespace Windows.System.Threading
-{
-    public delegate void TimerElapsedHandler(ThreadPoolTimer timer);
-
-    public sealed class ThreadPoolTimer
-    {
-        private readonly Timer timer;
-
-        private ThreadPoolTimer(TimerElapsedHandler handler, TimeSpan delay, TimeSpan period)
-        {
-            Delay = delay;
-            Period = period;
-            timer = new Timer(state => handler(this), null, Timeout.Infinite, Timeout.Infinite);
-            timer.Change(period == TimeSpan.Zero ? delay : period, period == TimeSpan.Zero ? Timeout.InfiniteTimeSpan : period);
-        }
-
-        public TimeSpan Delay { get; }
-
-        public TimeSpan Period { get; }
-
-        public static ThreadPoolTimer CreatePeriodicTimer(TimerElapsedHandler handler, TimeSpan period)
-        {
-            return new ThreadPoolTimer(handler, TimeSpan.Zero, period);
-        }
-
-        public static ThreadPoolTimer CreateTimer(TimerElapsedHandler handler, TimeSpan delay)
-        {
-            return new ThreadPoolTimer(handler, delay, TimeSpan.Zero);
-        }
-
-        public void Cancel()
-        {
-            timer.Dispose();
-        }
-    }
-}
-
 namespace Windows.System.UserProfile
 {
     public static class GlobalizationPreferences
@@ -97,8 +60,7 @@ namespace Windows.Graphics.Display
         None = 0,
         Landscape = 1,
         Portrait = 2,
-        LandscapeFlipped = 4,
-        PortraitFlipped = 8
+        LandscapeFlipped = 4
     }
 
     public sealed class DisplayInformation
@@ -124,28 +86,29 @@ namespace Windows.Devices.Sensors
 {
     public enum SimpleOrientation
     {
-        NotRotated,
-        Rotated90DegreesCounterclockwise,
-        Rotated180DegreesCounterclockwise,
-        Rotated270DegreesCounterclockwise,
-        Faceup,
-        Facedown
+        NotRotated = 0,
+        Rotated90DegreesCounterclockwise = 1,
+        Rotated270DegreesCounterclockwise = 3
     }
 
     public sealed class SimpleOrientationSensor
     {
+        private static readonly SimpleOrientationSensor Default = new SimpleOrientationSensor();
+
         private SimpleOrientationSensor()
         {
         }
 
+        public SimpleOrientation Orientation { get; set; }
+
         public static SimpleOrientationSensor GetDefault()
         {
-            return null;
+            return Default;
         }
 
         public SimpleOrientation GetCurrentOrientation()
         {
-            return SimpleOrientation.NotRotated;
+            return Orientation;
         }
     }
 }
@@ -165,12 +128,8 @@ namespace Windows.Media.Playback
 {
     public enum MediaPlayerState
     {
-        Closed,
-        Opening,
-        Buffering,
-        Playing,
-        Paused,
-        Stopped
+        Closed = 0,
+        Playing = 3
     }
 
     public sealed class MediaPlayer
@@ -179,7 +138,7 @@ namespace Windows.Media.Playback
         {
         }
 
-        public MediaPlayerState CurrentState { get; internal set; }
+        public MediaPlayerState CurrentState { get; }
 
         public TimeSpan Position { get; set; }
     }

@@ -18,10 +18,9 @@ namespace Windows.Storage
 {
     public enum CreationCollisionOption
     {
-        GenerateUniqueName,
-        ReplaceExisting,
-        FailIfExists,
-        OpenIfExists
+        GenerateUniqueName = 0,
+        ReplaceExisting = 1,
+        OpenIfExists = 3
     }
 
     public enum FileAccessMode
@@ -354,7 +353,7 @@ namespace Windows.Storage
         }
     }
 
-    public sealed class StorageFolder : IStorageItem
+    public sealed class StorageFolder
     {
         internal StorageFolder(string path)
         {
@@ -436,11 +435,6 @@ namespace Windows.Storage
             });
         }
 
-        public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync()
-        {
-            return Op(() => new BasicProperties(0));
-        }
-
         internal static IAsyncOperation<T> Op<T>(Func<T> work)
         {
             return AsyncInfo.Run(token => Task.FromResult(work()));
@@ -467,10 +461,6 @@ namespace Windows.Storage
             if (!exists(path))
             {
                 return path;
-            }
-            if (options == CreationCollisionOption.FailIfExists)
-            {
-                throw new IOException("Cannot create a file when that file already exists: " + path);
             }
             if (options != CreationCollisionOption.GenerateUniqueName)
             {

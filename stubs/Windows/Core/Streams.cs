@@ -11,11 +11,7 @@ namespace Windows.Storage.Streams
     {
     }
 
-    public interface IOutputStream : IDisposable
-    {
-    }
-
-    public interface IRandomAccessStream : IInputStream, IOutputStream
+    public interface IRandomAccessStream : IInputStream
     {
     }
 

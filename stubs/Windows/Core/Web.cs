@@ -81,20 +81,16 @@ namespace Windows.Networking.BackgroundTransfer
 {
     public enum BackgroundTransferPriority
     {
-        Default,
-        High
+        Default
     }
 
     public enum BackgroundTransferStatus
     {
-        Idle,
-        Running,
-        PausedByApplication,
-        PausedCostedNetwork,
-        PausedNoNetwork,
-        Completed,
-        Canceled,
-        Error
+        Idle = 0,
+        Running = 1,
+        Completed = 5,
+        Canceled = 6,
+        Error = 7
     }
 
     public struct BackgroundDownloadProgress
@@ -108,13 +104,10 @@ namespace Windows.Networking.BackgroundTransfer
 
     public sealed class ResponseInformation
     {
-        internal ResponseInformation(Uri actualUri, uint statusCode)
+        internal ResponseInformation(uint statusCode)
         {
-            ActualUri = actualUri;
             StatusCode = statusCode;
         }
-
-        public Uri ActualUri { get; }
 
         public uint StatusCode { get; }
     }
@@ -150,8 +143,6 @@ namespace Windows.Networking.BackgroundTransfer
             RequestedUri = requestedUri;
             ResultFile = resultFile;
         }
-
-        public Guid Guid { get; } = Guid.NewGuid();
 
         public Uri RequestedUri { get; }
 
@@ -216,7 +207,7 @@ namespace Windows.Networking.BackgroundTransfer
             {
                 using var client = new global::System.Net.Http.HttpClient();
                 using var message = await client.GetAsync(RequestedUri, HttpCompletionOption.ResponseHeadersRead, token);
-                response = new ResponseInformation(message.RequestMessage.RequestUri, (uint)message.StatusCode);
+                response = new ResponseInformation((uint)message.StatusCode);
                 message.EnsureSuccessStatusCode();
                 total = (ulong)(message.Content.Headers.ContentLength ?? 0);
                 Report(received, total, BackgroundTransferStatus.Running);

@@ -1,3 +1,4 @@
+using MyToolkit.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +42,11 @@ namespace PerfectTube.Pages
                 else
                     list.Add(l);
             }
-            _subtitles = list.Skip(1).Concat(list2).Select(l => new Subtitle() { Link = l, Language = l.ParseQueryString().ContainsKey("tlang") ? l.ParseQueryString()["tlang"] : (l.ParseQueryString().ContainsKey("lang") ? l.ParseQueryString()["lang"] : l) }).ToList();
+            _subtitles = list.Skip(1).Concat(list2).Select(l =>
+            {
+                var query = l.ParseQueryString();
+                return new Subtitle() { Link = l, Language = query.ContainsKey("tlang") ? query["tlang"] : query.ContainsKey("lang") ? query["lang"] : l };
+            }).ToList();
             if (list.Count > 1 || list2.Count > 0)
             {
                 ComboBox AutoTranslatedComboBox = new ComboBox() { Header = new TextBlock() { Text = "Auto translated", Opacity = .6, FontSize = 12, Margin = new Thickness(0, 8, 0, 0) }, ItemsSource = list2, ItemTemplate = ((DataTemplate)Resources["CloseCaptionDataTemplate"]) };
@@ -265,23 +270,6 @@ namespace PerfectTube.Pages
                 SuggestedProgressRing.Visibility = Visibility.Collapsed;
             }
 
-        }
-    }
-
-    internal static class QueryStringExtensions
-    {
-        public static IDictionary<string, string> ParseQueryString(this string url)
-        {
-            var result = new Dictionary<string, string>();
-            var query = url.Replace("&amp;", "&");
-            query = query.Contains("?") ? query.Substring(query.IndexOf('?') + 1) : query;
-            foreach (var pair in query.Split('&'))
-            {
-                var index = pair.IndexOf('=');
-                if (index > 0)
-                    result[pair.Substring(0, index)] = pair.Substring(index + 1);
-            }
-            return result;
         }
     }
 }

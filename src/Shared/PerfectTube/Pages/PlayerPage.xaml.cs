@@ -156,7 +156,6 @@ namespace PerfectTube.Pages
         {
             SuggestedProgressRing.IsActive = false;
             SuggestedProgressRing.Visibility = Visibility.Collapsed;
-            await Task.CompletedTask;
         }
 
         private async void SuggestedVideoItem_OnItemClick(object sender, ItemClickEventArgs e)
@@ -809,25 +808,21 @@ namespace PerfectTube.Pages
         private async void Channel_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             GotoChannel();
-            await Task.CompletedTask;
         }
 
         private async void DoCommentButton_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             SendComment(sender, null);
-            await Task.CompletedTask;
         }
 
         private async void LikeVideo_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             Like(sender, e);
-            await Task.CompletedTask;
         }
 
         private async void DisLikeVideo_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             Dislike(sender, e);
-            await Task.CompletedTask;
         }
     }
 

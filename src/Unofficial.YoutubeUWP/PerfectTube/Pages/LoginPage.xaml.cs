@@ -6,7 +6,6 @@ using PerfectTube.Common;
 using PerfectTube.Helpers;
 using Windows.Storage.Streams;
 using System.Net.Http;
-using Windows.System.Threading;
 using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;

@@ -11,7 +11,6 @@ namespace YoutubeExplode.Models
         [DataMember] public string Id { get; set; }
         [DataMember] public string Author { get; set; }
         [DataMember] public string AuthorUsername { get; set; }
-        [DataMember] public string AuthorId { get; set; }
         [DataMember] public string UploadDateText { get; set; }
         [DataMember] public string Title { get; set; }
         [DataMember] public string Description { get; set; }
@@ -38,29 +37,9 @@ namespace YoutubeExplode.Models
 
         [DataMember] public string VideoId { get; set; }
 
-        public string LowResUrl
-        {
-            get { return $"https://img.youtube.com/vi/{VideoId}/default.jpg"; }
-        }
-
-        public string MediumResUrl
-        {
-            get { return $"https://img.youtube.com/vi/{VideoId}/mqdefault.jpg"; }
-        }
-
         public string HighResUrl
         {
             get { return $"https://img.youtube.com/vi/{VideoId}/hqdefault.jpg"; }
-        }
-
-        public string StandardResUrl
-        {
-            get { return $"https://img.youtube.com/vi/{VideoId}/sddefault.jpg"; }
-        }
-
-        public string MaxResUrl
-        {
-            get { return $"https://img.youtube.com/vi/{VideoId}/maxresdefault.jpg"; }
         }
     }
 
@@ -81,10 +60,6 @@ namespace YoutubeExplode.Models
 
     public class Channel
     {
-        public Channel()
-        {
-        }
-
         public Channel(string id, string title, string logoUrl)
         {
             Id = id;
@@ -95,12 +70,6 @@ namespace YoutubeExplode.Models
         public string Id { get; set; }
         public string Title { get; set; }
         public string LogoUrl { get; set; }
-
-        public string ImageUrl
-        {
-            get { return LogoUrl; }
-            set { LogoUrl = value; }
-        }
 
         public override string ToString()
         {

@@ -47,10 +47,9 @@ namespace Windows.UI.Xaml.Media
 
     public enum Stretch
     {
-        None,
-        Fill,
-        Uniform,
-        UniformToFill
+        Fill = 1,
+        Uniform = 2,
+        UniformToFill = 3
     }
 
     public enum MediaElementState
@@ -65,18 +64,7 @@ namespace Windows.UI.Xaml.Media
 
     public enum AudioCategory
     {
-        Other,
-        ForegroundOnlyMedia,
-        BackgroundCapableMedia,
-        Communications,
-        Alerts,
-        SoundEffects,
-        GameEffects,
-        GameMedia,
-        GameChat,
-        Speech,
-        Movie,
-        Media
+        Other
     }
 }
 

@@ -45,6 +45,5 @@ namespace Windows.UI.Xaml.Media
 
     public sealed class PlaneProjection : Projection
     {
-        public double RotationX { get; set; }
     }
 }

@@ -10,8 +10,7 @@ namespace Windows.UI.Xaml.Controls
     public enum AppBarClosedDisplayMode
     {
         Compact,
-        Minimal,
-        Hidden
+        Minimal
     }
 
     public class AppBar : ContentControl

@@ -8,8 +8,6 @@ namespace Windows.UI.Xaml.Controls.Primitives
     {
         private const string AttachedFlyoutKey = "FlyoutBase.AttachedFlyout";
 
-        public FrameworkElement Target { get; private set; }
-
         public bool IsOpen { get; private set; }
 
         public static FlyoutBase GetAttachedFlyout(FrameworkElement element)
@@ -46,7 +44,6 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
         private void Attach(FrameworkElement target)
         {
-            Target = target;
             InheritanceParent = target;
             foreach (var element in Elements())
             {

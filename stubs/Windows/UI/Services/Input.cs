@@ -5,9 +5,7 @@ namespace Windows.UI.Input
 {
     public enum HoldingState
     {
-        Started,
-        Completed,
-        Canceled
+        Started
     }
 
     public struct ManipulationDelta

@@ -8,12 +8,7 @@ namespace Windows.UI.StartScreen
 {
     public enum TileSize
     {
-        Default,
-        Square30x30,
-        Square70x70,
-        Square150x150,
-        Wide310x150,
-        Square310x310
+        Square150x150 = 3
     }
 
     public sealed class SecondaryTile

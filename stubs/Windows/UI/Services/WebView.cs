@@ -38,8 +38,6 @@ namespace Windows.UI.Xaml.Controls
         private string _html = "";
         private int _navigation;
 
-        public Uri Source { get; private set; }
-
         public event TypedEventHandler<WebView, WebViewNavigationStartingEventArgs> NavigationStarting;
 
         public event TypedEventHandler<WebView, WebViewNavigationCompletedEventArgs> NavigationCompleted;
@@ -97,7 +95,6 @@ namespace Windows.UI.Xaml.Controls
                     continue;
                 }
                 _html = html;
-                Source = uri;
                 NavigationCompleted?.Invoke(this, new WebViewNavigationCompletedEventArgs(response.IsSuccessStatusCode));
                 return;
             }

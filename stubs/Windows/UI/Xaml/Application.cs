@@ -185,7 +185,7 @@ namespace Windows.UI.Xaml
             return RunAsync(async () =>
             {
                 Window.Current?.Deactivate();
-                var args = new SuspendingEventArgs(new SuspendingOperation(DateTimeOffset.Now.AddSeconds(5)));
+                var args = new SuspendingEventArgs(new SuspendingOperation());
                 Application.Current.RaiseSuspending(args);
                 await args.SuspendingOperation.WhenDeferralsComplete();
             });

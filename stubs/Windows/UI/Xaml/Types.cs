@@ -32,30 +32,25 @@ namespace Windows.UI.Xaml
     public enum TextWrapping
     {
         NoWrap = 1,
-        Wrap = 2,
-        WrapWholeWords = 3
+        Wrap = 2
     }
 
     public enum TextTrimming
     {
         None = 0,
-        CharacterEllipsis = 1,
-        WordEllipsis = 2
+        CharacterEllipsis = 1
     }
 
     public enum TextAlignment
     {
         Center = 0,
         Left = 1,
-        Right = 2,
-        Justify = 3
+        Right = 2
     }
 
     public enum FocusState
     {
         Unfocused = 0,
-        Pointer = 1,
-        Keyboard = 2,
         Programmatic = 3
     }
 

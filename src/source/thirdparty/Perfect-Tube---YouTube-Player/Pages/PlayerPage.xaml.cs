@@ -1,6 +1,5 @@
 using GoogleAnalytics;
 using System;
-using System.Threading.Tasks;
 using Windows.Storage;
 using PerfectTube.Helpers;
 using Windows.ApplicationModel.Resources;
@@ -22,7 +21,6 @@ using Microsoft.Advertising.WinRT.UI;
 using System.Globalization;
 using Windows.Graphics.Display;
 using Windows.System;
-using Windows.System.Threading;
 using Windows.UI;
 using Windows.UI.ViewManagement;
 using PerfectTube.Models;
@@ -51,13 +49,11 @@ namespace PerfectTube.Pages
         private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             Subscribe(sender, e);
-            await Task.CompletedTask;
         }
 
         private async void AddPlaylist_OnClick(object sender, RoutedEventArgs e)
         {
             AddToPlaylist(sender, e);
-            await Task.CompletedTask;
 
         }
 

@@ -223,19 +223,11 @@ namespace Windows.UI.Xaml.Controls
     public sealed class RowDefinition : DependencyObject
     {
         public GridLength Height { get; set; } = new GridLength(1, GridUnitType.Star);
-
-        public double MinHeight { get; set; }
-
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
     }
 
     public sealed class ColumnDefinition : DependencyObject
     {
         public GridLength Width { get; set; } = new GridLength(1, GridUnitType.Star);
-
-        public double MinWidth { get; set; }
-
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
     }
 
     public class Grid : Panel
@@ -433,7 +425,6 @@ namespace Windows.UI.Xaml.Controls
 
     public sealed class ScrollViewerViewChangedEventArgs
     {
-        public bool IsIntermediate { get; set; }
     }
 
     public sealed class ScrollViewer : ContentControl

@@ -14,16 +14,13 @@ namespace Windows.UI.Xaml.Controls
     public enum SelectionMode
     {
         Single = 0,
-        Multiple = 1,
-        Extended = 2
+        Multiple = 1
     }
 
     public enum ListViewSelectionMode
     {
-        None = 0,
         Single = 1,
-        Multiple = 2,
-        Extended = 3
+        Multiple = 2
     }
 
     public enum ListViewReorderMode

@@ -11,17 +11,13 @@ namespace Windows.UI.Core
 
     public enum CoreDispatcherPriority
     {
-        Idle = -2,
-        Low = -1,
-        Normal = 0,
-        High = 1
+        Normal = 0
     }
 
     public enum CoreWindowActivationState
     {
         CodeActivated = 0,
-        Deactivated = 1,
-        PointerActivated = 2
+        Deactivated = 1
     }
 
     public sealed class WindowActivatedEventArgs

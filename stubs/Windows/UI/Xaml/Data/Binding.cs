@@ -16,7 +16,6 @@ namespace Windows.UI.Xaml.Data
     public enum RelativeSourceMode
     {
         None = 0,
-        TemplatedParent = 1,
         Self = 2
     }
 
