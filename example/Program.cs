@@ -20,23 +20,21 @@ namespace Example
             {
                 ApplicationData.Current.LocalSettings.Values["ApiServer"] = server.BaseUrl;
                 Application.Start(p => new App());
-                await ApplicationHost.LaunchAsync(string.Join(" ", args));
+                var arguments = string.Join(" ", args);
+                await ApplicationHost.LaunchAsync(arguments, arguments.StartsWith("video:") ? arguments.Substring(6) : "App");
                 await ApplicationHost.WaitForAsync(() => MainPage.StaticMainFrame?.Content != null, 20000);
-                await Task.Delay(3000);
-                await ApplicationHost.WaitForAsync(() => !Busy(Window.Current.Content), 20000);
-                Console.Write(await ApplicationHost.RunAsync(() => Screen(Window.Current.Content)));
+                string screen = null, last;
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                do
+                {
+                    last = screen;
+                    await Task.Delay(1000);
+                    screen = await ApplicationHost.RunAsync(() => Screen(Window.Current.Content));
+                }
+                while (screen != last && DateTime.UtcNow < deadline);
+                Console.Write(screen);
                 ApplicationHost.Stop();
             }
-        }
-
-        private static bool Busy(DependencyObject element)
-        {
-            if (element is UIElement ui && ui.Visibility == Visibility.Collapsed)
-            {
-                return false;
-            }
-            return element is ProgressRing ring && ring.IsActive
-                || Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Any(i => Busy(VisualTreeHelper.GetChild(element, i)));
         }
 
         private static string Screen(DependencyObject root)
