@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using PerfectTube.Helpers;
 using PerfectTube.Pages;
@@ -96,6 +97,13 @@ namespace PerfectTube.Tests
             {
                 var value = Field<object>(suspension, name);
                 value.GetType().GetMethod("Clear").Invoke(value, null);
+            }
+            var settings = typeof(App).Assembly.GetType("PerfectTube.Helpers.SettingsUtils");
+            foreach (var name in new[] { "SaveSemaphore", "ReadSemaphore" })
+            {
+                var semaphore = Field<Semaphore>(settings, name);
+                semaphore.WaitOne(0);
+                semaphore.Release();
             }
             MainPage.StaticMainFrame = null;
             MainPage.StaticPlayerFrame = null;
