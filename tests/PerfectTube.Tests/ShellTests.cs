@@ -39,7 +39,7 @@ namespace PerfectTube.Tests
             return Items<Video>(page, list).Select(v => v.Id).ToList();
         }
 
-        private static MainPage Main()
+        private static MainPage Shell()
         {
             return (MainPage)((Frame)Window.Current.Content).Content;
         }
@@ -73,7 +73,7 @@ namespace PerfectTube.Tests
             using (var app = await AppSession.StartAsync())
             {
                 await app.Until(() => app.Page<HomePage>() != null, "home opens");
-                Assert.Equal(new[] { "sign in" }, await app.Ui(() => Items<MainPage.MyCommand>(Main(), "MeListView").Select(c => c.Title).ToArray()));
+                Assert.Equal(new[] { "sign in" }, await app.Ui(() => Items<MainPage.MyCommand>(Shell(), "MeListView").Select(c => c.Title).ToArray()));
                 await app.Until(() => BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == "TimeTriggeredTask"), "the notify task is registered");
                 var registered = (BackgroundTaskRegistration)BackgroundTaskRegistration.AllTasks.Values.Single(t => t.Name == "TimeTriggeredTask");
                 Assert.Equal("PerfectTube.BackgroundNotify81.BackgroundNotify", registered.TaskEntryPoint);
@@ -99,10 +99,10 @@ namespace PerfectTube.Tests
             using (var app = await AppSession.StartAsync())
             {
                 var expected = app.Server.State.Categories.Where(c => c.Assignable).Select(c => c.Title).ToList();
-                await app.Until(() => Items<VideoCategory>(Main(), "CatListView").Count == expected.Count, "categories load");
-                Assert.Equal(expected, await app.Ui(() => Items<VideoCategory>(Main(), "CatListView").Select(c => c.Snippet.Title).ToList()));
+                await app.Until(() => Items<VideoCategory>(Shell(), "CatListView").Count == expected.Count, "categories load");
+                Assert.Equal(expected, await app.Ui(() => Items<VideoCategory>(Shell(), "CatListView").Select(c => c.Snippet.Title).ToList()));
 
-                await app.Ui(() => ((ListView)Main().FindName("CatListView")).SelectedItem = Items<VideoCategory>(Main(), "CatListView").First(c => c.Snippet.Title == "Music"));
+                await app.Ui(() => ((ListView)Shell().FindName("CatListView")).SelectedItem = Items<VideoCategory>(Shell(), "CatListView").First(c => c.Snippet.Title == "Music"));
                 var music = Trending(app.Server, "10");
                 await app.Until(() => app.Page<CategoryPage>() != null && Ids(app.Page<CategoryPage>(), "VideoListView").Count == music.Count, "the category's videos load");
                 var page = await app.Ui(() => app.Page<CategoryPage>());
@@ -116,12 +116,12 @@ namespace PerfectTube.Tests
         {
             using (var app = await AppSession.StartSignedInAsync())
             {
-                await app.Until(() => Items<MainPage.MyCommand>(Main(), "MeListView").Count == 8, "the signed-in menu shows");
+                await app.Until(() => Items<MainPage.MyCommand>(Shell(), "MeListView").Count == 8, "the signed-in menu shows");
                 var log = await RecordNavigation(app);
-                var commands = await app.Ui(() => Items<MainPage.MyCommand>(Main(), "MeListView"));
+                var commands = await app.Ui(() => Items<MainPage.MyCommand>(Shell(), "MeListView"));
                 foreach (var command in commands.Take(7))
                 {
-                    await app.Ui(() => ((ListView)Main().FindName("MeListView")).SelectedItem = command);
+                    await app.Ui(() => ((ListView)Shell().FindName("MeListView")).SelectedItem = command);
                 }
                 var user = app.Server.State.User.ChannelId;
                 var suffix = user.Substring(2);
@@ -131,17 +131,17 @@ namespace PerfectTube.Tests
                 Assert.NotNull(await app.Ui(() => app.Page<MySubscriptionsPage>()));
 
                 MessageDialog.NextAnswers.Enqueue("cancel");
-                await app.Ui(() => ((ListView)Main().FindName("MeListView")).SelectedItem = commands[7]);
+                await app.Ui(() => ((ListView)Shell().FindName("MeListView")).SelectedItem = commands[7]);
                 await app.Until(() => MessageDialog.Shown.Count == 1 && MessageDialog.NextAnswers.Count == 0, "the sign-out confirm is answered");
                 await app.Ui(() => { });
                 Assert.Equal("SIGN OUT", MessageDialog.Shown[0].Title);
                 Assert.True(App.User.IsLogined);
 
                 MessageDialog.NextAnswers.Enqueue("sign out");
-                await app.Ui(() => ((ListView)Main().FindName("MeListView")).SelectedItem = commands[7]);
-                await app.Until(() => Items<MainPage.MyCommand>(Main(), "MeListView").Count == 1, "the visitor menu returns");
+                await app.Ui(() => ((ListView)Shell().FindName("MeListView")).SelectedItem = commands[7]);
+                await app.Until(() => Items<MainPage.MyCommand>(Shell(), "MeListView").Count == 1, "the visitor menu returns");
                 Assert.False(App.User.IsLogined);
-                Assert.Equal("sign in", await app.Ui(() => Items<MainPage.MyCommand>(Main(), "MeListView")[0].Title));
+                Assert.Equal("sign in", await app.Ui(() => Items<MainPage.MyCommand>(Shell(), "MeListView")[0].Title));
                 Assert.False(ApplicationData.Current.LocalSettings.Values.ContainsKey("LogInUserID"));
             }
         }
@@ -156,7 +156,7 @@ namespace PerfectTube.Tests
                 Assert.Equal("Test User", user.Username);
                 Assert.Equal(channel, user.UserId);
                 Assert.Equal("UU" + channel.Substring(2), user.UploadsPlaylistId);
-                await app.Until(() => app.Page<HomePage>() != null && Items<MainPage.MyCommand>(Main(), "MeListView").Count == 8, "the login page closes and Logined updates the menu");
+                await app.Until(() => app.Page<HomePage>() != null && Items<MainPage.MyCommand>(Shell(), "MeListView").Count == 8, "the login page closes and Logined updates the menu");
 
                 var first = (await await app.Ui(() => user.GetTokenResponse())).AccessToken;
                 Assert.Equal(first, (await await app.Ui(() => user.GetTokenResponse())).AccessToken);
@@ -183,7 +183,7 @@ namespace PerfectTube.Tests
             {
                 await app.Until(() => app.Page<HomePage>() != null, "home opens");
                 var home = await app.Ui(() => app.Page<HomePage>());
-                var main = await app.Ui(Main);
+                var main = await app.Ui(Shell);
                 Func<Visibility> ads = () => ((FrameworkElement)main.FindName("AdsGrid")).Visibility;
 
                 MessageDialog.NextAnswers.Enqueue("Yes");
