@@ -156,8 +156,8 @@ namespace PerfectTube.MyApps
 
         private void AlphaGrid_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            HideDetailsStoryboard.Completed += HideDetailsStoryboard_Completed;
             HideDetailsStoryboard.Begin();
+            HideDetailsStoryboard.Completed += HideDetailsStoryboard_Completed;
         }
 
         private void HideDetailsStoryboard_Completed(object sender, object e)

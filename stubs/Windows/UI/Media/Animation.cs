@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
-using System.Threading.Tasks;
 using Windows.UI.Core;
 
 namespace Windows.UI.Xaml.Media.Animation
@@ -86,7 +84,7 @@ namespace Windows.UI.Xaml.Media.Animation
                 _restore = restore;
             }
             var generation = ++_generation;
-            Post(() =>
+            CoreDispatcher.Main.Post(() =>
             {
                 if (generation != _generation)
                 {
@@ -167,23 +165,6 @@ namespace Windows.UI.Xaml.Media.Animation
                 {
                     throw new InvalidOperationException("Cannot resolve TargetProperty " + path + ": " + names[i] + " is null.");
                 }
-            }
-        }
-
-        private static void Post(Action action)
-        {
-            var context = SynchronizationContext.Current;
-            if (context != null)
-            {
-                context.Post(_ => action(), null);
-            }
-            else if (CoreDispatcher.Main != null)
-            {
-                CoreDispatcher.Main.Post(action);
-            }
-            else
-            {
-                Task.Run(action);
             }
         }
     }
