@@ -185,6 +185,7 @@ namespace PerfectTube.Tests
                 var home = await app.Ui(() => app.Page<HomePage>());
                 var main = await app.Ui(Shell);
                 Func<Visibility> ads = () => ((FrameworkElement)main.FindName("AdsGrid")).Visibility;
+                await app.Until(() => ((FrameworkElement)main.FindName("RedButton")).Visibility == Visibility.Visible, "the ad close button shows once the timer finds no ad");
 
                 MessageDialog.NextAnswers.Enqueue("Yes");
                 await app.Call(main, "AddCloseTapped", null, new TappedRoutedEventArgs());

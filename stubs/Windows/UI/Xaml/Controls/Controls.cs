@@ -291,7 +291,7 @@ namespace Windows.UI.Xaml.Controls
             double size = 0;
             for (var i = index; i < Math.Min(lengths.Count, index + span); i++)
             {
-                size += lengths[i].GridUnitType == GridUnitType.Star ? Math.Max(0, total - fixedSum) * lengths[i].Value / stars : lengths[i].GridUnitType == GridUnitType.Auto ? (i == index && span == 1 ? total - fixedSum + AutoSize(i, horizontal) : AutoSize(i, horizontal)) : lengths[i].Value;
+                size += lengths[i].GridUnitType == GridUnitType.Star ? Math.Max(0, total - fixedSum) * lengths[i].Value / stars : lengths[i].GridUnitType == GridUnitType.Auto ? AutoSize(i, horizontal) : lengths[i].Value;
             }
             return Math.Max(0, size);
         }

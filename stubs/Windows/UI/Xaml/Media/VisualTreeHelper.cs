@@ -34,7 +34,7 @@ namespace Windows.UI.Xaml.Media
             {
                 Hit(child, point, found);
             }
-            if (element is FrameworkElement fe)
+            if (element is FrameworkElement fe && !(element is Controls.Panel panel && panel.Background == null))
             {
                 var x = fe.Offset(true);
                 var y = fe.Offset(false);
