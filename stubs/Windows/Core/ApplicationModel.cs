@@ -215,23 +215,28 @@ namespace Windows.ApplicationModel.Store
 
         public static void SetProductLicense(string productId, bool isActive)
         {
-            licenseInformation.Licenses[productId] = new ProductLicense(productId, isActive);
+            licenseInformation.ProductLicenses.Licenses[productId] = new ProductLicense(productId, isActive);
         }
     }
 
     public sealed class LicenseInformation
     {
-        internal readonly ConcurrentDictionary<string, ProductLicense> Licenses = new ConcurrentDictionary<string, ProductLicense>();
-
         internal LicenseInformation()
         {
-            foreach (var id in new[] { "PerfectTubeRemoveAds", "PerfectTubeFullVersion" })
-            {
-                Licenses[id] = new ProductLicense(id, false);
-            }
         }
 
-        public IReadOnlyDictionary<string, ProductLicense> ProductLicenses => Licenses;
+        public ProductLicenseMapView ProductLicenses { get; } = new ProductLicenseMapView();
+    }
+
+    public sealed class ProductLicenseMapView
+    {
+        internal readonly ConcurrentDictionary<string, ProductLicense> Licenses = new ConcurrentDictionary<string, ProductLicense>();
+
+        internal ProductLicenseMapView()
+        {
+        }
+
+        public ProductLicense this[string productId] => Licenses.TryGetValue(productId, out var license) ? license : new ProductLicense(productId, false);
     }
 
     public sealed class ProductLicense
