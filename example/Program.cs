@@ -20,8 +20,15 @@ namespace Example
             {
                 ApplicationData.Current.LocalSettings.Values["ApiServer"] = server.BaseUrl;
                 Application.Start(p => new App());
-                var arguments = string.Join(" ", args);
-                await ApplicationHost.LaunchAsync(arguments, arguments.StartsWith("video:") ? arguments.Substring(6) : "App");
+                if (args.Length > 1 && args[0] == "--protocol")
+                {
+                    await ApplicationHost.ActivateAsync(new Uri(args[1]));
+                }
+                else
+                {
+                    var arguments = string.Join(" ", args);
+                    await ApplicationHost.LaunchAsync(arguments, arguments.StartsWith("video:") ? arguments.Substring(6) : "App");
+                }
                 await ApplicationHost.WaitForAsync(() => MainPage.StaticMainFrame?.Content != null, 20000);
                 string screen = null, last;
                 var deadline = DateTime.UtcNow.AddSeconds(20);
