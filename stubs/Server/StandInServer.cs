@@ -345,8 +345,6 @@ namespace PerfectTube.Stubs.Server
         public Dictionary<string, string> Query = new Dictionary<string, string>();
         public byte[] Body = Array.Empty<byte>();
 
-        public string Url => Scheme + "://" + Host + Path + (RawQuery.Length > 0 ? "?" + RawQuery : "");
-
         public bool Expect100 => string.Equals(Header("Expect"), "100-continue", StringComparison.OrdinalIgnoreCase);
 
         public bool Close => string.Equals(Header("Connection"), "close", StringComparison.OrdinalIgnoreCase) || string.Equals(Header("Proxy-Connection"), "close", StringComparison.OrdinalIgnoreCase);

@@ -37,7 +37,6 @@ namespace Microsoft.PlayerFramework
 
     public class MediaPlayerActionEventArgs : RoutedEventArgs
     {
-        public bool Cancel { get; set; }
     }
 
     public delegate void MediaPlayerActionEventHandler(object sender, MediaPlayerActionEventArgs e);

@@ -167,11 +167,6 @@ namespace Windows.ApplicationModel.Resources
             strings = folder == null ? new Dictionary<string, string>() : Files.GetOrAdd(Path.Combine(root, folder, "Resources.resw"), Load);
         }
 
-        public static ResourceLoader GetForCurrentView()
-        {
-            return new ResourceLoader();
-        }
-
         public string GetString(string resource)
         {
             return strings.TryGetValue(resource.Replace('/', '.'), out var value) ? value : "";
@@ -192,11 +187,6 @@ namespace Windows.ApplicationModel.Resources
 
 namespace Windows.ApplicationModel.Store
 {
-    public enum ProductPurchaseStatus
-    {
-        NotPurchased = 3
-    }
-
     public static class CurrentApp
     {
         private static readonly LicenseInformation licenseInformation = new LicenseInformation();
@@ -264,8 +254,6 @@ namespace Windows.ApplicationModel.Store
         internal PurchaseResults()
         {
         }
-
-        public ProductPurchaseStatus Status => ProductPurchaseStatus.NotPurchased;
     }
 }
 

@@ -34,8 +34,6 @@ namespace Windows.ApplicationModel.Background
 
     public interface IBackgroundTaskRegistration
     {
-        Guid TaskId { get; }
-
         string Name { get; }
 
         void Unregister(bool cancelTask);

@@ -23,10 +23,6 @@ namespace Windows.Data.Json
 
         string GetString();
 
-        double GetNumber();
-
-        bool GetBoolean();
-
         JsonArray GetArray();
 
         JsonObject GetObject();
@@ -46,10 +42,6 @@ namespace Windows.Data.Json
 
         public string GetString() => Json.As<string>(this, JsonValueType.String, value);
 
-        public double GetNumber() => Json.As<double>(this, JsonValueType.Number, value);
-
-        public bool GetBoolean() => Json.As<bool>(this, JsonValueType.Boolean, value);
-
         public JsonArray GetArray() => Json.As<JsonArray>(this, JsonValueType.Array, null);
 
         public JsonObject GetObject() => Json.As<JsonObject>(this, JsonValueType.Object, null);
@@ -66,10 +58,6 @@ namespace Windows.Data.Json
 
         public string GetString() => Json.As<string>(this, JsonValueType.String, null);
 
-        public double GetNumber() => Json.As<double>(this, JsonValueType.Number, null);
-
-        public bool GetBoolean() => Json.As<bool>(this, JsonValueType.Boolean, null);
-
         public JsonArray GetArray() => Json.As<JsonArray>(this, JsonValueType.Array, null);
 
         public JsonObject GetObject() => this;
@@ -85,10 +73,6 @@ namespace Windows.Data.Json
         }
 
         public string GetString() => Json.As<string>(this, JsonValueType.String, null);
-
-        public double GetNumber() => Json.As<double>(this, JsonValueType.Number, null);
-
-        public bool GetBoolean() => Json.As<bool>(this, JsonValueType.Boolean, null);
 
         public JsonArray GetArray() => this;
 

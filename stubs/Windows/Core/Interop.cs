@@ -33,11 +33,6 @@ namespace System
             return AsTask(source, CancellationToken.None, null);
         }
 
-        public static Task<TResult> AsTask<TResult, TProgress>(this IAsyncOperationWithProgress<TResult, TProgress> source, CancellationToken cancellationToken)
-        {
-            return AsTask(source, cancellationToken, null);
-        }
-
         public static Task<TResult> AsTask<TResult, TProgress>(this IAsyncOperationWithProgress<TResult, TProgress> source, IProgress<TProgress> progress)
         {
             return AsTask(source, CancellationToken.None, progress);

@@ -273,19 +273,10 @@ namespace Windows.Storage
         string Name { get; }
 
         string Path { get; }
-
-        IAsyncAction DeleteAsync();
-
-        IAsyncOperation<BasicProperties> GetBasicPropertiesAsync();
     }
 
     public interface IStorageFile : IStorageItem
     {
-        string ContentType { get; }
-
-        string FileType { get; }
-
-        IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode);
     }
 
     public sealed class StorageFile : IStorageFile
@@ -335,12 +326,12 @@ namespace Windows.Storage
 
         public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode)
         {
-            return StorageFolder.Op<IRandomAccessStream>(() => new StreamAdapter(Open(accessMode), ContentType));
+            return StorageFolder.Op<IRandomAccessStream>(() => new StreamAdapter(Open(accessMode)));
         }
 
         public IAsyncOperation<IRandomAccessStreamWithContentType> OpenReadAsync()
         {
-            return StorageFolder.Op<IRandomAccessStreamWithContentType>(() => new StreamAdapter(Open(FileAccessMode.Read), ContentType));
+            return StorageFolder.Op<IRandomAccessStreamWithContentType>(() => new StreamAdapter(Open(FileAccessMode.Read)));
         }
 
         internal FileStream Open(FileAccessMode accessMode)
@@ -361,8 +352,6 @@ namespace Windows.Storage
         }
 
         public string Path { get; }
-
-        public string Name => global::System.IO.Path.GetFileName(Path.TrimEnd(global::System.IO.Path.DirectorySeparatorChar));
 
         public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options)
         {
@@ -423,15 +412,6 @@ namespace Windows.Storage
                     return Directory.GetFiles(Path).OrderBy(p => global::System.IO.Path.GetFileName(p), StringComparer.Ordinal).Select(p => new StorageFile(p)).ToList();
                 }
                 return Directory.GetFiles(Path, "*", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).Select(p => new StorageFile(p)).ToList();
-            });
-        }
-
-        public IAsyncAction DeleteAsync()
-        {
-            return AsyncInfo.Run(token =>
-            {
-                Directory.Delete(Path, true);
-                return Task.CompletedTask;
             });
         }
 

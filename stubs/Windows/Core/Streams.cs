@@ -17,20 +17,16 @@ namespace Windows.Storage.Streams
 
     public interface IRandomAccessStreamWithContentType : IRandomAccessStream
     {
-        string ContentType { get; }
     }
 
     internal sealed class StreamAdapter : IRandomAccessStreamWithContentType
     {
-        public StreamAdapter(Stream stream, string contentType)
+        public StreamAdapter(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; }
-
-        public string ContentType { get; }
 
         public void Dispose()
         {

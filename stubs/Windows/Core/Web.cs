@@ -16,7 +16,6 @@ namespace Windows.Web.Http
 {
     public struct HttpProgress
     {
-        public ulong BytesReceived { get; set; }
     }
 
     public sealed class HttpClient : IDisposable
@@ -39,7 +38,7 @@ namespace Windows.Web.Http
             return AsyncInfo.Run<IInputStream, HttpProgress>(async (token, progress) =>
             {
                 var response = await SendAsync(uri, HttpCompletionOption.ResponseHeadersRead, token);
-                return new StreamAdapter(await response.Content.ReadAsStreamAsync(token), response.Content.Headers.ContentType?.MediaType);
+                return new StreamAdapter(await response.Content.ReadAsStreamAsync(token));
             });
         }
 

@@ -56,11 +56,6 @@ namespace Windows.UI.Xaml.Controls
             Press(PrimaryButtonClick, ContentDialogResult.Primary);
         }
 
-        public void PressSecondary()
-        {
-            Press(SecondaryButtonClick, ContentDialogResult.Secondary);
-        }
-
         private void Press(TypedEventHandler<ContentDialog, ContentDialogButtonClickEventArgs> handler, ContentDialogResult result)
         {
             var args = new ContentDialogButtonClickEventArgs();

@@ -136,11 +136,6 @@ namespace Windows.UI.Xaml
         }
 
         public TimeSpan TimeSpan { get; private set; }
-
-        public static implicit operator Duration(TimeSpan timeSpan)
-        {
-            return new Duration(timeSpan);
-        }
     }
 
     public sealed class PropertyPath : DependencyObject
@@ -213,12 +208,6 @@ namespace Windows.UI.Xaml
         public void Add(object key, object value)
         {
             _items[key] = value;
-        }
-
-        public bool ContainsKey(object key)
-        {
-            object value;
-            return TryGetValue(key, out value);
         }
 
         public bool Remove(object key)

@@ -100,8 +100,6 @@ namespace Windows.UI.Xaml
         }
 
         public object NewValue { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public class UIElement : DependencyObject
@@ -284,11 +282,6 @@ namespace Windows.UI.Xaml
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
 
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
-
-        public DependencyObject Parent
-        {
-            get { return InheritanceParent; }
-        }
 
         public ResourceDictionary Resources
         {

@@ -112,7 +112,6 @@ namespace Windows.UI.Xaml.Controls
     public class Page : UserControl
     {
         private AppBar _bottomAppBar;
-        private AppBar _topAppBar;
 
         public Frame Frame { get; internal set; }
 
@@ -124,19 +123,6 @@ namespace Windows.UI.Xaml.Controls
             set
             {
                 _bottomAppBar = value;
-                if (value != null)
-                {
-                    value.InheritanceParent = this;
-                }
-            }
-        }
-
-        public AppBar TopAppBar
-        {
-            get { return _topAppBar; }
-            set
-            {
-                _topAppBar = value;
                 if (value != null)
                 {
                     value.InheritanceParent = this;

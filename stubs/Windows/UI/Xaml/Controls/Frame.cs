@@ -25,12 +25,6 @@ namespace Windows.UI.Xaml.Controls
             get { return _current != null ? _current.SourcePageType : null; }
         }
 
-        public Type SourcePageType
-        {
-            get { return CurrentSourcePageType; }
-            set { Navigate(value); }
-        }
-
         public event NavigatedEventHandler Navigated;
 
         public event NavigationFailedEventHandler NavigationFailed;

@@ -28,8 +28,6 @@ namespace Windows.UI.Core
         }
 
         public CoreWindowActivationState WindowActivationState { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public sealed class CoreDispatcher

@@ -22,7 +22,6 @@ namespace Windows.UI.Xaml.Input
 
     public sealed class DoubleTappedRoutedEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 
     public sealed class RightTappedRoutedEventArgs : RoutedEventArgs
@@ -45,8 +44,6 @@ namespace Windows.UI.Xaml.Input
     public sealed class KeyRoutedEventArgs : RoutedEventArgs
     {
         public VirtualKey Key { get; set; }
-
-        public bool Handled { get; set; }
     }
 
     public sealed class ManipulationStartingRoutedEventArgs : RoutedEventArgs
@@ -56,7 +53,6 @@ namespace Windows.UI.Xaml.Input
 
     public sealed class ManipulationStartedRoutedEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 
     public sealed class ManipulationDeltaRoutedEventArgs : RoutedEventArgs
@@ -64,10 +60,6 @@ namespace Windows.UI.Xaml.Input
         public ManipulationDelta Cumulative { get; set; }
 
         public ManipulationDelta Delta { get; set; }
-
-        public ManipulationVelocities Velocities { get; set; }
-
-        public bool Handled { get; set; }
     }
 
     public sealed class ManipulationCompletedRoutedEventArgs : RoutedEventArgs
@@ -75,8 +67,6 @@ namespace Windows.UI.Xaml.Input
         public ManipulationDelta Cumulative { get; set; }
 
         public ManipulationVelocities Velocities { get; set; }
-
-        public bool Handled { get; set; }
     }
 
     public delegate void TappedEventHandler(object sender, TappedRoutedEventArgs e);
