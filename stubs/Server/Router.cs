@@ -1,5 +1,6 @@
 // Stand-in for the small remote hosts (maker's key and app lists, ipinfo.io, suggestions, downsub.com, Google sign-in, images, media) and the dispatch by host.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -219,17 +220,28 @@ namespace PerfectTube.Stubs.Server
             return "https://r1---sn-standin.googlevideo.com/videoplayback?id=" + v.Id + "&itag=" + itag + "&mime=" + Uri.EscapeDataString(Itags[itag].Mime) + "&signature=" + v.Id.Length + itag;
         }
 
-        private static byte[] MediaBytes(string id, int itag)
+        private static byte[] MediaBytes(VideoInfo v, int itag)
         {
             var data = new byte[Itags[itag].Size];
-            var head = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42\0\0\0\0mp42isom");
+            var head = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42\0\0\0\0mp42isom\0\0\0\u0074moov\0\0\0\u006cmvhd");
             Buffer.BlockCopy(head, 0, data, 0, head.Length);
+            var mvhd = data.AsSpan(head.Length);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(12), 1000);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(16), v.Duration * 1000);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(20), 0x10000);
+            BinaryPrimitives.WriteInt16BigEndian(mvhd.Slice(24), 0x100);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(36), 0x10000);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(52), 0x10000);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(68), 0x40000000);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(96), 2);
+            BinaryPrimitives.WriteInt32BigEndian(mvhd.Slice(100), data.Length - head.Length - 100);
+            Encoding.ASCII.GetBytes("mdat").CopyTo(mvhd.Slice(104));
             uint x = 2166136261;
-            foreach (var ch in id + itag)
+            foreach (var ch in v.Id + itag)
             {
                 x = (x ^ ch) * 16777619;
             }
-            for (var i = head.Length; i < data.Length; i++)
+            for (var i = head.Length + 108; i < data.Length; i++)
             {
                 x = x * 1664525 + 1013904223;
                 data[i] = (byte)(x >> 24);
@@ -244,7 +256,7 @@ namespace PerfectTube.Stubs.Server
             {
                 return Response.NotFound();
             }
-            var data = MediaBytes(v.Id, itag);
+            var data = MediaBytes(v, itag);
             var res = new Response { ContentType = Itags[itag].Mime, Body = data }.With("Accept-Ranges", "bytes");
             var range = r.Header("Range");
             if (range != null && range.StartsWith("bytes="))

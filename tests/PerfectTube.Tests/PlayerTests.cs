@@ -131,12 +131,10 @@ namespace PerfectTube.Tests
                 await app.Call(page, "IconFull_OnTapped", null, Tap());
                 await app.Ui(() => Assert.True(media.IsFullScreen && Get<FullIcon>(page, "IconFull").IsOn));
                 await app.Call(page, "Playpause_OnTapped", null, Tap());
-                await app.Ui(() => Assert.Equal(MediaElementState.Paused, media.CurrentState));
-                await app.Call(page, "Playpause_OnTapped", null, Tap());
                 await app.Ui(() =>
                 {
-                    Assert.Equal(MediaElementState.Playing, media.CurrentState);
-                    media.Duration = TimeSpan.FromSeconds(245);
+                    Assert.Equal(MediaElementState.Paused, media.CurrentState);
+                    Assert.Equal(245, media.Duration.TotalSeconds);
                     media.Position = TimeSpan.FromSeconds(100);
                 });
                 await app.Call(page, "IconNext_OnTapped", null, Tap());
@@ -152,6 +150,8 @@ namespace PerfectTube.Tests
                 });
                 await Swipe(app, page, new Point(0, -media.ActualHeight / 4));
                 await app.Ui(() => Assert.Equal(0.75, media.Volume, 3));
+                await app.Call(page, "Playpause_OnTapped", null, Tap());
+                await app.Until(() => media.CurrentState == MediaElementState.Playing && media.Position.TotalSeconds > 132, "the video plays on");
                 await app.Call(page, "TransportControlGrid_OnTapped", null, Tap());
                 await app.Ui(() => Assert.Equal(Visibility.Visible, Get<Grid>(page, "ButtonsGrid").Visibility));
                 for (var i = 0; i < 3; i++)
@@ -386,15 +386,14 @@ namespace PerfectTube.Tests
                 {
                     PlayerPage.Queues.Add(new Video { Id = "dS2mC6bJl4E" });
                     ApplicationData.Current.LocalSettings.Values["repeatone"] = true;
-                    Media(page).Duration = TimeSpan.FromSeconds(245);
-                    Media(page).Position = TimeSpan.FromSeconds(245);
+                    Media(page).Position = Media(page).Duration - TimeSpan.FromSeconds(1);
                 });
                 await app.Until(() => Media(page).CurrentState == MediaElementState.Playing && Media(page).Position < TimeSpan.FromSeconds(1), "the video repeats", 5000);
                 Assert.Equal(Guitar, await app.Ui(() => Playing().Id));
                 await app.Ui(() =>
                 {
                     ApplicationData.Current.LocalSettings.Values["repeatone"] = false;
-                    Media(page).Position = TimeSpan.FromSeconds(245);
+                    Media(page).Position = Media(page).Duration - TimeSpan.FromSeconds(1);
                 });
                 await app.Until(() => Playing()?.Title == "The Moon in Ten Minutes", "the next video plays");
             }

@@ -1,8 +1,12 @@
-// Stand-in for Microsoft.PlayerFramework (Universal.Core): a plain player control that keeps its media, position and state and raises its events.
+// Stand-in for Microsoft.PlayerFramework (Universal.Core): a plain player control that keeps its media, position and state and raises its events; it learns the length from the media's mp4 header and plays in real time.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage.Streams;
@@ -45,6 +49,8 @@ namespace Microsoft.PlayerFramework
     public class MediaPlayer : Control
     {
         private readonly SynchronizationContext _context;
+        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(250) };
+        private readonly Stopwatch _clock = new Stopwatch();
         private Uri _source;
         private IRandomAccessStream _stream;
         private int _generation;
@@ -58,6 +64,11 @@ namespace Microsoft.PlayerFramework
         public MediaPlayer()
         {
             _context = SynchronizationContext.Current;
+            _timer.Tick += (s, e) =>
+            {
+                var next = _position + _clock.Elapsed;
+                Position = Duration > TimeSpan.Zero && next > Duration ? Duration : next;
+            };
         }
 
         public event RoutedEventHandler CurrentStateChanged;
@@ -83,7 +94,7 @@ namespace Microsoft.PlayerFramework
 
         public TimeSpan? StartupPosition { get; set; }
 
-        public TimeSpan Duration { get; set; }
+        public TimeSpan Duration { get; private set; }
 
         public TimeSpan AutoHideInterval { get; set; } = TimeSpan.FromSeconds(3);
 
@@ -167,6 +178,7 @@ namespace Microsoft.PlayerFramework
             {
                 var old = _position;
                 _position = value;
+                _clock.Restart();
                 if (old != value)
                 {
                     PositionChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<TimeSpan>(value) { OriginalSource = this });
@@ -246,6 +258,7 @@ namespace Microsoft.PlayerFramework
             _playWhenOpened = true;
             BufferingProgress = 0;
             DownloadProgress = 0;
+            Duration = TimeSpan.Zero;
             Position = StartupPosition ?? TimeSpan.Zero;
             if (!hasMedia)
             {
@@ -254,18 +267,20 @@ namespace Microsoft.PlayerFramework
             }
             SetState(MediaElementState.Opening);
             var source = _source;
-            Task.Run(() => CheckAsync(source)).ContinueWith(t => Post(() =>
+            var stream = _stream;
+            Task.Run(() => CheckAsync(source, stream)).ContinueWith(t => Post(() =>
             {
                 if (generation != _generation)
                 {
                     return;
                 }
-                if (t.Result != null)
+                if (t.Result.Error != null)
                 {
                     SetState(MediaElementState.Closed);
-                    MediaFailed?.Invoke(this, new ExceptionRoutedEventArgs { ErrorMessage = t.Result, OriginalSource = this });
+                    MediaFailed?.Invoke(this, new ExceptionRoutedEventArgs { ErrorMessage = t.Result.Error, OriginalSource = this });
                     return;
                 }
+                Duration = t.Result.Duration;
                 BufferingProgress = 1;
                 DownloadProgress = 1;
                 BufferingProgressChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
@@ -281,28 +296,63 @@ namespace Microsoft.PlayerFramework
             }));
         }
 
-        private static async Task<string> CheckAsync(Uri source)
+        private static async Task<(string Error, TimeSpan Duration)> CheckAsync(Uri source, IRandomAccessStream stream)
         {
+            var head = new byte[4096];
+            if (stream != null)
+            {
+                var s = stream.AsStreamForRead();
+                var read = await s.ReadAtLeastAsync(head, head.Length, false);
+                s.Position = 0;
+                return (null, MovieDuration(head, read));
+            }
             if (source == null || (source.Scheme != Uri.UriSchemeHttp && source.Scheme != Uri.UriSchemeHttps))
             {
-                return null;
+                return (null, TimeSpan.Zero);
             }
             try
             {
                 using (var client = new HttpClient())
                 using (var request = new HttpRequestMessage(HttpMethod.Get, source))
                 {
-                    request.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(0, 0);
-                    using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
+                    request.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(0, head.Length - 1);
+                    using (var response = await client.SendAsync(request))
                     {
-                        return response.IsSuccessStatusCode ? null : "MF_MEDIA_ENGINE_ERR_SRC_NOT_SUPPORTED : HTTP " + (int)response.StatusCode;
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            return ("MF_MEDIA_ENGINE_ERR_SRC_NOT_SUPPORTED : HTTP " + (int)response.StatusCode, TimeSpan.Zero);
+                        }
+                        head = await response.Content.ReadAsByteArrayAsync();
+                        return (null, MovieDuration(head, head.Length));
                     }
                 }
             }
             catch (Exception e)
             {
-                return "MF_MEDIA_ENGINE_ERR_NETWORK : " + e.Message;
+                return ("MF_MEDIA_ENGINE_ERR_NETWORK : " + e.Message, TimeSpan.Zero);
             }
+        }
+
+        private static TimeSpan MovieDuration(byte[] head, int length)
+        {
+            for (var o = 0; o + 40 <= length;)
+            {
+                var size = BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(o));
+                var type = Encoding.ASCII.GetString(head, o + 4, 4);
+                if (type == "mvhd")
+                {
+                    var v1 = head[o + 8] == 1;
+                    long scale = BinaryPrimitives.ReadUInt32BigEndian(head.AsSpan(o + (v1 ? 28 : 20)));
+                    var units = v1 ? BinaryPrimitives.ReadInt64BigEndian(head.AsSpan(o + 32)) : BinaryPrimitives.ReadUInt32BigEndian(head.AsSpan(o + 24));
+                    return scale > 0 ? TimeSpan.FromTicks(units * TimeSpan.TicksPerSecond / scale) : TimeSpan.Zero;
+                }
+                if (size < 8)
+                {
+                    break;
+                }
+                o += type == "moov" ? 8 : size;
+            }
+            return TimeSpan.Zero;
         }
 
         private void StartPlaying()
@@ -340,6 +390,15 @@ namespace Microsoft.PlayerFramework
             if (_state != state)
             {
                 _state = state;
+                _clock.Restart();
+                if (state == MediaElementState.Playing)
+                {
+                    _timer.Start();
+                }
+                else
+                {
+                    _timer.Stop();
+                }
                 CurrentStateChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
             }
         }

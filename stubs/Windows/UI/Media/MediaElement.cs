@@ -1,5 +1,6 @@
-// Stand-in for Windows.UI.Xaml.Controls.MediaElement (WinRT): a player that keeps its source, position and state.
+// Stand-in for Windows.UI.Xaml.Controls.MediaElement (WinRT): a player that keeps its source and state; its position moves in real time while it plays.
 using System;
+using System.Diagnostics;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml.Media;
 
@@ -9,6 +10,9 @@ namespace Windows.UI.Xaml.Controls
     {
         private Uri _source;
         private IRandomAccessStream _stream;
+        private readonly Stopwatch _clock = new Stopwatch();
+        private TimeSpan _position;
+        private MediaElementState _state = MediaElementState.Closed;
 
         public Uri Source
         {
@@ -21,7 +25,22 @@ namespace Windows.UI.Xaml.Controls
             }
         }
 
-        public TimeSpan Position { get; set; }
+        public TimeSpan Position
+        {
+            get { return _position + _clock.Elapsed; }
+            set
+            {
+                _position = value;
+                if (_clock.IsRunning)
+                {
+                    _clock.Restart();
+                }
+                else
+                {
+                    _clock.Reset();
+                }
+            }
+        }
 
         public bool AutoPlay { get; set; } = true;
 
@@ -29,7 +48,20 @@ namespace Windows.UI.Xaml.Controls
 
         public double Volume { get; set; } = 0.5;
 
-        public MediaElementState CurrentState { get; private set; } = MediaElementState.Closed;
+        public MediaElementState CurrentState
+        {
+            get { return _state; }
+            private set
+            {
+                _position += _clock.Elapsed;
+                _clock.Reset();
+                _state = value;
+                if (value == MediaElementState.Playing)
+                {
+                    _clock.Start();
+                }
+            }
+        }
 
         public void SetSource(IRandomAccessStream stream, string mimeType)
         {
