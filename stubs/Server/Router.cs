@@ -203,6 +203,7 @@ namespace PerfectTube.Stubs.Server
         {
             [18] = ("video/mp4", 6000),
             [22] = ("video/mp4", 12000),
+            [160] = ("video/mp4", 2000),
             [133] = ("video/mp4", 4000),
             [134] = ("video/mp4", 6000),
             [135] = ("video/mp4", 8000),

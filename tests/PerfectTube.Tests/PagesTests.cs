@@ -99,6 +99,9 @@ namespace PerfectTube.Tests
             {
                 var page = await app.NavigateAsync<SettingsPage>();
                 var values = ApplicationData.Current.LocalSettings.Values;
+                await app.Ui(() => PlayerPage.Open(new Video { Id = "dS1rB5aHk3D" }));
+                var player = AppSession.Field<MediaPlayer>(AppSession.Field<PlayerPage>(typeof(PlayerPage), "_instance"), "MediaElement");
+                await app.Until(() => player.Source?.ToString().Contains("itag=133&") == true, "the video plays in 240p");
                 await app.Ui(() =>
                 {
                     var quality = AppSession.Field<ComboBox>(page, "VideoQualityComboBox");
@@ -121,9 +124,7 @@ namespace PerfectTube.Tests
                 Assert.Equal(0, StatusBar.GetForCurrentView().OccludedRect.Height);
 
                 await app.Ui(() => PlayerPage.Open(new Video { Id = VideoId }));
-                var player = AppSession.Field<MediaPlayer>(AppSession.Field<PlayerPage>(typeof(PlayerPage), "_instance"), "MediaElement");
-                await app.Until(() => player.Source != null, "the video plays");
-                Assert.Contains("itag=18&", player.Source.ToString());
+                await app.Until(() => player.Source.ToString().Contains("itag=18&"), "the video plays in 360p");
                 Assert.True(await app.Ui(() => player.IsFullScreen));
 
                 var accent = Color.FromArgb(255, 0xE5, 0x14, 0x00);
