@@ -170,6 +170,7 @@ namespace PerfectTube.Stubs.Server
         public string Privacy { get; set; } = "public";
         public List<string> Tags { get; set; } = new List<string>();
         public List<int> Itags { get; set; } = new List<int>();
+        public List<string> Regions { get; set; } = new List<string>();
         public Dictionary<string, List<string>> Captions { get; set; } = new Dictionary<string, List<string>>();
 
         internal bool Matches(Catalog c, string word)
@@ -212,6 +213,7 @@ namespace PerfectTube.Stubs.Server
         public string Id { get; set; }
         public string Title { get; set; }
         public bool Assignable { get; set; }
+        public List<string> Regions { get; set; }
     }
 
     public sealed class SubscriptionInfo

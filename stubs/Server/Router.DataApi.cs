@@ -84,7 +84,7 @@ namespace PerfectTube.Stubs.Server
                     }
                     return Response.NoContent();
                 case "GET videoCategories":
-                    return List("youtube#videoCategoryListResponse", _c.Categories.Where(c => ids.Length == 0 || ids.Contains(c.Id)).Select(c => (JsonNode)new JsonObject
+                    return List("youtube#videoCategoryListResponse", _c.Categories.Where(c => (ids.Length == 0 || ids.Contains(c.Id)) && (c.Regions == null || r.Q("regionCode") == null || c.Regions.Contains(r.Q("regionCode")))).Select(c => (JsonNode)new JsonObject
                     {
                         ["kind"] = "youtube#videoCategory", ["etag"] = Etag(c.Id), ["id"] = c.Id,
                         ["snippet"] = new JsonObject { ["channelId"] = "UCBR8-60-B28hp2BmDPdntcQ", ["title"] = c.Title, ["assignable"] = c.Assignable },
@@ -282,7 +282,7 @@ namespace PerfectTube.Stubs.Server
             }
             else if (r.Q("chart") == "mostPopular")
             {
-                videos = Trending().Where(v => r.Q("videoCategoryId") == null || v.CategoryId == r.Q("videoCategoryId"));
+                videos = Trending().Where(v => v.Regions.Contains(r.Q("regionCode") ?? _c.Country) && (r.Q("videoCategoryId") == null || v.CategoryId == r.Q("videoCategoryId")));
             }
             else if (r.Q("myRating") != null)
             {

@@ -44,9 +44,9 @@ namespace PerfectTube.Tests
             return (MainPage)((Frame)Window.Current.Content).Content;
         }
 
-        private static List<string> Trending(StandInServer server, string category = null)
+        private static List<string> Trending(StandInServer server, string category = null, string region = null)
         {
-            return server.State.Videos.Where(v => v.Privacy != "private" && (category == null || v.CategoryId == category))
+            return server.State.Videos.Where(v => v.Privacy != "private" && (region == null || v.Regions.Contains(region)) && (category == null || v.CategoryId == category))
                 .OrderByDescending(v => v.Views).Select(v => v.Id).ToList();
         }
 
@@ -288,9 +288,9 @@ namespace PerfectTube.Tests
         [Fact]
         public async Task TrendingTabShowsRegionTrendingAndRefreshReloads()
         {
-            using (var app = await AppSession.StartAsync())
+            using (var app = await AppSession.StartAsync(settings: s => s["Region"] = "JP"))
             {
-                var expected = Trending(app.Server);
+                var expected = Trending(app.Server, region: "JP");
                 await app.Until(() => app.Page<HomePage>() != null && Ids(app.Page<HomePage>(), "MainListView").Count == expected.Count, "trending loads");
                 var home = await app.Ui(() => app.Page<HomePage>());
                 Assert.Equal(expected, await app.Ui(() => Ids(home, "MainListView")));
@@ -298,7 +298,7 @@ namespace PerfectTube.Tests
                 app.Server.State.Videos.Single(v => v.Id == expected.Last()).Views = 90000000;
                 await app.Call(home, "Refresh_Click", null, new RoutedEventArgs());
                 await app.Until(() => Ids(home, "MainListView").Count == expected.Count && Ids(home, "MainListView")[0] == expected.Last(), "the refreshed list loads");
-                Assert.Equal(Trending(app.Server), await app.Ui(() => Ids(home, "MainListView")));
+                Assert.Equal(Trending(app.Server, region: "JP"), await app.Ui(() => Ids(home, "MainListView")));
             }
         }
 
