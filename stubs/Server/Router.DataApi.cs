@@ -449,7 +449,7 @@ namespace PerfectTube.Stubs.Server
         private CommentInfo NewComment(string user, string text, string videoId, string parentId)
         {
             var id = parentId == null ? _c.NewId("Ugz", 26) : parentId + "." + _c.NewId("9", 22);
-            return new CommentInfo { Id = id, VideoId = videoId, ParentId = parentId, Author = _c.Channel(user).Title, AuthorChannelId = user, Text = text, Published = "just now" };
+            return new CommentInfo { Id = id, VideoId = videoId, ParentId = parentId, Author = _c.Channel(user).Title, AuthorChannelId = user, Text = text, Published = Now };
         }
 
         private JsonObject CommentJson(CommentInfo c)

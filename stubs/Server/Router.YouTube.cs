@@ -271,8 +271,12 @@ namespace PerfectTube.Stubs.Server
                 {
                     return Response.NotFound();
                 }
-                var token = "C" + v.Id + "_0";
-                return Response.Html("<html><head><title>" + H(v.Title) + " - YouTube</title></head><body><script>window.ytInitialData = {\"contents\":{\"commentSectionRenderer\":{\"continuations\":[{\"nextContinuationData\":{\"continuation\":\"" + token + "\",\"clickTrackingParams\":\"T" + token + "\"}}]}}};</script></body></html>");
+                var sort = new[] { ("Top comments", "C"), ("Newest first", "N") }.Select(x => (JsonNode)new JsonObject
+                {
+                    ["title"] = x.Item1, ["selected"] = x.Item2 == "C", ["continuation"] = new JsonObject { ["reloadContinuationData"] = ContinuationData(x.Item2 + v.Id + "_0") },
+                });
+                var section = new JsonObject { ["continuations"] = Continuations("C" + v.Id + "_0"), ["header"] = new JsonObject { ["commentSectionHeaderRenderer"] = new JsonObject { ["sortMenu"] = new JsonObject { ["sortFilterSubMenuRenderer"] = new JsonObject { ["subMenuItems"] = new JsonArray(sort.ToArray()) } } } } };
+                return Response.Html("<html><head><title>" + H(v.Title) + " - YouTube</title></head><body><script>window.ytInitialData = " + new JsonObject { ["contents"] = new JsonObject { ["commentSectionRenderer"] = section } }.ToJsonString() + ";</script></body></html>");
             }
             if (r.Path != "/watch_comment")
             {
@@ -285,9 +289,13 @@ namespace PerfectTube.Stubs.Server
                 return Response.Json("{\"response\":{}}", 400);
             }
             var key = ctoken.Substring(1, cut - 1);
-            if (r.Q("action_get_comments") == "1" && ctoken[0] == 'C')
+            if (r.Q("action_get_comments") == "1" && (ctoken[0] == 'C' || ctoken[0] == 'N'))
             {
                 var threads = _c.Comments.Where(c => c.VideoId == key).ToList();
+                if (ctoken[0] == 'N')
+                {
+                    threads = threads.OrderByDescending(c => c.Published).ToList();
+                }
                 var items = threads.Skip(from).Take(CommentPageSize).Select(c =>
                 {
                     var t = new JsonObject { ["comment"] = new JsonObject { ["commentRenderer"] = CommentRenderer(c) } };
@@ -300,7 +308,7 @@ namespace PerfectTube.Stubs.Server
                 var section = new JsonObject { ["items"] = new JsonArray(items.ToArray()) };
                 if (from + CommentPageSize < threads.Count)
                 {
-                    section["continuations"] = Continuations("C" + key + "_" + (from + CommentPageSize));
+                    section["continuations"] = Continuations(ctoken[0] + key + "_" + (from + CommentPageSize));
                 }
                 return Response.Json(new JsonObject { ["response"] = new JsonObject { ["continuationContents"] = new JsonObject { ["commentSectionContinuation"] = section } } }.ToJsonString());
             }
@@ -319,7 +327,12 @@ namespace PerfectTube.Stubs.Server
 
         private static JsonArray Continuations(string token)
         {
-            return new JsonArray(new JsonObject { ["nextContinuationData"] = new JsonObject { ["continuation"] = token, ["clickTrackingParams"] = "T" + token } });
+            return new JsonArray(new JsonObject { ["nextContinuationData"] = ContinuationData(token) });
+        }
+
+        private static JsonObject ContinuationData(string token)
+        {
+            return new JsonObject { ["continuation"] = token, ["clickTrackingParams"] = "T" + token };
         }
 
         private JsonObject CommentRenderer(CommentInfo c)
@@ -332,7 +345,7 @@ namespace PerfectTube.Stubs.Server
                 ["authorText"] = new JsonObject { ["runs"] = new JsonArray(new JsonObject { ["text"] = c.Author }) },
                 ["authorThumbnail"] = new JsonObject { ["thumbnails"] = new JsonArray(thumbs.ToArray()) },
                 ["authorEndpoint"] = new JsonObject { ["commandMetadata"] = new JsonObject { ["webCommandMetadata"] = new JsonObject { ["url"] = "/channel/" + c.AuthorChannelId } } },
-                ["publishedTimeText"] = new JsonObject { ["runs"] = new JsonArray(new JsonObject { ["text"] = c.Published }) },
+                ["publishedTimeText"] = new JsonObject { ["runs"] = new JsonArray(new JsonObject { ["text"] = Ago(c.Published) }) },
                 ["likeCount"] = c.Likes,
                 ["replyCount"] = c.Replies.Count,
             };

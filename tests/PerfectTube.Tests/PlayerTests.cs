@@ -264,6 +264,15 @@ namespace PerfectTube.Tests
                 var item = await app.Ui(() => Get<ListView>(page, "CommentsListView").ContainerFromIndex(0).GetChildrenOfType<CommentItemControl>().First());
                 await app.Call(item, "Reply_OnTapped", null, Tap());
                 await app.Until(() => comments[0].Comments.Any(c => c.Message == "Thanks Anna"), "the replies load");
+                await app.Call(page, "Order_OnClick", null, null);
+                await app.Until(() => ContentDialog.Current?.Content is CommentOrderByControl, "the order dialog opens");
+                await app.Ui(() =>
+                {
+                    Get<ListView>(ContentDialog.Current.Content, "MainListView").SelectedIndex = 1;
+                    ContentDialog.Current.PressPrimary();
+                });
+                await app.Until(() => comments.Count == 5 && comments[0].Author == "Sam Frost", "the newest comments load");
+                Assert.Equal(new[] { "Sam Frost", "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
             }
         }
 

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using YoutubeExplode.Internal;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Windows.Storage;
 
 namespace PerfectTube.Helpers
 {
@@ -42,7 +43,8 @@ namespace PerfectTube.Helpers
             {
                 var response = await getHttpClient().GetStringAsync("https://m.youtube.com/watch?v=" + videoId);
 
-                var dataConstant = response.SubstringAfter("commentSectionRenderer", StringComparison.Ordinal);
+                var order = ApplicationData.Current.LocalSettings.Values["CommentOrderBy"] as int? ?? 0;
+                var dataConstant = response.SubstringAfter("commentSectionRenderer", StringComparison.Ordinal).Split(new[] { "reloadContinuationData" }, StringSplitOptions.None)[order + 1];
                 var continuation = dataConstant.SubstringAfter("\"continuation\":\"", StringComparison.Ordinal);
                 continuation = continuation.Substring(0, continuation.IndexOf("\""));
                 var clickTrackingParams = dataConstant.SubstringAfter("\"clickTrackingParams\":\"", StringComparison.Ordinal);
