@@ -141,6 +141,7 @@ namespace PerfectTube.Tests
                 Func<bool> subscribed = () => app.Server.State.Subscriptions.Any(s => s.ChannelId == GreenValley);
                 var page = await app.NavigateAsync<ChannelPage>(GreenValley);
                 await app.Until(() => F<Pivot>(page, "Pivot").Title as string == "Green Valley Music" && F<TextBlock>(page, "SubscribeTextBlock").Text == "unsubscribe", "the channel shows as subscribed");
+                Assert.Equal("Live acoustic music every week", await app.Ui(() => page.GetChildrenOfType<MyToolkit.Controls.FixedHtmlTextBlock>().Single().Html));
                 await app.Call(page, "subscribe_OnTapped", null, null);
                 await app.Until(() => F<TextBlock>(page, "SubscribeTextBlock").Text == "subscribe" && !subscribed(), "the subscription is removed");
                 await app.Call(page, "subscribe_OnTapped", null, null);

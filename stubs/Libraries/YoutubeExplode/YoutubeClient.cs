@@ -144,7 +144,10 @@ namespace YoutubeExplode
             var root = page.DocumentNode;
             var url = FindMeta(root, "property", "og:url");
             var id = url != null && url.Contains("channel/") ? url.SubstringAfter("channel/").SubstringUntil("?") : channelId;
-            return new Channel(id, WebUtility.HtmlDecode(FindMeta(root, "property", "og:title") ?? string.Empty), FindMeta(root, "property", "og:image"));
+            return new Channel(id, WebUtility.HtmlDecode(FindMeta(root, "property", "og:title") ?? string.Empty), FindMeta(root, "property", "og:image"))
+            {
+                Description = WebUtility.HtmlDecode(FindMeta(root, "property", "og:description") ?? string.Empty),
+            };
         }
 
         public async Task<string> GetChannelIdAsync(string username)

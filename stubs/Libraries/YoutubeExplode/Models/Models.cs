@@ -70,6 +70,7 @@ namespace YoutubeExplode.Models
         public string Id { get; set; }
         public string Title { get; set; }
         public string LogoUrl { get; set; }
+        public string Description { get; set; }
 
         public override string ToString()
         {
