@@ -27,7 +27,6 @@ namespace PerfectTube.Pages
         private string _activityNextToken;
 
         public static ObservableCollection<Video> CurrentPlaylistVideos;
-        private string _nextPageToken;
         private bool _loading;
         public static string Title;
         private AppBarButton pinbutton;
@@ -132,6 +131,7 @@ namespace PerfectTube.Pages
                 {
                     Windows.Data.Json.JsonObject jsonObj = Windows.Data.Json.JsonObject.Parse(result);
                     result = jsonObj["content_html"].GetString();
+                    _activityNextToken = null;
                     var nextpage = jsonObj["load_more_widget_html"].GetString();
                     nextpage = nextpage.Substring(nextpage.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
                     nextpage = nextpage.Substring(0, nextpage.IndexOf("\""));
@@ -209,7 +209,7 @@ namespace PerfectTube.Pages
 
         private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
-            if (!string.IsNullOrEmpty(_nextPageToken) && videos.Any() && videos.Last() == args.NewValue)
+            if (!string.IsNullOrEmpty(_activityNextToken) && videos.Any() && videos.Last() == args.NewValue)
             {
                 if (!_loading)
                 {

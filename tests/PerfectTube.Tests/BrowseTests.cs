@@ -123,13 +123,22 @@ namespace PerfectTube.Tests
         }
 
         [Fact]
-        public async Task FeedDetailsListsTheTrendingFeed()
+        public async Task FeedDetailsListsTheTrendingFeedAndEveryPageOfSubscriptions()
         {
             using (var app = await AppSession.StartAsync())
             {
-                var expected = app.Server.State.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
+                var state = app.Server.State;
+                var expected = state.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
                 var page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
                 await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "the trending videos show");
+
+                state.Subscriptions.Add(new SubscriptionInfo { Id = "SBscience", ChannelId = "UCdS4nCe7yKq2mWx8vTb1hJp" });
+                var subscribed = state.Subscriptions.Select(s => s.ChannelId).ToList();
+                expected = state.Videos.Where(v => subscribed.Contains(v.ChannelId)).OrderByDescending(v => v.Published).Select(v => v.Title).ToList();
+                Assert.True(expected.Count > 4);
+                await app.SignInAsync();
+                page = await app.NavigateAsync<FeedDetailsPage>("/feed/subscriptions");
+                await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "every page of subscribed videos shows");
             }
         }
 
