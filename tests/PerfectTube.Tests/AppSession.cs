@@ -80,13 +80,13 @@ namespace PerfectTube.Tests
             await Until(() => App.User.IsLogined && App.User.UserId != null, "the user is signed in", 30000);
         }
 
-        public async Task RestartAsync(ApplicationExecutionState previousState = ApplicationExecutionState.Terminated)
+        public async Task RestartAsync(ApplicationExecutionState previousState = ApplicationExecutionState.Terminated, Uri protocol = null)
         {
             await ApplicationHost.SuspendAsync();
             ApplicationHost.Stop();
             ForgetProcessState();
             Application.Start(p => new App());
-            await ApplicationHost.LaunchAsync("", "App", previousState);
+            await (protocol == null ? ApplicationHost.LaunchAsync("", "App", previousState) : ApplicationHost.ActivateAsync(protocol));
             await Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens again");
         }
 

@@ -225,7 +225,8 @@ namespace PerfectTube.Tests
             }))
             {
                 var color = Color.FromArgb(255, 229, 20, 0);
-                Assert.Equal(color, await app.Ui(() => ((SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"]).Color));
+                Func<Task<Color>> accent = () => app.Ui(() => ((SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"]).Color);
+                Assert.Equal(color, await accent());
                 Assert.Equal(color, bar.BackgroundColor);
                 Assert.Equal(0, bar.OccludedRect.Height);
 
@@ -239,6 +240,19 @@ namespace PerfectTube.Tests
                 Assert.True(await app.Ui(() => MainPage.StaticMainFrame.CanGoBack));
                 await app.Ui(() => MainPage.StaticMainFrame.GoBack());
                 Assert.NotNull(await app.Ui(() => app.Page<HomePage>()));
+
+                await bar.ShowAsync();
+                await app.RestartAsync(protocol: new Uri("perfecttube:search=moon"));
+                await app.Until(() => app.Page<SearchPage>() != null, "the search link opens search");
+                Assert.Equal(color, await accent());
+                Assert.Equal(0, bar.OccludedRect.Height);
+
+                var settings = await app.NavigateAsync<SettingsPage>();
+                await app.Ui(() => ((ToggleSwitch)settings.FindName("SystemColorToggleSwitch")).IsOn = true);
+                await app.RestartAsync();
+                var system = Color.FromArgb(255, 0x1B, 0xA1, 0xE2);
+                Assert.Equal(system, await accent());
+                Assert.Equal(system, bar.BackgroundColor);
             }
         }
 

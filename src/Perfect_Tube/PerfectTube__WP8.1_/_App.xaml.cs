@@ -64,6 +64,10 @@ namespace PerfectTube {
 
             if (args.Kind == ActivationKind.Protocol) {
                 var protocolEvent = args as ProtocolActivatedEventArgs;
+                if (SystemColor == Colors.White) {
+                    SystemColor = ((SolidColorBrush)Resources["PhoneAccentBrush"]).Color;
+                    LoadTheme();
+                }
                 // Navigate to page
                 var rootFrame = CreateRootFrame();
                 RestoreStatus(args.PreviousExecutionState);
@@ -160,7 +164,7 @@ namespace PerfectTube {
             StatusBar bar = StatusBar.GetForCurrentView();
             bar.BackgroundOpacity = 1;
 
-            if (SetValue.ContainsKey("themecolor") && SetValue.ContainsKey("systemcolor")) {
+            if (SetValue.ContainsKey("themecolor") && SetValue.ContainsKey("systemcolor") && !(bool)SetValue["systemcolor"]) {
                 var a = ((string)SetValue["themecolor"]).Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
                 var color = Color.FromArgb(Convert.ToByte(a[0]), Convert.ToByte(a[1]), Convert.ToByte(a[2]), Convert.ToByte(a[3]));
                 accentBrush.Color = color;
