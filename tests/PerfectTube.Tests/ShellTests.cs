@@ -272,6 +272,7 @@ namespace PerfectTube.Tests
                 await app.RestartAsync();
                 await app.Until(() => values["SaveClientId"] as string == "99-changed.apps.googleusercontent.com", "the new client id is saved");
                 await app.Until(() => !App.User.IsLogined && !values.ContainsKey("LogInUserID"), "the user is signed out");
+                await app.Until(() => Items<MainPage.MyCommand>(Shell(), "MeListView").Select(c => c.Title).SequenceEqual(new[] { "sign in" }), "the Me menu offers sign in");
                 Assert.Equal("AIzaChangedKey", YoutubeService.ApiKey);
             }
         }

@@ -147,6 +147,7 @@ namespace PerfectTube
                             {
                                 App.User.IsLogined = false;
                                 App.User.Logout();
+                                MeListView.ItemsSource = MyCommand.GetVisitorList();
                             }
 
                             // change api
