@@ -314,6 +314,19 @@ namespace PerfectTube.Tests
                 await app.Call(home, "Refresh_Click", null, new RoutedEventArgs());
                 await app.Until(() => Ids(home, "MainListView").Count == expected.Count && Ids(home, "MainListView")[0] == expected.Last(), "the refreshed list loads");
                 Assert.Equal(Trending(app.Server), await app.Ui(() => Ids(home, "MainListView")));
+
+                foreach (var region in new[] { "Japan", "Worldwide (All)" })
+                {
+                    app.Server.State.Videos.Single(v => v.Id == Trending(app.Server).Last()).Views += 90000000;
+                    var settings = await app.NavigateAsync<SettingsPage>();
+                    await app.Ui(() =>
+                    {
+                        var box = (ComboBox)settings.FindName("RegionComboBox");
+                        box.SelectedItem = box.Items.Cast<RegionControler.CountryInfo>().First(i => i.Name == region);
+                        MainPage.StaticMainFrame.GoBack();
+                    });
+                    await app.Until(() => Ids(home, "MainListView").SequenceEqual(Trending(app.Server)), region + "'s trending reloads");
+                }
             }
         }
 

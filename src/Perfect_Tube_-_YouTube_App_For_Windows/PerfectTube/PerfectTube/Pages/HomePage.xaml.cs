@@ -109,6 +109,7 @@ namespace PerfectTube.Pages
 
             if (currentRegion != RegionControler.GetCurrentRegionCode())
             {
+                currentRegion = RegionControler.GetCurrentRegionCode();
                 videos.Clear();
                 _nextPageToken = null;
                 LoadData(false);
