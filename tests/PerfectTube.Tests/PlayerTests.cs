@@ -203,6 +203,14 @@ namespace PerfectTube.Tests
                 await app.Ui(() => Media(page).Position = TimeSpan.FromSeconds(1.5));
                 await app.Call(page, "SubtitleTimer_Tick", null, null);
                 await app.Ui(() => Assert.Equal("Good morning everyone", Get<TextBlock>(page, "SubTextBlock").Text));
+                foreach (var index in new[] { 2, 1 })
+                {
+                    var before = await app.Ui(() => Get<object>(page, "currentSubtitle"));
+                    await app.Ui(() => combo.SelectedIndex = index);
+                    await app.Until(() => Get<object>(page, "currentSubtitle") != before, "the chosen track loads");
+                }
+                await app.Call(page, "SubtitleTimer_Tick", null, null);
+                await app.Ui(() => Assert.Equal("Good morning everyone", Get<TextBlock>(page, "SubTextBlock").Text));
                 await app.Ui(() =>
                 {
                     var fonts = (ComboBox)((StackPanel)((Flyout)Get<Button>(page, "ccbutton").Flyout).Content).Children[2];

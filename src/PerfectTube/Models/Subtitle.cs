@@ -45,7 +45,8 @@ namespace PerfectTube.Models
             try
             {
                 var file = await StorageFile.GetFileFromPathAsync(LocalPath);
-                string[] lines = (await new StreamReader(await file.OpenStreamForReadAsync()).ReadToEndAsync()).Split('\n');
+                using var reader = new StreamReader(await file.OpenStreamForReadAsync());
+                string[] lines = (await reader.ReadToEndAsync()).Split('\n');
                 if (LocalPath.ToLower().EndsWith(".ass"))
                 {
                     SubSentences = new List<Sentence>();
