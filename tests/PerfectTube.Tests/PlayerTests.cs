@@ -312,10 +312,14 @@ namespace PerfectTube.Tests
                 });
                 await app.Call(page, "favorite_OnClick", null, null);
                 await app.Call(page, "watchlater_OnClick", null, null);
+                Func<string, bool> holds = id => app.Server.State.Playlists.First(p => p.Id == id).Items.Any(i => i.VideoId == Guitar);
                 foreach (var id in new[] { "PLtU5erQ9kU0Ve3yUwcZxz1ATrip01", "FLtU5erQ9kU0Ve3yUwcZxz1A", "WL" })
                 {
-                    await app.Until(() => app.Server.State.Playlists.First(p => p.Id == id).Items.Any(i => i.VideoId == Guitar), "the video is in " + id);
+                    await app.Until(() => holds(id), "the video is in " + id);
                 }
+                await app.Call(page, "favorite_OnClick", null, null);
+                await app.Until(() => !holds("FLtU5erQ9kU0Ve3yUwcZxz1A"), "a second tap removes the video from favourites");
+                Assert.True(holds("WL"));
             }
         }
 

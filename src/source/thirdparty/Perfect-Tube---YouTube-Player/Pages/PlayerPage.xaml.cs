@@ -9,6 +9,7 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using System.Linq;
+using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.UI.Xaml.Controls.Primitives;
@@ -59,13 +60,36 @@ namespace PerfectTube.Pages
 
         private async void favorite_OnClick(object sender, RoutedEventArgs e)
         {
-            await AddVideoToPlaylist(App.User.FavouritesPlaylistId, loader.GetString("menufavorite"));
+            await ToggleVideoInPlaylist(App.User.FavouritesPlaylistId, loader.GetString("menufavorite"));
 
         }
 
         private async void watchlater_OnClick(object sender, RoutedEventArgs e)
         {
-            await AddVideoToPlaylist(App.User.WatchLaterPlaylistId, loader.GetString("menuwatchlater"));
+            await ToggleVideoInPlaylist(App.User.WatchLaterPlaylistId, loader.GetString("menuwatchlater"));
+        }
+
+        private async Task ToggleVideoInPlaylist(string playlistId, string title)
+        {
+            if (App.User.IsLogined)
+            {
+                var youtubeService = await App.User.GetYouTubeService();
+                var request = youtubeService.PlaylistItems.List("snippet");
+                request.PlaylistId = playlistId;
+                request.MaxResults = 50;
+                do
+                {
+                    var response = await request.ExecuteAsync();
+                    var item = response.Items.FirstOrDefault(x => x.Snippet.ResourceId.VideoId == _video.Id);
+                    if (item != null)
+                    {
+                        await youtubeService.PlaylistItems.Delete(item.Id).ExecuteAsync();
+                        return;
+                    }
+                    request.PageToken = response.NextPageToken;
+                } while (request.PageToken != null);
+            }
+            await AddVideoToPlaylist(playlistId, title);
         }
 
         private void CommentsListView_OnLoaded(object sender, RoutedEventArgs e)
