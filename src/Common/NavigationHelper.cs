@@ -53,8 +53,22 @@ namespace PerfectTube.Common
 
         public event SaveStateEventHandler SaveState;
 
+#if WINDOWS_PHONE_APP
+        private void HardwareButtons_BackPressed(object sender, Windows.Phone.UI.Input.BackPressedEventArgs e)
+        {
+            if (this.GoBackCommand.CanExecute(null))
+            {
+                e.Handled = true;
+                this.GoBackCommand.Execute(null);
+            }
+        }
+#endif
+
         public void OnNavigatedTo(NavigationEventArgs e)
         {
+#if WINDOWS_PHONE_APP
+            Windows.Phone.UI.Input.HardwareButtons.BackPressed += HardwareButtons_BackPressed;
+#endif
             if (this.Frame == null)
             {
                 return;
@@ -88,6 +102,9 @@ namespace PerfectTube.Common
 
         public void OnNavigatedFrom(NavigationEventArgs e)
         {
+#if WINDOWS_PHONE_APP
+            Windows.Phone.UI.Input.HardwareButtons.BackPressed -= HardwareButtons_BackPressed;
+#endif
             if (this.Frame == null || this._pageKey == null)
             {
                 return;

@@ -202,6 +202,24 @@ namespace PerfectTube.Tests
         }
 
         [Fact]
+        public async Task BackReturnsToCategoriesAndAnotherCategoryListsItsOwnChannels()
+        {
+            using (var app = await AppSession.StartAsync())
+            {
+                await app.NavigateAsync<ChannelCategoriesPage>();
+                foreach (var (category, channels) in new[] { ("Science", "Daily Science,Test User"), ("Music", "Green Valley Music") })
+                {
+                    await app.Until(() => app.Page<ChannelCategoriesPage>() is ChannelCategoriesPage p && F<ListView>(p, "CategoryListView").Items.Count == 3, "the categories show");
+                    var page = await app.Ui(() => app.Page<ChannelCategoriesPage>());
+                    var item = await app.Ui(() => F<ListView>(page, "CategoryListView").Items.Cast<GuideCategory>().First(c => c.Snippet.Title == category));
+                    await app.Call(page, "Category_OnTapped", new TextBlock { DataContext = item }, null);
+                    await app.Until(() => app.Page<ChannelListPage>() is ChannelListPage p && string.Join(",", Titles(F<ListView>(p, "ChannelListView")).OrderBy(t => t)) == channels, category + "'s channels show");
+                    Assert.True(await ApplicationHost.PressBackAsync());
+                }
+            }
+        }
+
+        [Fact]
         public async Task PlaylistDetailsRemoveItemsAndUploadsClearTheQueueAndLeadToUpload()
         {
             using (var app = await AppSession.StartSignedInAsync())

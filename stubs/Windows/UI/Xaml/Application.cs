@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.Activation;
 using Windows.Foundation;
+using Windows.Phone.UI.Input;
 using Windows.UI.Core;
 
 namespace Windows.UI.Xaml
@@ -180,6 +181,11 @@ namespace Windows.UI.Xaml
             });
         }
 
+        public static Task<bool> PressBackAsync()
+        {
+            return RunAsync(() => HardwareButtons.PressBack());
+        }
+
         public static Task SuspendAsync()
         {
             return RunAsync(async () =>
@@ -249,6 +255,7 @@ namespace Windows.UI.Xaml
             CoreDispatcher.Main = null;
             Application.Current = null;
             Window.Current = null;
+            HardwareButtons.Release();
             dispatcher?.Shutdown();
         }
 

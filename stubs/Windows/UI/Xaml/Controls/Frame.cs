@@ -107,6 +107,10 @@ namespace Windows.UI.Xaml.Controls
             if (oldPage != null && _current != null)
             {
                 oldPage.NavigatedFrom(new NavigationEventArgs(page, entry.Parameter, entry.SourcePageType, mode));
+                if (oldPage.NavigationCacheMode == NavigationCacheMode.Disabled)
+                {
+                    _cache.Remove(_current.SourcePageType);
+                }
                 if (mode == NavigationMode.New)
                 {
                     _current.Page = oldPage.NavigationCacheMode == NavigationCacheMode.Disabled ? null : oldPage;
