@@ -109,6 +109,7 @@ namespace PerfectTube.Tests
             MainPage.StaticPlayerFrame = null;
             typeof(PlayerPage).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerPage.Queues.Clear();
+            PlayerPage.IsShow = false;
             SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.NotRotated;
             App.SystemColor = Colors.White;
             YoutubeService.ClientId = null;
