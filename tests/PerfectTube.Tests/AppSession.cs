@@ -80,13 +80,13 @@ namespace PerfectTube.Tests
             await Until(() => App.User.IsLogined && App.User.UserId != null, "the user is signed in", 30000);
         }
 
-        public async Task RestartAsync(ApplicationExecutionState previousState = ApplicationExecutionState.Terminated)
+        public async Task RestartAsync(ApplicationExecutionState previousState = ApplicationExecutionState.Terminated, Uri protocol = null)
         {
             await ApplicationHost.SuspendAsync();
             ApplicationHost.Stop();
             ForgetProcessState();
             Application.Start(p => new App());
-            await ApplicationHost.LaunchAsync("", "App", previousState);
+            await (protocol == null ? ApplicationHost.LaunchAsync("", "App", previousState) : ApplicationHost.ActivateAsync(protocol));
             await Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens again");
         }
 
@@ -109,6 +109,7 @@ namespace PerfectTube.Tests
             MainPage.StaticPlayerFrame = null;
             typeof(PlayerPage).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerPage.Queues.Clear();
+            PlayerPage.IsShow = false;
             SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.NotRotated;
             App.SystemColor = Colors.White;
             YoutubeService.ClientId = null;

@@ -123,13 +123,22 @@ namespace PerfectTube.Tests
         }
 
         [Fact]
-        public async Task FeedDetailsListsTheTrendingFeed()
+        public async Task FeedDetailsListsTheTrendingFeedAndEveryPageOfSubscriptions()
         {
             using (var app = await AppSession.StartAsync())
             {
-                var expected = app.Server.State.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
+                var state = app.Server.State;
+                var expected = state.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
                 var page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
                 await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "the trending videos show");
+
+                state.Subscriptions.Add(new SubscriptionInfo { Id = "SBscience", ChannelId = "UCdS4nCe7yKq2mWx8vTb1hJp" });
+                var subscribed = state.Subscriptions.Select(s => s.ChannelId).ToList();
+                expected = state.Videos.Where(v => subscribed.Contains(v.ChannelId)).OrderByDescending(v => v.Published).Select(v => v.Title).ToList();
+                Assert.True(expected.Count > 4);
+                await app.SignInAsync();
+                page = await app.NavigateAsync<FeedDetailsPage>("/feed/subscriptions");
+                await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "every page of subscribed videos shows");
             }
         }
 
@@ -190,6 +199,24 @@ namespace PerfectTube.Tests
                 var science = await app.Ui(() => list.Items.Cast<GuideCategory>().First(c => c.Snippet.Title == "Science"));
                 await app.Call(page, "Category_OnTapped", new TextBlock { DataContext = science }, null);
                 await app.Until(() => app.Page<ChannelListPage>() is ChannelListPage p && Titles(F<ListView>(p, "ChannelListView")).OrderBy(t => t).SequenceEqual(new[] { "Daily Science", "Test User" }), "the category's channels show");
+            }
+        }
+
+        [Fact]
+        public async Task BackReturnsToCategoriesAndAnotherCategoryListsItsOwnChannels()
+        {
+            using (var app = await AppSession.StartAsync())
+            {
+                await app.NavigateAsync<ChannelCategoriesPage>();
+                foreach (var (category, channels) in new[] { ("Science", "Daily Science,Test User"), ("Music", "Green Valley Music") })
+                {
+                    await app.Until(() => app.Page<ChannelCategoriesPage>() is ChannelCategoriesPage p && F<ListView>(p, "CategoryListView").Items.Count == 3, "the categories show");
+                    var page = await app.Ui(() => app.Page<ChannelCategoriesPage>());
+                    var item = await app.Ui(() => F<ListView>(page, "CategoryListView").Items.Cast<GuideCategory>().First(c => c.Snippet.Title == category));
+                    await app.Call(page, "Category_OnTapped", new TextBlock { DataContext = item }, null);
+                    await app.Until(() => app.Page<ChannelListPage>() is ChannelListPage p && string.Join(",", Titles(F<ListView>(p, "ChannelListView")).OrderBy(t => t)) == channels, category + "'s channels show");
+                    Assert.True(await ApplicationHost.PressBackAsync());
+                }
             }
         }
 

@@ -203,6 +203,14 @@ namespace PerfectTube.Tests
                 await app.Ui(() => Media(page).Position = TimeSpan.FromSeconds(1.5));
                 await app.Call(page, "SubtitleTimer_Tick", null, null);
                 await app.Ui(() => Assert.Equal("Good morning everyone", Get<TextBlock>(page, "SubTextBlock").Text));
+                foreach (var index in new[] { 2, 1 })
+                {
+                    var before = await app.Ui(() => Get<object>(page, "currentSubtitle"));
+                    await app.Ui(() => combo.SelectedIndex = index);
+                    await app.Until(() => Get<object>(page, "currentSubtitle") != before, "the chosen track loads");
+                }
+                await app.Call(page, "SubtitleTimer_Tick", null, null);
+                await app.Ui(() => Assert.Equal("Good morning everyone", Get<TextBlock>(page, "SubTextBlock").Text));
                 await app.Ui(() =>
                 {
                     var fonts = (ComboBox)((StackPanel)((Flyout)Get<Button>(page, "ccbutton").Flyout).Content).Children[2];
@@ -313,10 +321,14 @@ namespace PerfectTube.Tests
                 });
                 await app.Call(page, "favorite_OnClick", null, null);
                 await app.Call(page, "watchlater_OnClick", null, null);
+                Func<string, bool> holds = id => app.Server.State.Playlists.First(p => p.Id == id).Items.Any(i => i.VideoId == Guitar);
                 foreach (var id in new[] { "PLtU5erQ9kU0Ve3yUwcZxz1ATrip01", "FLtU5erQ9kU0Ve3yUwcZxz1A", "WL" })
                 {
-                    await app.Until(() => app.Server.State.Playlists.First(p => p.Id == id).Items.Any(i => i.VideoId == Guitar), "the video is in " + id);
+                    await app.Until(() => holds(id), "the video is in " + id);
                 }
+                await app.Call(page, "favorite_OnClick", null, null);
+                await app.Until(() => !holds("FLtU5erQ9kU0Ve3yUwcZxz1A"), "a second tap removes the video from favourites");
+                Assert.True(holds("WL"));
             }
         }
 

@@ -226,7 +226,8 @@ namespace PerfectTube.Tests
             }))
             {
                 var color = Color.FromArgb(255, 229, 20, 0);
-                Assert.Equal(color, await app.Ui(() => ((SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"]).Color));
+                Func<Task<Color>> accent = () => app.Ui(() => ((SolidColorBrush)Application.Current.Resources["PhoneAccentBrush"]).Color);
+                Assert.Equal(color, await accent());
                 Assert.Equal(color, bar.BackgroundColor);
                 Assert.Equal(0, bar.OccludedRect.Height);
 
@@ -240,6 +241,19 @@ namespace PerfectTube.Tests
                 Assert.True(await app.Ui(() => MainPage.StaticMainFrame.CanGoBack));
                 await app.Ui(() => MainPage.StaticMainFrame.GoBack());
                 Assert.NotNull(await app.Ui(() => app.Page<HomePage>()));
+
+                await bar.ShowAsync();
+                await app.RestartAsync(protocol: new Uri("perfecttube:search=moon"));
+                await app.Until(() => app.Page<SearchPage>() != null, "the search link opens search");
+                Assert.Equal(color, await accent());
+                Assert.Equal(0, bar.OccludedRect.Height);
+
+                var settings = await app.NavigateAsync<SettingsPage>();
+                await app.Ui(() => ((ToggleSwitch)settings.FindName("SystemColorToggleSwitch")).IsOn = true);
+                await app.RestartAsync();
+                var system = Color.FromArgb(255, 0x1B, 0xA1, 0xE2);
+                Assert.Equal(system, await accent());
+                Assert.Equal(system, bar.BackgroundColor);
             }
         }
 
@@ -259,6 +273,7 @@ namespace PerfectTube.Tests
                 await app.RestartAsync();
                 await app.Until(() => values["SaveClientId"] as string == "99-changed.apps.googleusercontent.com", "the new client id is saved");
                 await app.Until(() => !App.User.IsLogined && !values.ContainsKey("LogInUserID"), "the user is signed out");
+                await app.Until(() => Items<MainPage.MyCommand>(Shell(), "MeListView").Select(c => c.Title).SequenceEqual(new[] { "sign in" }), "the Me menu offers sign in");
                 Assert.Equal("AIzaChangedKey", YoutubeService.ApiKey);
             }
         }
@@ -300,6 +315,19 @@ namespace PerfectTube.Tests
                 await app.Call(home, "Refresh_Click", null, new RoutedEventArgs());
                 await app.Until(() => Ids(home, "MainListView").Count == expected.Count && Ids(home, "MainListView")[0] == expected.Last(), "the refreshed list loads");
                 Assert.Equal(Trending(app.Server, region: "JP"), await app.Ui(() => Ids(home, "MainListView")));
+
+                foreach (var (name, code) in new[] { ("Worldwide (All)", "US"), ("Japan", "JP") })
+                {
+                    app.Server.State.Videos.Single(v => v.Id == Trending(app.Server, region: code).Last()).Views += 90000000;
+                    var settings = await app.NavigateAsync<SettingsPage>();
+                    await app.Ui(() =>
+                    {
+                        var box = (ComboBox)settings.FindName("RegionComboBox");
+                        box.SelectedItem = box.Items.Cast<RegionControler.CountryInfo>().First(i => i.Name == name);
+                        MainPage.StaticMainFrame.GoBack();
+                    });
+                    await app.Until(() => Ids(home, "MainListView").SequenceEqual(Trending(app.Server, region: code)), name + "'s trending reloads");
+                }
             }
         }
 
