@@ -258,9 +258,8 @@ namespace PerfectTube.Tests
             {
                 var page = await OpenAsync(app);
                 var comments = await app.Ui(() => Get<ObservableCollection<YComment.Comment>>(page, "comments"));
-                Assert.Equal(new[] { "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
-                await app.Call(page, "LoadComments");
-                Assert.Equal("Sam Frost", await app.Ui(() => comments.Last().Author));
+                await app.Until(() => comments.Count == 6, "the next comments load as the last one shows");
+                Assert.Equal(new[] { "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm", "Sam Frost" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
                 var item = await app.Ui(() => Get<ListView>(page, "CommentsListView").ContainerFromIndex(0).GetChildrenOfType<CommentItemControl>().First());
                 await app.Call(item, "Reply_OnTapped", null, Tap());
                 await app.Until(() => comments[0].Comments.Any(c => c.Message == "Thanks Anna"), "the replies load");

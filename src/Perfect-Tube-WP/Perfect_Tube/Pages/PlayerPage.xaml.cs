@@ -194,7 +194,7 @@ namespace PerfectTube.Pages
 
 
 
-            if (comments.Any() && (args == null || comments.Last() == args.NewValue))
+            if (comments.Any() && comments.Last() == args.NewValue)
             {
                 _loading = true;
                 await LoadComments();

@@ -123,8 +123,6 @@ namespace PerfectTube.Pages
             }
             _lastOffset = _scrollViewer.VerticalOffset;
             _lastDateTime = time;
-            if (_scrollViewer.VerticalOffset >= _scrollViewer.ScrollableHeight - 200)
-                LoadComments(sender, null);
 
         }
 
