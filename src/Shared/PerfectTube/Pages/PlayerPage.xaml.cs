@@ -345,7 +345,7 @@ namespace PerfectTube.Pages
             InformationGrid.Opacity = 0;
             Pivot.SelectedIndex = 0;
             MainPage.ClosePlayer();
-            Utils.RunDelay(0.5, () => { IsShow = TopGrid.Visibility == Visibility.Collapsed; });
+            Utils.RunDelay(0.5, () => { IsShow = false; });
             if (BottomAppBar != null)
                 _savedAppBar = BottomAppBar;
             BottomAppBar = null;
@@ -515,7 +515,6 @@ namespace PerfectTube.Pages
             if (BottomAppBar == null && _savedAppBar != null)
                 BottomAppBar = _savedAppBar;
             IsShow = true;
-            TopGrid.Visibility = Visibility.Collapsed;
             WatchTextBlock.Opacity = 1;
             CommentsTextBlock.Opacity = 1;
             SuggestedTextBlock.Opacity = 1;
