@@ -154,7 +154,6 @@ namespace PerfectTube.Pages
             ProgressRing.Visibility = Visibility.Collapsed;
 
             if (App.User.IsLogined)
-            try
             {
                 var service = await App.User.GetYouTubeService();
                 var api = service.Videos.GetRating(_video.Id);
@@ -174,7 +173,6 @@ namespace PerfectTube.Pages
                 _subscribeid = await ApiHelper.CheckChannelSubcribe(channelId);
                 _subscribe = !string.IsNullOrEmpty(_subscribeid);
             }
-            catch (Exception) { }
 
             ReloadLikeButtons();
 
