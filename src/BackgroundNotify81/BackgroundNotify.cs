@@ -15,7 +15,6 @@ namespace PerfectTube.BackgroundNotify81
     public sealed class BackgroundNotify : IBackgroundTask
     {
         private const string LastVideoKey = "NotifyLastVideoId";
-        private const int MaxToasts = 3;
 
         public async void Run(IBackgroundTaskInstance taskInstance)
         {
@@ -75,7 +74,7 @@ namespace PerfectTube.BackgroundNotify81
             settings[LastVideoKey] = newVideos[0].Key;
 
             var notifier = ToastNotificationManager.CreateToastNotifier();
-            foreach (var video in newVideos.Take(MaxToasts))
+            foreach (var video in newVideos)
             {
                 var xml = new XmlDocument();
                 xml.LoadXml("<toast launch=\"notify:" + SecurityElement.Escape(video.Key) + "\"><visual><binding template=\"ToastText02\"><text id=\"1\">Perfect Tube</text><text id=\"2\">" +

@@ -47,11 +47,6 @@ namespace PerfectTube.Controls
         private async void Subscribe_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             e.Handled = true;
-            if (!App.User.IsLogined)
-            {
-                MainPage.StaticMainFrame.Navigate(typeof(LoginPage));
-                return;
-            }
             var item = (Channel)DataContext;
             try
             {

@@ -56,8 +56,6 @@ namespace PerfectTube.MyApps
             var count = settings.ContainsKey("promote_count") ? (int)settings["promote_count"] : 0;
             count++;
             settings["promote_count"] = count;
-            if (RunToShow <= 0)
-                return;
 
             if ((RunToShow < 3) && (count % RunToShow == 0)
                 || (count % RunToShow == 2)

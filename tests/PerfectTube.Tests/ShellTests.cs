@@ -279,7 +279,7 @@ namespace PerfectTube.Tests
 
                 values["NotifyMe"] = 0;
                 await task.RunAsync();
-                Assert.Equal(SubscriptionFeed(app.Server).Take(3).Select(id => "notify:" + id), launches());
+                Assert.Equal(SubscriptionFeed(app.Server).Select(id => "notify:" + id), launches());
                 await task.RunAsync();
                 Assert.Equal(3, launches().Count);
             }

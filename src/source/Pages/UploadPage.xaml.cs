@@ -87,7 +87,6 @@ namespace PerfectTube.Pages
                 {
                 }
             }
-            files = files ?? new List<StorageFile>();
             var screenshots = await KnownFolders.CameraRoll.GetFilesAsync();
             foreach (StorageFile storageFile in screenshots)
             {

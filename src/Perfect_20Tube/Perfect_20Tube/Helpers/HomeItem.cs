@@ -29,7 +29,6 @@ namespace PerfectTube.Helpers
         static ObservableCollection<HomeItem> rs = new ObservableCollection<HomeItem>();
         private static string _activityNextToken = null;
         private static bool EndLoading = false;
-        private static bool _loading;
         public static async Task<ObservableCollection<HomeItem>> GetHome(bool refresh = true)
         {
             if (refresh)
@@ -38,9 +37,8 @@ namespace PerfectTube.Helpers
                 _activityNextToken = null;
                 EndLoading = false;
             }
-            if (EndLoading || (_loading && !refresh))
+            if (EndLoading)
                 return rs;
-            _loading = true;
 
             var result = await YouTube.HttpGetAsync((_activityNextToken == null ? "https://www.youtube.com/" : _activityNextToken), true);
             if (_activityNextToken != null)
@@ -72,7 +70,6 @@ namespace PerfectTube.Helpers
 
             
 
-            _loading = false;
             foreach (var item in doc.DocumentNode.Descendants().Where(item => item.GetAttributeValue("class", "") == "item-section"))
             {
                 try
