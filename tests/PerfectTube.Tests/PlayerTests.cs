@@ -77,6 +77,8 @@ namespace PerfectTube.Tests
                 await app.Until(() => Playing()?.Title == "How Rainbows Form", "the notified video plays");
                 await ApplicationHost.LaunchAsync("video:kC1pE8dLn6G", "kC1pE8dLn6G");
                 await app.Until(() => Playing()?.Title == "Quick Pasta Dinner" && PlayerPage.IsShow, "the pinned video plays");
+                await Task.Delay(1500);
+                await app.Ui(() => Assert.True(Playing().Title == "Quick Pasta Dinner" && MainPage.StaticPlayerFrame.Content == Player()));
             }
         }
 

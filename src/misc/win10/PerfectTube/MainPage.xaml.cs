@@ -80,7 +80,6 @@ namespace PerfectTube
         {
             this.InitializeComponent();
             _instance = this;
-            this.NavigationCacheMode = NavigationCacheMode.Required;
 
             this.navigationHelper = new NavigationHelper(this);
             this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
@@ -115,7 +114,6 @@ namespace PerfectTube
             AdsGrid.Visibility = App.IsFull() ? Visibility.Collapsed : Visibility.Visible;
 
             Window.Current.Activated += Current_Activated;
-            SizeChanged += MainPage_SizeChanged;
 
             LoadData();
             updateApiKey();
@@ -335,7 +333,6 @@ namespace PerfectTube
                 Utils.RunDelay(1, () =>
                 {
                     PlayerPage.Open(new YoutubeExplode.Models.Video() { Id = App.videoId });
-                    App.videoId = null;
                 });
             }
         }
