@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using MyToolkit.Controls.Html;
 using MyToolkit.Html;
-using PerfectTube.Pages;
 using Windows.System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
-using YoutubeExplode.Internal;
 
 namespace PerfectTube.Helpers
 {
@@ -30,16 +28,7 @@ namespace PerfectTube.Helpers
             }
             block.Tapped += async (sender, e) =>
             {
-                if (link.Contains("watch?v="))
-                {
-                    var id = link.SubstringAfter("watch?v=").Split('&', '#').First();
-                    PlayerPage.Open(new YoutubeExplode.Models.Video { Id = id });
-                }
-                else if (link.Contains("/channel/"))
-                {
-                    MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), link.SubstringAfter("/channel/").Split('/', '?').First());
-                }
-                else if (Uri.IsWellFormedUriString(link, UriKind.Absolute))
+                if (Uri.IsWellFormedUriString(link, UriKind.Absolute))
                 {
                     await Launcher.LaunchUriAsync(new Uri(link));
                 }

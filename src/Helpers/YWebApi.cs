@@ -12,8 +12,6 @@ namespace PerfectTube.Helpers.Componets
     {
         public static string trendingLink = "https://www.youtube.com/feed/trending";
 
-        public string NextPageToken { get; private set; }
-
         public async Task<List<Video>> load(string url, string categoryId = null)
         {
             var request = YoutubeService.GetVisitorYouTubeService().Videos.List("snippet,statistics,contentDetails");
@@ -22,9 +20,7 @@ namespace PerfectTube.Helpers.Componets
             request.Hl = RegionControler.GetCurrentLanguageCodeForGooogle();
             request.MaxResults = 25;
             request.VideoCategoryId = categoryId;
-            request.PageToken = NextPageToken;
             var response = await request.ExecuteAsync();
-            NextPageToken = response.NextPageToken;
             return response.Items.Select(ToVideo).ToList();
         }
 

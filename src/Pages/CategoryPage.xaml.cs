@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using PerfectTube.Common;
 using PerfectTube.Helpers.Componets;
@@ -20,7 +19,6 @@ namespace PerfectTube.Pages
         private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
         private readonly ObservableCollection<Video> videos = new ObservableCollection<Video>();
         private YWebApi api;
-        private bool _loading;
 
         public CategoryPage()
         {
@@ -57,7 +55,6 @@ namespace PerfectTube.Pages
 
         private async Task LoadVideos()
         {
-            _loading = true;
             ProgressRing.IsActive = true;
             ProgressRing.Visibility = Visibility.Visible;
             try
@@ -72,15 +69,6 @@ namespace PerfectTube.Pages
             }
             ProgressRing.IsActive = false;
             ProgressRing.Visibility = Visibility.Collapsed;
-            _loading = false;
-        }
-
-        private async void VideoItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
-        {
-            if (!_loading && api != null && api.NextPageToken != null && videos.Any() && videos.Last() == args.NewValue)
-            {
-                await LoadVideos();
-            }
         }
 
         private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)

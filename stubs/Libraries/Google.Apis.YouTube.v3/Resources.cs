@@ -494,9 +494,6 @@ namespace Google.Apis.YouTube.v3
             [RequestParameter("maxResults", RequestParameterType.Query)]
             public virtual long? MaxResults { get; set; }
 
-            [RequestParameter("pageToken", RequestParameterType.Query)]
-            public virtual string PageToken { get; set; }
-
             public enum ChartEnum
             {
                 [StringValue("mostPopular")] MostPopular
