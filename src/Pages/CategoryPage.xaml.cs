@@ -73,11 +73,7 @@ namespace PerfectTube.Pages
 
         private void VideoItem_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            var video = ((FrameworkElement)sender).DataContext as Video;
-            if (video != null)
-            {
-                PlayerPage.Open(video);
-            }
+            PlayerPage.Open((Video)((FrameworkElement)sender).DataContext);
         }
     }
 }
