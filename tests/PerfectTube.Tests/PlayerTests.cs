@@ -7,7 +7,6 @@ using Microsoft.PlayerFramework;
 using PerfectTube.Controls;
 using PerfectTube.Helpers;
 using PerfectTube.Pages;
-using PerfectTube.Paths;
 using Windows.Devices.Sensors;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -54,6 +53,11 @@ namespace PerfectTube.Tests
         private static T Get<T>(object page, string name)
         {
             return AppSession.Field<T>(page, name);
+        }
+
+        private static string Shown(PlayerPage page, string icon)
+        {
+            return ((TextBlock)Get<UserControl>(page, icon).Content).Text;
         }
 
         private static TappedRoutedEventArgs Tap()
@@ -129,9 +133,9 @@ namespace PerfectTube.Tests
                 var media = Media(page);
                 await app.Ui(() => Assert.True(media.IsFullScreen));
                 await app.Call(page, "IconFull_OnTapped", null, Tap());
-                await app.Ui(() => Assert.False(media.IsFullScreen || Get<FullIcon>(page, "IconFull").IsOn));
+                await app.Ui(() => Assert.True(!media.IsFullScreen && Shown(page, "IconFull") == "full screen"));
                 await app.Call(page, "IconFull_OnTapped", null, Tap());
-                await app.Ui(() => Assert.True(media.IsFullScreen && Get<FullIcon>(page, "IconFull").IsOn));
+                await app.Ui(() => Assert.True(media.IsFullScreen && Shown(page, "IconFull") == "exit full screen"));
                 await app.Call(page, "Playpause_OnTapped", null, Tap());
                 await app.Ui(() => Assert.Equal(MediaElementState.Paused, media.CurrentState));
                 await app.Call(page, "Playpause_OnTapped", null, Tap());
@@ -165,7 +169,7 @@ namespace PerfectTube.Tests
                 await app.Call(page, "AutoRotationTapped", null, Tap());
                 var settings = ApplicationData.Current.LocalSettings.Values;
                 Assert.True((bool)settings["repeatone"] && (bool)settings["AutoRotation"]);
-                await app.Ui(() => Assert.True(Get<RepeatIcon>(page, "IconRepeat").IsOn));
+                await app.Ui(() => Assert.Equal("repeat one", Shown(page, "IconRepeat")));
                 await app.Call(page, "OrientationTimerOnTick", null, null);
                 await app.Ui(() => Assert.False(media.IsFullScreen));
                 SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.Rotated90DegreesCounterclockwise;
@@ -228,7 +232,7 @@ namespace PerfectTube.Tests
                 await app.SignInAsync();
                 await app.Call(page, "Like", null, null);
                 await app.Until(() => Get<bool>(page, "_liked"), "the video is liked");
-                await app.Ui(() => Assert.True(Get<LikeIcon>(page, "IconLike").IsOn && Playing().Statistics.LikeCount == 4211));
+                await app.Ui(() => Assert.True(Shown(page, "IconLike") == "liked" && Playing().Statistics.LikeCount == 4211));
                 Assert.Equal("like", app.Server.State.Ratings[Guitar]);
                 await app.Call(page, "Dislike", null, null);
                 await app.Until(() => Get<bool>(page, "_disLiked") && !Get<bool>(page, "_liked"), "the video is disliked");

@@ -16,11 +16,8 @@ namespace PerfectTube.Paths
             SetState(false);
         }
 
-        public bool IsOn { get; private set; }
-
         protected void SetState(bool value)
         {
-            IsOn = value;
             _glyph.Text = value ? _on : _off;
         }
     }
