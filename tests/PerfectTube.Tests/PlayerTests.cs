@@ -7,7 +7,6 @@ using Microsoft.PlayerFramework;
 using PerfectTube.Controls;
 using PerfectTube.Helpers;
 using PerfectTube.Pages;
-using PerfectTube.Paths;
 using Windows.Devices.Sensors;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -56,6 +55,11 @@ namespace PerfectTube.Tests
             return AppSession.Field<T>(page, name);
         }
 
+        private static string Shown(PlayerPage page, string icon)
+        {
+            return ((TextBlock)Get<UserControl>(page, icon).Content).Text;
+        }
+
         private static TappedRoutedEventArgs Tap()
         {
             return new TappedRoutedEventArgs();
@@ -77,6 +81,8 @@ namespace PerfectTube.Tests
                 await app.Until(() => Playing()?.Title == "How Rainbows Form", "the notified video plays");
                 await ApplicationHost.LaunchAsync("video:kC1pE8dLn6G", "kC1pE8dLn6G");
                 await app.Until(() => Playing()?.Title == "Quick Pasta Dinner" && PlayerPage.IsShow, "the pinned video plays");
+                await Task.Delay(1500);
+                await app.Ui(() => Assert.True(Playing().Title == "Quick Pasta Dinner" && MainPage.StaticPlayerFrame.Content == Player()));
             }
         }
 
@@ -127,9 +133,9 @@ namespace PerfectTube.Tests
                 var media = Media(page);
                 await app.Ui(() => Assert.True(media.IsFullScreen));
                 await app.Call(page, "IconFull_OnTapped", null, Tap());
-                await app.Ui(() => Assert.False(media.IsFullScreen || Get<FullIcon>(page, "IconFull").IsOn));
+                await app.Ui(() => Assert.True(!media.IsFullScreen && Shown(page, "IconFull") == "full screen"));
                 await app.Call(page, "IconFull_OnTapped", null, Tap());
-                await app.Ui(() => Assert.True(media.IsFullScreen && Get<FullIcon>(page, "IconFull").IsOn));
+                await app.Ui(() => Assert.True(media.IsFullScreen && Shown(page, "IconFull") == "exit full screen"));
                 await app.Call(page, "Playpause_OnTapped", null, Tap());
                 await app.Ui(() =>
                 {
@@ -163,7 +169,7 @@ namespace PerfectTube.Tests
                 await app.Call(page, "AutoRotationTapped", null, Tap());
                 var settings = ApplicationData.Current.LocalSettings.Values;
                 Assert.True((bool)settings["repeatone"] && (bool)settings["AutoRotation"]);
-                await app.Ui(() => Assert.True(Get<RepeatIcon>(page, "IconRepeat").IsOn));
+                await app.Ui(() => Assert.Equal("repeat one", Shown(page, "IconRepeat")));
                 await app.Call(page, "OrientationTimerOnTick", null, null);
                 await app.Ui(() => Assert.False(media.IsFullScreen));
                 SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.Rotated90DegreesCounterclockwise;
@@ -234,7 +240,7 @@ namespace PerfectTube.Tests
                 await app.SignInAsync();
                 await app.Call(page, "Like", null, null);
                 await app.Until(() => Get<bool>(page, "_liked"), "the video is liked");
-                await app.Ui(() => Assert.True(Get<LikeIcon>(page, "IconLike").IsOn && Playing().Statistics.LikeCount == 4211));
+                await app.Ui(() => Assert.True(Shown(page, "IconLike") == "liked" && Playing().Statistics.LikeCount == 4211));
                 Assert.Equal("like", app.Server.State.Ratings[Guitar]);
                 await app.Call(page, "Dislike", null, null);
                 await app.Until(() => Get<bool>(page, "_disLiked") && !Get<bool>(page, "_liked"), "the video is disliked");
@@ -266,9 +272,8 @@ namespace PerfectTube.Tests
             {
                 var page = await OpenAsync(app);
                 var comments = await app.Ui(() => Get<ObservableCollection<YComment.Comment>>(page, "comments"));
-                Assert.Equal(new[] { "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
-                await app.Call(page, "LoadComments");
-                Assert.Equal("Sam Frost", await app.Ui(() => comments.Last().Author));
+                await app.Until(() => comments.Count == 6, "the next comments load as the last one shows");
+                Assert.Equal(new[] { "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm", "Sam Frost" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
                 var item = await app.Ui(() => Get<ListView>(page, "CommentsListView").ContainerFromIndex(0).GetChildrenOfType<CommentItemControl>().First());
                 await app.Call(item, "Reply_OnTapped", null, Tap());
                 await app.Until(() => comments[0].Comments.Any(c => c.Message == "Thanks Anna"), "the replies load");
