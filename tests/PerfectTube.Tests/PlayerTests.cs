@@ -284,8 +284,8 @@ namespace PerfectTube.Tests
                     Get<ListView>(ContentDialog.Current.Content, "MainListView").SelectedIndex = 1;
                     ContentDialog.Current.PressPrimary();
                 });
-                await app.Until(() => comments.Count == 5 && comments[0].Author == "Sam Frost", "the newest comments load");
-                Assert.Equal(new[] { "Sam Frost", "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
+                await app.Until(() => comments.Count == 6 && comments[0].Author == "Sam Frost", "the newest comments load");
+                Assert.Equal(new[] { "Sam Frost", "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
             }
         }
 
