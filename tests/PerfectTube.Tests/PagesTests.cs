@@ -97,8 +97,9 @@ namespace PerfectTube.Tests
         {
             using (var app = await AppSession.StartAsync())
             {
-                var page = await app.NavigateAsync<SettingsPage>();
                 var values = ApplicationData.Current.LocalSettings.Values;
+                await app.Until(() => values.ContainsKey("Region"), "the region is found from the network at start");
+                var page = await app.NavigateAsync<SettingsPage>();
                 await app.Ui(() => PlayerPage.Open(new Video { Id = "dS1rB5aHk3D" }));
                 var player = AppSession.Field<MediaPlayer>(AppSession.Field<PlayerPage>(typeof(PlayerPage), "_instance"), "MediaElement");
                 await app.Until(() => player.Source?.ToString().Contains("itag=133&") == true, "the video plays in 240p");
