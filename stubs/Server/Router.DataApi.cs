@@ -557,7 +557,7 @@ namespace PerfectTube.Stubs.Server
             {
                 Id = _c.NewId("", 11), Title = (string)snippet?["title"] ?? "Untitled", Description = (string)snippet?["description"] ?? "", ChannelId = up.User,
                 CategoryId = (string)snippet?["categoryId"] ?? "22", Published = Now, Duration = 60, Privacy = (string)up.Meta?["status"]?["privacyStatus"] ?? "public",
-                Tags = (snippet?["tags"] as JsonArray)?.Select(t => (string)t).ToList() ?? new List<string>(), Itags = new List<int> { 18 },
+                Tags = (snippet?["tags"] as JsonArray)?.Select(t => (string)t).ToList() ?? new List<string>(), Itags = new List<int> { 18, 160, 133, 140 },
             };
             _c.Videos.Add(v);
             r.Query["part"] = "snippet,status,contentDetails,statistics";
