@@ -185,11 +185,14 @@ namespace PerfectTube.Tests
             {
                 var page = await OpenAsync(app);
                 var quality360 = await app.Ui(() => Get<StackPanel>(page, "QualityStackPanel").Children[3]);
+                await app.Ui(() => Media(page).Position = TimeSpan.FromSeconds(60));
                 await app.Call(page, "Quality_OnTapped", quality360, Tap());
                 await app.Ui(() => Assert.Contains("itag=18", Media(page).Source.ToString()));
+                await app.Until(() => Media(page).CurrentState == MediaElementState.Playing && Media(page).Position >= TimeSpan.FromSeconds(60), "the new stream goes on at 60 s");
                 Assert.Equal(1, ApplicationData.Current.LocalSettings.Values["VideoQuality"]);
-                await OpenAsync(app, "dS1rB5aHk3D");
-                await app.Ui(() => Assert.Contains("itag=18", Media(page).Source.ToString()));
+                await app.Ui(() => PlayerPage.Open(new Video { Id = "dS1rB5aHk3D" }));
+                await app.Until(() => Media(page).Source.ToString().Contains("id=dS1rB5aHk3D") && Media(page).CurrentState == MediaElementState.Playing, "the next video plays");
+                await app.Ui(() => Assert.True(Media(page).Source.ToString().Contains("itag=18") && Media(page).Position < TimeSpan.FromSeconds(30)));
             }
         }
 

@@ -390,13 +390,15 @@ namespace PerfectTube.Tests
             {
                 await app.Until(() => app.Page<HomePage>() != null, "home opens");
                 var home = await app.Ui(() => app.Page<HomePage>());
+                await app.Call(home, "TipMenu_OnClick", null, new RoutedEventArgs());
+                Assert.NotNull(await app.Ui(() => app.Page<TipsPage>()));
+                Assert.True(await ApplicationHost.PressBackAsync());
+                Assert.NotNull(await app.Ui(() => app.Page<HomePage>()));
                 await app.Call(home, "Settings_OnClick", null, new RoutedEventArgs());
                 Assert.NotNull(await app.Ui(() => app.Page<SettingsPage>()));
                 await app.Call(home, "MoreApps_OnClick", null, new RoutedEventArgs());
                 await app.Until(() => app.Page<AppListPage>() != null && Items<MoreApps.AppInfo>(app.Page<AppListPage>(), "AppListView").Count > 0, "the app list loads");
                 Assert.Equal(app.Server.State.Apps.Select(a => a["Name"]), await app.Ui(() => Items<MoreApps.AppInfo>(app.Page<AppListPage>(), "AppListView").Select(a => a.Name)));
-                await app.Call(home, "TipMenu_OnClick", null, new RoutedEventArgs());
-                Assert.NotNull(await app.Ui(() => app.Page<TipsPage>()));
                 await app.Call(home, "AboutMenu_OnClick", null, new RoutedEventArgs());
                 Assert.NotNull(await app.Ui(() => app.Page<About>()));
             }

@@ -258,7 +258,7 @@ namespace Microsoft.PlayerFramework
             BufferingProgress = 0;
             DownloadProgress = 0;
             Duration = TimeSpan.Zero;
-            Position = StartupPosition ?? TimeSpan.Zero;
+            Position = TimeSpan.Zero;
             if (!hasMedia)
             {
                 SetState(MediaElementState.Closed);
@@ -280,6 +280,8 @@ namespace Microsoft.PlayerFramework
                     return;
                 }
                 Duration = t.Result.Duration;
+                Position = StartupPosition ?? TimeSpan.Zero;
+                StartupPosition = null;
                 BufferingProgress = 1;
                 DownloadProgress = 1;
                 BufferingProgressChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
