@@ -280,8 +280,11 @@ namespace Microsoft.PlayerFramework
                     return;
                 }
                 Duration = t.Result.Duration;
-                Position = StartupPosition ?? TimeSpan.Zero;
-                StartupPosition = null;
+                if (StartupPosition.HasValue)
+                {
+                    Position = StartupPosition.Value;
+                    StartupPosition = null;
+                }
                 BufferingProgress = 1;
                 DownloadProgress = 1;
                 BufferingProgressChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
