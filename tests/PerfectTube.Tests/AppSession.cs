@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -115,6 +117,33 @@ namespace PerfectTube.Tests
             YoutubeService.ClientId = null;
             YoutubeService.ClientSecret = null;
             YoutubeService.ApiKey = null;
+        }
+
+        public IDisposable Offline()
+        {
+            var proxy = HttpClient.DefaultProxy;
+            var webProxy = WebRequest.DefaultWebProxy;
+            HttpClient.DefaultProxy = WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            return new Undo(() =>
+            {
+                HttpClient.DefaultProxy = proxy;
+                WebRequest.DefaultWebProxy = webProxy;
+            });
+        }
+
+        private sealed class Undo : IDisposable
+        {
+            private readonly Action _undo;
+
+            public Undo(Action undo)
+            {
+                _undo = undo;
+            }
+
+            public void Dispose()
+            {
+                _undo();
+            }
         }
 
         public Task<T> Ui<T>(Func<T> action)
