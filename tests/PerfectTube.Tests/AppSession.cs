@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -35,6 +36,8 @@ namespace PerfectTube.Tests
 
         public StandInServer Server { get; }
 
+        public List<Exception> Crashes { get; } = new List<Exception>();
+
         public static async Task<AppSession> StartAsync(string arguments = "", Action<IPropertySet> settings = null)
         {
             var root = Path.Combine(Path.GetTempPath(), "PerfectTubeTests", Guid.NewGuid().ToString("N"));
@@ -50,6 +53,7 @@ namespace PerfectTube.Tests
                 settings?.Invoke(values);
                 Application.Start(p => new App());
                 await ApplicationHost.LaunchAsync(arguments);
+                Application.Current.UnhandledException += (sender, e) => session.Crashes.Add(e.Exception);
                 await session.Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens");
                 return session;
             }
@@ -89,6 +93,7 @@ namespace PerfectTube.Tests
             ForgetProcessState();
             Application.Start(p => new App());
             await (protocol == null ? ApplicationHost.LaunchAsync("", "App", previousState) : ApplicationHost.ActivateAsync(protocol));
+            Application.Current.UnhandledException += (sender, e) => Crashes.Add(e.Exception);
             await Until(() => MainPage.StaticMainFrame?.Content != null, "the main page opens again");
         }
 
