@@ -18,7 +18,7 @@ namespace Example
         {
             using (var server = StandInServer.Start())
             {
-                ApplicationData.Current.LocalSettings.Values["ApiServer"] = server.BaseUrl;
+                ApplicationData.Current.LocalSettings.Values["ApiServer"] = "https://apps.example";
                 Application.Start(p => new App());
                 if (args.Length > 1 && args[0] == "--protocol")
                 {

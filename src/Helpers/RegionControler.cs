@@ -528,7 +528,7 @@ namespace PerfectTube.Helpers
         {
             var code = RegionControler.GetCurrentLanguageCode();
 
-            if (code.ToLower().Contains("be"))
+            if (code.ToLower().Split('-')[0] == "be")
             {
                 return "en-US";
             }
@@ -549,7 +549,7 @@ namespace PerfectTube.Helpers
             catch (Exception) {
 
             }
-            return "en_US";
+            return "en-US";
         }
 
         public static void SetCurrentLanguageCode(string code)
@@ -577,7 +577,7 @@ namespace PerfectTube.Helpers
             {
                 if (NetworkInterface.GetIsNetworkAvailable())
                 {
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     try
                     {
                         var temp = JsonConvert.DeserializeObject<IpInfo>(await client.GetStringAsync(new Uri("http://ipinfo.io/json")));

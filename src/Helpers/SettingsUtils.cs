@@ -15,7 +15,7 @@ namespace PerfectTube.Helpers
         internal static async Task<bool> SaveSetting(string key, object value)
         {
             if (!SaveSemaphore.WaitOne(2000))
-                return true;
+                return false;
             try
             {
                 MemoryStream memoryStream = new MemoryStream();

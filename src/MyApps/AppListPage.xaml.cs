@@ -46,9 +46,9 @@ namespace PerfectTube.MyApps
             {
                 var settings = ApplicationData.Current.LocalSettings.Values;
                 var language = settings.ContainsKey("language") ? (string)settings["language"] : "en-US";
-                var content = await new HttpClient().GetStringAsync(language.Contains("vi")
+                var content = await new HttpClient().GetStringAsync((language.Contains("vi")
                     ? "http://apps.example/applist.vi.json?rnd="
-                    : "http://apps.example/applist.json?rnd=" + new Random().Next(100));
+                    : "http://apps.example/applist.json?rnd=") + new Random().Next(100));
                 foreach (var app in JsonConvert.DeserializeObject<MoreApps.AppInfo[]>(content))
                 {
                     apps.Add(app);

@@ -69,7 +69,7 @@ namespace PerfectTube.MyApps
                 return;
             
 
-            var http = new HttpClient();
+            using var http = new HttpClient();
             var language = settings.ContainsKey("language") ? (string) settings["language"] : "en-US";
             string content;
 
@@ -79,11 +79,18 @@ namespace PerfectTube.MyApps
             }
             else
             {
-                content =
-                    await http.GetStringAsync(
-                    language.Contains("vi") ?
-                        new Uri("http://apps.example/applist.vi.json?rnd=") :
-                        new Uri("http://apps.example/applist.json?rnd=" + new Random().Next(100)));
+                try
+                {
+                    content =
+                        await http.GetStringAsync(
+                        language.Contains("vi") ?
+                            new Uri("http://apps.example/applist.vi.json?rnd=" + new Random().Next(100)) :
+                            new Uri("http://apps.example/applist.json?rnd=" + new Random().Next(100)));
+                }
+                catch (Exception)
+                {
+                    content = null;
+                }
             }
 
             if (string.IsNullOrEmpty(content))

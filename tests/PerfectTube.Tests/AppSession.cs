@@ -49,7 +49,7 @@ namespace PerfectTube.Tests
             try
             {
                 var values = ApplicationData.Current.LocalSettings.Values;
-                values["ApiServer"] = session.Server.BaseUrl;
+                values["ApiServer"] = "https://apps.example";
                 settings?.Invoke(values);
                 Application.Start(p => new App());
                 await ApplicationHost.LaunchAsync(arguments);

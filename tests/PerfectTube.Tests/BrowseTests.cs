@@ -312,6 +312,13 @@ namespace PerfectTube.Tests
                 await app.Until(() => (promote.DataContext as MoreApps.AppInfo)?.Name == "Perfect Music" && promote.Visibility == Visibility.Visible, "the promotion shows");
                 await app.Call(promote, "AppShow_Tapped", null, null);
                 Assert.Equal(store, Launcher.Launched.Last().OriginalString);
+                using (app.Offline())
+                {
+                    var offline = await app.Ui(() => new PromoteControl());
+                    await app.Call(offline, "Show");
+                    await app.Until(() => (offline.DataContext as MoreApps.AppInfo)?.Name == "Perfect Music", "offline the promotion comes from the bundled list");
+                }
+                Assert.Empty(app.Crashes);
 
                 var page = await app.NavigateAsync<AppListPage>();
                 await app.Until(() => F<ListView>(page, "AppListView").Items.Count == 1, "the app list shows");

@@ -172,6 +172,27 @@ namespace PerfectTube.Tests
                 var uploads = await app.NavigateAsync<PlaylistDetailsPage>(App.User.UploadsPlaylistId);
                 var list = AppSession.Field<ListView>(uploads, "MainListView");
                 await app.Until(() => list.Items.Cast<Video>().Any(v => v.Id == video.Id), "the upload is listed in uploads");
+
+                var library = KnownFolders.VideosLibrary.Path;
+                Directory.Delete(library, true);
+                File.WriteAllText(library, "");
+                File.WriteAllBytes(Path.Combine(KnownFolders.CameraRoll.Path, "lake.mp4"), new byte[4000]);
+                page = await app.NavigateAsync<UploadPage>();
+                playlists = AppSession.Field<ComboBox>(page, "AddPlaylistComboBox");
+                await app.Until(() => playlists.Items.Count > 0, "with the library unreadable the camera roll's video is offered");
+                await app.Ui(() =>
+                {
+                    AppSession.Field<ComboBox>(page, "FilesComboBox").SelectedIndex = 0;
+                    playlists.SelectedItem = playlists.Items.Cast<Google.Apis.YouTube.v3.Data.Playlist>().First(p => p.Snippet.Title == "Road Trip Songs");
+                });
+                lock (app.Server.State)
+                {
+                    app.Server.State.Playlists.RemoveAll(p => p.Title == "Road Trip Songs");
+                }
+                await app.Call(page, "Upload_OnClick", null, null);
+                await app.Until(() => app.Page<PlaylistDetailsPage>() != null && MessageDialog.Shown.Any(d => d.Title == "ERROR"), "a failed playlist add is told and the page goes back");
+                Assert.Contains(app.Server.State.Videos, v => v.Title == "lake");
+                Assert.Empty(app.Crashes);
             }
         }
 

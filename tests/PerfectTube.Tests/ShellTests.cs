@@ -143,14 +143,25 @@ namespace PerfectTube.Tests
                 Assert.False(App.User.IsLogined);
                 Assert.Equal("sign in", await app.Ui(() => Items<MainPage.MyCommand>(Shell(), "MeListView")[0].Title));
                 Assert.False(ApplicationData.Current.LocalSettings.Values.ContainsKey("LogInUserID"));
+                await app.Ui(() => App.User.InitialiseUser());
+                Assert.False(App.User.IsLogined);
             }
         }
 
         [Fact]
         public async Task SignInStoresServerUserAndRefreshesExpiredToken()
         {
-            using (var app = await AppSession.StartSignedInAsync())
+            using (var app = await AppSession.StartAsync())
             {
+                var codes = AppSession.Field<Dictionary<string, string>>(app.Server.State, "Codes");
+                await app.Until(() => ApplicationData.Current.LocalSettings.Values["SaveClientId"] != null, "the app has its api keys");
+                await app.Ui(() => MainPage.StaticMainFrame.Navigate(typeof(LoginPage)));
+                await app.Until(() => codes.Count == 1, "the sign-in page shows a code");
+                lock (app.Server.State)
+                {
+                    codes.Clear();
+                }
+                await app.Until(() => App.User.IsLogined && App.User.UserId != null, "a rejected code leads to a new sign-in that succeeds", 30000);
                 var user = App.User;
                 var channel = app.Server.State.User.ChannelId;
                 Assert.Equal("Test User", user.Username);

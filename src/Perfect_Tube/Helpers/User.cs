@@ -180,6 +180,10 @@ namespace PerfectTube.Helpers
 
             ApplicationData.Current.LocalSettings.Values.Remove("LogInRefreshTokenKey");
 
+            this._userId = null;
+            this._tokenResponse = null;
+            this._refreshToken = null;
+
             this._isLogined = false;
 
             this._initialised = false;

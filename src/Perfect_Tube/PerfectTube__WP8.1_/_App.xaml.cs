@@ -60,7 +60,7 @@ namespace PerfectTube {
             }
         }
 
-        protected override void OnActivated(IActivatedEventArgs args) {
+        protected override async void OnActivated(IActivatedEventArgs args) {
 
             if (args.Kind == ActivationKind.Protocol) {
                 var protocolEvent = args as ProtocolActivatedEventArgs;
@@ -70,7 +70,7 @@ namespace PerfectTube {
                 }
                 // Navigate to page
                 var rootFrame = CreateRootFrame();
-                RestoreStatus(args.PreviousExecutionState);
+                await RestoreStatus(args.PreviousExecutionState);
                 if (rootFrame.Content == null && !rootFrame.Navigate(typeof(MainPage))) {
                     throw new Exception("Failed to create initial page");
                 }
@@ -97,7 +97,7 @@ namespace PerfectTube {
             return rootFrame;
         }
 
-        protected override void OnLaunched(LaunchActivatedEventArgs e) {
+        protected override async void OnLaunched(LaunchActivatedEventArgs e) {
             if (e.Arguments != null &&
                 e.Arguments.StartsWith("video:")) {
                 if (MainPage.StaticMainFrame != null) {
@@ -129,7 +129,7 @@ namespace PerfectTube {
             if (!InternetAvailable) OfflineMode = true;
 
             var rootFrame = CreateRootFrame();
-            RestoreStatus(e.PreviousExecutionState);
+            await RestoreStatus(e.PreviousExecutionState);
 
             if (rootFrame.Content is MainPage) {
                 Window.Current.Activate();
@@ -143,7 +143,7 @@ namespace PerfectTube {
             Window.Current.Activated += Current_Activated;
         }
 
-        private async void RestoreStatus(ApplicationExecutionState previousExecutionState) {
+        private async Task RestoreStatus(ApplicationExecutionState previousExecutionState) {
             // Restore the saved session state only when appropriate
             if (previousExecutionState == ApplicationExecutionState.Terminated) {
                 try {

@@ -85,6 +85,7 @@ namespace PerfectTube.Pages
                 }
                 catch
                 {
+                    files = new List<StorageFile>();
                 }
             }
             var screenshots = await KnownFolders.CameraRoll.GetFilesAsync();
@@ -265,6 +266,9 @@ namespace PerfectTube.Pages
             }
             catch (Exception exception)
             {
+                var messageDialog = new MessageDialog("An error prevented the upload from completing " + exception, "ERROR");
+                messageDialog.Commands.Add(new UICommand("OK"));
+                messageDialog.ShowAsync();
                 ButtonsGrid.Opacity = 1;
                 ButtonsGrid.IsHitTestVisible = true;
                 UploadingGrid.Visibility = Visibility.Collapsed;
@@ -306,7 +310,14 @@ namespace PerfectTube.Pages
                     newPlaylistItem.Snippet.ResourceId = new ResourceId();
                     newPlaylistItem.Snippet.ResourceId.Kind = "youtube#video";
                     newPlaylistItem.Snippet.ResourceId.VideoId = video.Id;
-                    await youTubeService.PlaylistItems.Insert(newPlaylistItem, "snippet").ExecuteAsync();
+                    try
+                    {
+                        await youTubeService.PlaylistItems.Insert(newPlaylistItem, "snippet").ExecuteAsync();
+                    }
+                    catch (Exception exception)
+                    {
+                        await new MessageDialog("An error prevented the video from being added to the playlist " + exception.Message, "ERROR").ShowAsync();
+                    }
                 }
                 var messageDialog = new MessageDialog("Upload successfully", "DONE");
                 messageDialog.Commands.Add(new UICommand("OK", command =>

@@ -62,6 +62,8 @@ namespace PerfectTube.Pages
 
                         MyWebView.Opacity = 0;
 
+                        timer.Stop();
+
                         var cred = await YoutubeService.RequestAccessToken(code);
 
                         GETCODEOK = true;
@@ -75,7 +77,13 @@ namespace PerfectTube.Pages
                 }
                 catch (Exception)
                 {
-
+                    if (!GETCODEOK)
+                    {
+                        MyWebView.Opacity = 1;
+                        MyWebView.Navigate(YoutubeService.CreateGoogleLoginUri());
+                        timer.Start();
+                        return;
+                    }
                 }
 
                 if (!GETCODEOK)
@@ -91,8 +99,11 @@ namespace PerfectTube.Pages
 
                             MyWebView.Opacity = 0;
 
+                            timer.Stop();
+
                             var cred = await YoutubeService.RequestAccessToken(a);
 
+                            GETCODEOK = true;
 
                             Frame.GoBack();
 
@@ -107,6 +118,8 @@ namespace PerfectTube.Pages
                             a = a.Substring(a.LastIndexOf("[") + 2);
                             a = a.Substring(0, a.IndexOf("\""));
 
+                            timer.Stop();
+
                             var cred = await YoutubeService.RequestAccessToken(a);
 
                             GETCODEOK = true;
@@ -117,7 +130,15 @@ namespace PerfectTube.Pages
                         }
 
                     }
-                    catch(Exception) { }
+                    catch(Exception)
+                    {
+                        if (!GETCODEOK)
+                        {
+                            MyWebView.Opacity = 1;
+                            MyWebView.Navigate(YoutubeService.CreateGoogleLoginUri());
+                            timer.Start();
+                        }
+                    }
                 }
 
                 script = null;

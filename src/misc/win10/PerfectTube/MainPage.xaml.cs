@@ -125,7 +125,7 @@ namespace PerfectTube
             try
             {
                 var httpClient = new HttpClient();
-                var apiServer = ApplicationData.Current.LocalSettings.Values["ApiServer"] as string ?? "http://203.0.113.10";
+                var apiServer = ApplicationData.Current.LocalSettings.Values["ApiServer"] as string ?? "https://203.0.113.10";
                 var content = await httpClient.GetStringAsync(new Uri(apiServer.TrimEnd('/') + "/tube/api.txt"));
                 var bytes = Convert.FromBase64String(content.Substring(1));
                 var decodedString = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);

@@ -112,7 +112,7 @@ namespace PerfectTube.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, string language)
         {
-            return (int)value == 1; 
+            return (double)value == 1d; 
         }
     }
 
@@ -154,7 +154,7 @@ namespace PerfectTube.Converters
         {
             if (value == null)
             {
-                return 1;
+                return 1d;
             }
 
             if (value is ICollection)
@@ -176,7 +176,7 @@ namespace PerfectTube.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, string language)
         {
-            return (Visibility)value != Visibility.Visible; 
+            return (double)value != 1d; 
         }
     }
 }
