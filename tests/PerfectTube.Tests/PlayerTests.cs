@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -209,6 +210,11 @@ namespace PerfectTube.Tests
                     Assert.Equal(1, combo.SelectedIndex);
                 });
                 await app.Until(() => Get<object>(page, "currentSubtitle") != null, "the track loads");
+                var folder = Path.Combine(ApplicationData.Current.LocalFolder.Path, "Subtitles");
+                Assert.Equal(folder, Path.GetDirectoryName(Get<Models.Subtitle>(page, "currentSubtitle").LocalPath));
+                File.WriteAllText(Path.Combine(folder, "lake.ass"), "[Events]\nFormat: Layer, Start, End, Style, Text\nDialogue: 0,0:00:01.00,0:00:03.00,Default,Hello, lake\n");
+                await Models.Subtitle.CacheSubtitle(Guitar, Path.Combine(folder, "lake.ass"));
+                Assert.Equal("Hello, lake", (await Models.Subtitle.GetCacheSubtitle(Guitar)).GetTextForTime(TimeSpan.FromSeconds(2)));
                 await app.Ui(() => Media(page).Position = TimeSpan.FromSeconds(1.5));
                 await app.Call(page, "SubtitleTimer_Tick", null, null);
                 await app.Ui(() => Assert.Equal("Good morning everyone", Get<TextBlock>(page, "SubTextBlock").Text));

@@ -81,7 +81,7 @@ namespace PerfectTube.Models
                             Sentence current = new Sentence();
                             current.Begin = TimeSpan.Parse(ss[KeyToPosition["Start"]].Replace(",", "."));
                             current.End = TimeSpan.Parse(ss[KeyToPosition["End"]].Replace(",", "."));
-                            current.Content = ss[KeyToPosition["Text"]].Replace(@"\N", "\n");
+                            current.Content = string.Join(",", ss.Skip(KeyToPosition["Text"])).Replace(@"\N", "\n");
                             if (SubSentences.Count > 0)
                             {
                                 Sentence last = SubSentences.Last();
@@ -132,22 +132,23 @@ namespace PerfectTube.Models
             }
             catch (Exception)
             {
+                SubSentences = null;
+                throw;
             }
         }
 
         public async Task Download()
         {
-            Stream stream;
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (Windows; U; Windows NT 6.1; en-US; rv:1.9.2.2) Gecko/20100316 Firefox/3.6.2");
-                stream = (await client.GetInputStreamAsync(new Uri(Link))).AsStreamForRead();
+                using Stream stream = (await client.GetInputStreamAsync(new Uri(Link))).AsStreamForRead();
 
-                await ApplicationData.Current.LocalFolder.CreateFolderAsync("Subtitles", CreationCollisionOption.OpenIfExists);
+                StorageFolder folder = await ApplicationData.Current.LocalFolder.CreateFolderAsync("Subtitles", CreationCollisionOption.OpenIfExists);
 
-                StorageFile file = await ApplicationData.Current.LocalFolder.CreateFileAsync(Helpers.MD5.GetMd5String(Link) + ".srt", CreationCollisionOption.ReplaceExisting);
-                var writeStream = await file.OpenStreamForWriteAsync();
+                StorageFile file = await folder.CreateFileAsync(Helpers.MD5.GetMd5String(Link) + (new Uri(Link).AbsolutePath.ToLower().EndsWith(".ass") ? ".ass" : ".srt"), CreationCollisionOption.ReplaceExisting);
+                using var writeStream = await file.OpenStreamForWriteAsync();
                 await stream.CopyToAsync(writeStream);
                 await writeStream.FlushAsync();
                 writeStream.Dispose();
