@@ -5,6 +5,7 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.ApplicationModel.Resources;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
+using Windows.UI.Popups;
 using Windows.UI.ViewManagement;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -140,7 +141,7 @@ namespace PerfectTube.Controls {
                                     PublishedAt = "now",
                                     ShowReplies = null
                                 });
-                                MainListView.ScrollIntoView(commentthread);
+                                MainListView.ScrollIntoView(comment.Comments[0]);
                                 SubCommentTextBox.Text = "";
                                 InputPane.GetForCurrentView().TryHide();
                                 comment.ReplyCount++;
@@ -150,6 +151,7 @@ namespace PerfectTube.Controls {
                             comment = null;
                         }
                     } catch (Exception) {
+                        await new MessageDialog(loader.GetString("replyerror"), loader.GetString("commentreply")).ShowAsync();
                     }
 
                     CommentEditorGrid.IsHitTestVisible = true;

@@ -311,6 +311,12 @@ namespace PerfectTube.Tests
                 Assert.Contains(app.Server.State.Comments, c => c.VideoId == Guitar && c.Text == "Lovely tune");
                 var item = await app.Ui(() => Get<ListView>(page, "CommentsListView").ContainerFromIndex(1).GetChildrenOfType<CommentItemControl>().First());
                 await app.Ui(() => Get<TextBox>(item, "SubCommentTextBox").Text = "Thanks");
+                using (app.Offline())
+                {
+                    await app.Call(item, "DoCommentButton_OnTapped", null, Tap());
+                    await app.Until(() => MessageDialog.Shown.Any(m => m.Content == "Could not post your reply. Try again later."), "the error shows");
+                }
+                Assert.Empty(app.Crashes);
                 await app.Call(item, "DoCommentButton_OnTapped", null, Tap());
                 await app.Until(() => comments[1].Comments.FirstOrDefault()?.Message == "Thanks", "the reply shows");
                 var parent = await app.Ui(() => comments[1].id);

@@ -41,7 +41,8 @@ namespace PerfectTube.Helpers
         {
             if (showNextComments == null)
             {
-                var response = await getHttpClient().GetStringAsync("https://m.youtube.com/watch?v=" + videoId);
+                using var httpClient = getHttpClient();
+                var response = await httpClient.GetStringAsync("https://m.youtube.com/watch?v=" + videoId);
 
                 var order = ApplicationData.Current.LocalSettings.Values["CommentOrderBy"] as int? ?? 0;
                 var dataConstant = response.SubstringAfter("commentSectionRenderer", StringComparison.Ordinal).Split(new[] { "reloadContinuationData" }, StringSplitOptions.None)[order + 1];
@@ -58,7 +59,7 @@ namespace PerfectTube.Helpers
             }
             else
             {
-                var httpClient = getHttpClient();
+                using var httpClient = getHttpClient();
                 httpClient.DefaultRequestHeaders.Add("Referer", "https://m.youtube.com/watch?v=" + videoId);
                 httpClient.DefaultRequestHeaders.Add("X-YouTube-Client-Name", "2");
                 httpClient.DefaultRequestHeaders.Add("X-YouTube-Client-Version", "2.20190314");
@@ -142,7 +143,7 @@ namespace PerfectTube.Helpers
             }
             public async Task LoadComments()
             {
-                var httpClient = getHttpClient();
+                using var httpClient = getHttpClient();
                 httpClient.DefaultRequestHeaders.Add("X-YouTube-Client-Name", "2");
                 httpClient.DefaultRequestHeaders.Add("X-YouTube-Client-Version", "2.20190314");
                 var cResult = await httpClient.GetStringAsync("https://m.youtube.com/watch_comment?action_get_comments_replies=1&itct=" + ShowReplies.clickTrackingParams + "&ctoken=" + ShowReplies.continuation + "&pbj=1");
