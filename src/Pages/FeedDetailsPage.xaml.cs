@@ -112,7 +112,15 @@ namespace PerfectTube.Pages
             if (e.Parameter != null)
             {
                 _id = e.Parameter.ToString();
-                await LoadData();
+                try
+                {
+                    await LoadData();
+                }
+                catch (Exception)
+                {
+                    ProgressRing.IsActive = false;
+                    this.ProgressRing.Visibility = Visibility.Collapsed;
+                }
             }
         }
 
@@ -129,9 +137,9 @@ namespace PerfectTube.Pages
             {
                 try
                 {
+                    _activityNextToken = null;
                     Windows.Data.Json.JsonObject jsonObj = Windows.Data.Json.JsonObject.Parse(result);
                     result = jsonObj["content_html"].GetString();
-                    _activityNextToken = null;
                     var nextpage = jsonObj["load_more_widget_html"].GetString();
                     nextpage = nextpage.Substring(nextpage.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
                     nextpage = nextpage.Substring(0, nextpage.IndexOf("\""));
@@ -214,7 +222,13 @@ namespace PerfectTube.Pages
                 if (!_loading)
                 {
                     _loading = true;
-                    await LoadData();
+                    try
+                    {
+                        await LoadData();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     _loading = false;
                 }
             }

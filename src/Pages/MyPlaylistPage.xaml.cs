@@ -78,7 +78,13 @@ namespace PerfectTube.Pages
 
         private async void LoadData()
         {
-            await LoadPlaylists();
+            try
+            {
+                await LoadPlaylists();
+            }
+            catch (Exception)
+            {
+            }
 
             PlaylistProgressRing.IsActive = false;
             PlaylistProgressRing.Visibility = Visibility.Collapsed;
@@ -158,7 +164,7 @@ namespace PerfectTube.Pages
                         }
                         catch (Exception)
                         {
-
+                            await new MessageDialog("Could not remove this playlist. Try again later.", "REMOVE").ShowAsync();
                         }
                     }));
                     dialog.Commands.Add(new UICommand("Cancel", (command) => { }));

@@ -178,7 +178,7 @@ namespace PerfectTube.Stubs.Server
         {
             var ch = _c.Channel(v.ChannelId);
             return "<li class=\"yt-shelf-grid-item\"><div class=\"yt-lockup\" data-video-ids=\"" + v.Id + "\"><a href=\"/watch?v=" + v.Id + "\"><img src=\"https://i.ytimg.com/vi/" + v.Id + "/mqdefault.jpg\"><span class=\"video-time\">"
-                + (v.Duration / 60) + ":" + (v.Duration % 60).ToString("00") + "</span></a><h3><a href=\"/watch?v=" + v.Id + "\" title=\"" + H(v.Title) + "\">" + H(v.Title) + "</a></h3>"
+                + TimeSpan.FromSeconds(v.Duration).ToString(v.Duration < 3600 ? @"m\:ss" : @"h\:mm\:ss") + "</span></a><h3><a href=\"/watch?v=" + v.Id + "\" title=\"" + H(v.Title) + "\">" + H(v.Title) + "</a></h3>"
                 + "<div class=\"yt-lockup-byline\"><a href=\"/channel/" + ch.Id + "\">" + H(ch.Title) + "</a></div><ul class=\"yt-lockup-meta-info\"><li>" + v.Views.ToString("N0", CultureInfo.InvariantCulture) + " views</li><li>" + Ago(v.Published) + "</li></ul></div></li>";
         }
 

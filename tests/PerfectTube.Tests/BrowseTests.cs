@@ -129,7 +129,14 @@ namespace PerfectTube.Tests
             {
                 var state = app.Server.State;
                 var expected = state.Videos.OrderByDescending(v => v.Views).Select(v => v.Title).ToList();
-                var page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
+                FeedDetailsPage page;
+                using (app.Offline())
+                {
+                    page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
+                    await app.Until(() => !F<ProgressRing>(page, "ProgressRing").IsActive, "the failed feed stops loading");
+                }
+                Assert.Empty(app.Crashes);
+                page = await app.NavigateAsync<FeedDetailsPage>("/feed/trending");
                 await app.Until(() => Titles(F<ListView>(page, "MainListView")).SequenceEqual(expected), "the trending videos show");
 
                 state.Subscriptions.Add(new SubscriptionInfo { Id = "SBscience", ChannelId = "UCdS4nCe7yKq2mWx8vTb1hJp" });
@@ -170,6 +177,15 @@ namespace PerfectTube.Tests
 
                 await app.Ui(() => F<Pivot>(page, "Pivot").SelectedIndex = 2);
                 await app.Until(() => Titles(F<ListView>(page, "PlaylistListView")).SequenceEqual(new[] { "Green Valley Favourites" }), "the channel's playlists show");
+
+                page = await app.NavigateAsync<ChannelPage>("UCnoSuchChannel000000000");
+                await app.Until(() => !F<ProgressRing>(page, "ProgressRing").IsActive, "a missing channel stops loading");
+                foreach (var (tab, ring) in new[] { (1, "VideosProgressRing"), (2, "PlaylistProgressRing") })
+                {
+                    await app.Ui(() => F<Pivot>(page, "Pivot").SelectedIndex = tab);
+                    await app.Until(() => !F<ProgressRing>(page, ring).IsActive, "its tab " + tab + " stops loading");
+                }
+                Assert.Empty(app.Crashes);
             }
         }
 
@@ -261,6 +277,9 @@ namespace PerfectTube.Tests
                 await app.Until(() => MessageDialog.Shown.Any(d => d.Content.StartsWith("Could not remove the video")), "the error shows");
                 Assert.Equal(3, await app.Ui(() => F<ListView>(page, "MainListView").Items.Count));
                 Assert.Equal(3, app.Server.State.Playlists.First(p => p.Id == "PLgVm1Qx7aZk3pLw9cTr2bYdBest01").Items.Count);
+
+                page = await app.NavigateAsync<PlaylistDetailsPage>("PLnoSuchList");
+                await app.Until(() => !F<ProgressRing>(page, "ProgressRing").IsActive && MessageDialog.Shown.Any(d => d.Content.StartsWith("Could not load")), "a missing playlist stops loading and says so");
             }
         }
 
@@ -269,6 +288,12 @@ namespace PerfectTube.Tests
         {
             using (var app = await AppSession.StartSignedInAsync())
             {
+                using (app.Offline())
+                {
+                    var offline = await app.NavigateAsync<MyPlaylistPage>();
+                    await app.Until(() => !F<ProgressRing>(offline, "PlaylistProgressRing").IsActive, "the failed load stops");
+                }
+                Assert.Empty(app.Crashes);
                 var page = await app.NavigateAsync<MyPlaylistPage>();
                 await app.Until(() => Titles(F<ListView>(page, "PlaylistListView")).SequenceEqual(new[] { "Road Trip Songs" }), "my playlists show");
                 await TapFirst<YoutubePlaylistItemControl>(app, page, "YoutubeItemControl_Tapped");

@@ -343,10 +343,12 @@ namespace PerfectTube.Tests
                 }
                 var expected = SubscriptionFeed(app.Server);
                 Assert.True(expected.Count > 4);
+                state.Videos.Single(v => v.Id == expected[1]).Duration = 3725;
                 await app.SignInAsync();
                 await app.Until(() => app.Page<HomePage>() != null && Ids(app.Page<HomePage>(), "ActivityListView").Count == expected.Count, "all subscribed videos load");
                 var home = await app.Ui(() => app.Page<HomePage>());
                 Assert.Equal(expected, await app.Ui(() => Ids(home, "ActivityListView")));
+                Assert.Equal(TimeSpan.FromSeconds(3725), await app.Ui(() => Items<Video>(home, "ActivityListView")[1].Duration));
                 Assert.Equal(1, await app.Ui(() => ((Pivot)home.FindName("Pivot")).SelectedIndex));
             }
         }
@@ -373,6 +375,7 @@ namespace PerfectTube.Tests
                 Assert.Equal(trending.AllVideos.Select(v => v.Id), trending.ShowVideos.Select(v => v.Id));
 
                 var log = await RecordNavigation(app);
+                await app.Call(home, "HeaderTapped", await app.Ui(() => new Grid { DataContext = new HomeItem { Link = "/user/nobody" } }), new TappedRoutedEventArgs());
                 foreach (var shelf in new[] { trending, shelves[2], shelves[5], shelves[3] })
                 {
                     await app.Call(home, "HeaderTapped", await app.Ui(() => new Grid { DataContext = shelf }), new TappedRoutedEventArgs());
@@ -380,6 +383,12 @@ namespace PerfectTube.Tests
                 await app.Until(() => log.Count == 4, "each shelf header opens its page");
                 Assert.Equal(new object[] { "/feed/trending", state.Channels[0].Id, state.Playlists[0].Id, state.Channels[1].Id }, log.Select(n => n.Parameter));
                 Assert.Equal(new[] { typeof(FeedDetailsPage), typeof(ChannelPage), typeof(PlaylistDetailsPage), typeof(ChannelPage) }, log.Select(n => n.Page));
+                using (app.Offline())
+                {
+                    await app.Call(home, "Refresh_Click", null, new RoutedEventArgs());
+                    await app.Until(() => !((ProgressRing)home.FindName("ProgressRing")).IsActive, "the failed refresh stops");
+                }
+                Assert.Empty(app.Crashes);
             }
         }
 

@@ -230,7 +230,9 @@ namespace PerfectTube.Pages
             }
             catch (Exception)
             {
-                
+                ProgressRing.IsActive = false;
+                ProgressRing.Visibility = Visibility.Collapsed;
+                new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
             }
         }
 

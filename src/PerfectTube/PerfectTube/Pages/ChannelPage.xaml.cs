@@ -77,7 +77,13 @@ namespace PerfectTube.Pages
                 videoPage = 0;
                 VideosProgressRing.IsActive = true;
                 VideosProgressRing.Visibility = Visibility.Visible;
-                await LoadVideos();
+                try
+                {
+                    await LoadVideos();
+                }
+                catch (Exception)
+                {
+                }
                 VideosProgressRing.IsActive = false;
                 VideosProgressRing.Visibility = Visibility.Collapsed;
             }
@@ -121,9 +127,15 @@ namespace PerfectTube.Pages
 
         private async void LoadDetails()
         {
-            var youtube = new YoutubeClient();
-            _channel = await youtube.GetChannelAsync(_id);
-            DataContext = _channel;
+            try
+            {
+                var youtube = new YoutubeClient();
+                _channel = await youtube.GetChannelAsync(_id);
+                DataContext = _channel;
+            }
+            catch (Exception)
+            {
+            }
             ProgressRing.IsActive = false;
             ProgressRing.Visibility = Visibility.Collapsed;
             if (_channel != null)
@@ -156,7 +168,13 @@ namespace PerfectTube.Pages
             if (!_videoloading && !string.IsNullOrEmpty(_nextVideoPageToken) && videos.Any() && videos.Last() == args.NewValue)
             {
                 _videoloading = true;
-                await LoadVideos();
+                try
+                {
+                    await LoadVideos();
+                }
+                catch (Exception)
+                {
+                }
                 _videoloading = false;
             }
         }
@@ -172,7 +190,13 @@ namespace PerfectTube.Pages
                 if (!_loadvideo)
                 {
                     _loadvideo = true;
-                    await LoadVideos();
+                    try
+                    {
+                        await LoadVideos();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     VideosProgressRing.IsActive = false;
                     VideosProgressRing.Visibility = Visibility.Collapsed;
                 }
@@ -182,7 +206,13 @@ namespace PerfectTube.Pages
                 if (!_loadplaylist)
                 {
                     _loadplaylist = true;
-                    await LoadPlaylists();
+                    try
+                    {
+                        await LoadPlaylists();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     PlaylistProgressRing.IsActive = false;
                     PlaylistProgressRing.Visibility = Visibility.Collapsed;
                 }
@@ -266,7 +296,10 @@ namespace PerfectTube.Pages
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("subscriptionDuplicate"))
+                    {
                         _subcribed = true;
+                        _subscribeid = await ApiHelper.CheckChannelSubcribe(_channel.Id);
+                    }
                 }
 
                 if (!_subcribed)

@@ -162,6 +162,7 @@ namespace PerfectTube.Pages
                 {
                     try
                     {
+                        _activityNextToken = null;
                         JsonObject json = JsonObject.Parse(html);
 
                         html = json["content_html"].GetString();
@@ -212,10 +213,8 @@ namespace PerfectTube.Pages
                             durationStr = "0" + durationStr;
                         }
 
-                        video.Duration = TimeSpan.ParseExact(durationStr, durationStr.Length <= 5 ?  @"mm\:ss" : @"HH\:mm\:ss", CultureInfo.InvariantCulture);
+                        video.Duration = TimeSpan.ParseExact(durationStr, durationStr.Length <= 5 ?  @"mm\:ss" : @"hh\:mm\:ss", CultureInfo.InvariantCulture);
 
-
-                        activities.Add(video);
 
                         string vidid = videoNode.Descendants().FirstOrDefault(d => d.GetAttributeValue("data-video-ids", "") != "").GetAttributeValue("data-video-ids", "");
                         video.Id = vidid;
@@ -260,6 +259,7 @@ namespace PerfectTube.Pages
 
                         video.UploadDateText = lists[1].InnerText;
 
+                        activities.Add(video);
                     }
                     catch (Exception)
                     {
@@ -280,7 +280,11 @@ namespace PerfectTube.Pages
                     ApplicationData.Current.LocalSettings.Values["LogInExpiryKey"] = DateTime.Now.AddDays(-5).ToFileTimeUtc();
                     App.User.ExpiryTime = DateTime.Now.AddDays(-5);
 
-                    LoadActivities();
+                    await LoadActivities();
+                }
+                else
+                {
+                    new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
                 }
             }
         }
@@ -407,7 +411,13 @@ namespace PerfectTube.Pages
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
                 var ui = HomeListView;
-                ui.ItemsSource = await HomeItem.GetHome(true);
+                try
+                {
+                    ui.ItemsSource = await HomeItem.GetHome(true);
+                }
+                catch (Exception)
+                {
+                }
                 ProgressRing.IsActive = false;
                 ProgressRing.Visibility = Visibility.Collapsed;
             }
@@ -424,7 +434,13 @@ namespace PerfectTube.Pages
 
             if (args.NewValue == (items != null ? items.LastOrDefault() : null))
             {
-                await HomeItem.GetHome(false);
+                try
+                {
+                    await HomeItem.GetHome(false);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -449,9 +465,18 @@ namespace PerfectTube.Pages
                         var list = YoutubeService.GetVisitorYouTubeService().Channels.List("id");
                         list.ForUsername = username;
 
-                        var myChannel1 = await list.ExecuteAsync();
-
-                        MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), myChannel1.Items.FirstOrDefault().Id);
+                        try
+                        {
+                            var myChannel1 = await list.ExecuteAsync();
+                            var channel = myChannel1.Items.FirstOrDefault();
+                            if (channel != null)
+                            {
+                                MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), channel.Id);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
 
                     if (home.Link.StartsWith("/playlist?list="))
@@ -516,7 +541,13 @@ namespace PerfectTube.Pages
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
                 var ui = HomeListView;
-                ui.ItemsSource = await HomeItem.GetHome(true);
+                try
+                {
+                    ui.ItemsSource = await HomeItem.GetHome(true);
+                }
+                catch (Exception)
+                {
+                }
                 ProgressRing.IsActive = false;
                 ProgressRing.Visibility = Visibility.Collapsed;
             }
