@@ -4,6 +4,8 @@ using Google.Apis.YouTube.v3;
 using Google.Apis.YouTube.v3.Data;
 using PerfectTube.Common;
 using PerfectTube.Helpers;
+using Windows.ApplicationModel.Resources;
+using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
@@ -54,6 +56,7 @@ namespace PerfectTube.Pages
             }
             catch (Exception)
             {
+                new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
             }
             ProgressRing.IsActive = false;
             ProgressRing.Visibility = Visibility.Collapsed;

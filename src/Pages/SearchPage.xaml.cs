@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Windows.Data.Json;
+using Windows.UI.Popups;
 using Windows.UI.ViewManagement;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -199,10 +200,15 @@ namespace PerfectTube.Pages
                 {
 
                     var youtube = new YoutubeClient();
+                    var search = playlistSeach;
 
                     // Tìm kiếm trang hien tai
                     // search the current page
                     var res = await youtube.SearchVideosAsync(_keyword, 1, video_page);
+
+                    // a new search started meanwhile: these results are stale
+                    if (search != playlistSeach)
+                        return;
 
                     // next page
                     video_page++;
@@ -228,6 +234,7 @@ namespace PerfectTube.Pages
             } 
             catch (Exception)
             {
+                new MessageDialog(loader.GetString("loaderror")).ShowAsync();
             }
 
             _videoloading = false;

@@ -279,7 +279,8 @@ namespace PerfectTube.Pages
 
                     dialog.Commands.Add(new UICommand("Yes", async command =>
                     {
-                        item.AttachAsync().Cancel();
+                        foreach (DownloadOperation download in downloads.Where(x => x.ResultFile.Path.Contains(data.Id)))
+                            download.AttachAsync().Cancel();
                         await DownloadManager.RemoveFromDownload(data);
 
                         _activeDownloads.Remove((DownloadData) items.DataContext);

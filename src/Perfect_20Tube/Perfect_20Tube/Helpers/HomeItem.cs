@@ -66,6 +66,8 @@ namespace PerfectTube.Helpers
                 var nextToken = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
                 if (nextToken.Any())
                     _activityNextToken = "https://www.youtube.com" + nextToken.First().GetAttributeValue("data-uix-load-more-href", "");
+                else
+                    EndLoading = true;
             }
 
             

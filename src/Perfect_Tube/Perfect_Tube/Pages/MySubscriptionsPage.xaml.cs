@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using PerfectTube.Common;
 using Windows.UI;
+using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Navigation;
 
@@ -144,11 +145,14 @@ namespace PerfectTube.Pages
 
                     foreach (var item in channelResults.Items)
                     {
-                        channels.Add(new YoutubeExplode.Models.Channel(item.Id, item.Snippet.Title, item.Snippet.Thumbnails.High.Url));
+                        channels.Add(new YoutubeExplode.Models.Channel(item.Id, item.Snippet.Title, item.Snippet.Thumbnails?.High?.Url));
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                new MessageDialog(new Windows.ApplicationModel.Resources.ResourceLoader().GetString("loaderror")).ShowAsync();
+            }
 
             VideosProgressRing.IsActive = false;
             VideosProgressRing.Visibility = Visibility.Collapsed;

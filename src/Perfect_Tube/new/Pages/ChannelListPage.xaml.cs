@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Windows.ApplicationModel.Resources;
+using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
@@ -141,7 +143,10 @@ namespace PerfectTube.Pages
                     channels.Add(item);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
+            }
             VideosProgressRing.IsActive = false;
             VideosProgressRing.Visibility = Visibility.Collapsed;
 

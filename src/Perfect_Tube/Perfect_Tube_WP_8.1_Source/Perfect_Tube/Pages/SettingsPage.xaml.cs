@@ -247,7 +247,7 @@ namespace PerfectTube.Pages
                 ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundSelectedBrush"]).Color = App.SystemColor;
                 ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundUnselectedBrush"]).Color = App.SystemColor;
 
-                StatusBar.GetForCurrentView();
+                StatusBar.GetForCurrentView().BackgroundColor = App.SystemColor;
             }
         }
 
