@@ -110,6 +110,10 @@ namespace PerfectTube.Tests
                     Assert.Contains("itag=136", Media(page).Source.ToString());
                     Assert.Contains("itag=140", Get<MediaElement>(page, "AudioElement").Source.ToString());
                 });
+                app.Server.State.Videos.First(v => v.Id == "dS1rB5aHk3D").Itags.RemoveAll(i => i > 22);
+                ApplicationData.Current.LocalSettings.Values["VideoQuality"] = 5;
+                await OpenAsync(app, "dS1rB5aHk3D");
+                await app.Ui(() => Assert.Contains("itag=18", Media(page).Source.ToString()));
             }
         }
 
@@ -289,6 +293,17 @@ namespace PerfectTube.Tests
                 });
                 await app.Until(() => comments.Count == 6 && comments[0].Author == "Sam Frost", "the newest comments load");
                 Assert.Equal(new[] { "Sam Frost", "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
+                IDisposable offline = null;
+                await app.Ui(() => comments.CollectionChanged += (s, e) =>
+                {
+                    if (comments.Count == 5 && offline == null)
+                        offline = app.Offline();
+                });
+                await app.Call(page, "RefreshComments_OnClick", null, null);
+                await app.Until(() => offline != null, "the first page loads before the network goes");
+                await app.Until(() => app.Crashes.Any() || !Get<bool>(page, "_loading"), "the next page fails");
+                offline.Dispose();
+                Assert.Empty(app.Crashes);
             }
         }
 
@@ -373,6 +388,12 @@ namespace PerfectTube.Tests
             using (var app = await AppSession.StartAsync())
             {
                 var page = await OpenAsync(app);
+                using (app.Offline())
+                {
+                    await app.Call(page, "Preload_OnClick", null, null);
+                    await app.Until(() => MessageDialog.Shown.Any(m => m.Content == "Could not preload this video. Try again later."), "the failed preload is reported");
+                }
+                Assert.Null(await PlayerPage.GetCache(Guitar));
                 await app.Call(page, "Preload_OnClick", null, null);
                 await app.Until(() => MessageDialog.Shown.Any(m => m.Content.Contains("was preloaded")), "the preload completes");
                 await app.Ui(() => Assert.Equal("100%", Get<TextBlock>(page, "PreloadTextBlock").Text));
@@ -381,6 +402,14 @@ namespace PerfectTube.Tests
                 Assert.True(new System.IO.FileInfo(file.Path).Length > 0 && System.IO.File.Exists(System.IO.Path.Combine(ApplicationData.Current.LocalFolder.Path, Guitar + ".jpg")));
                 await OpenAsync(app);
                 Assert.True(await app.Ui(() => Get<bool>(page, "preloadplaying")));
+                var comments = await app.Ui(() => Get<ObservableCollection<YComment.Comment>>(page, "comments"));
+                await app.Until(() => comments.Count == 6, "the comments load");
+                using (app.Offline())
+                {
+                    await app.Call(page, "RemoveFromCache", null, null);
+                    await app.Until(() => app.Crashes.Any() || comments.Count == 0 && !Get<ProgressRing>(page, "CommentsProgressRing").IsActive, "the removal ends offline");
+                }
+                Assert.Empty(app.Crashes);
                 await app.Call(page, "RemoveFromCache", null, null);
                 await app.Until(() => !Get<bool>(page, "preloadplaying"), "the video streams again");
                 Assert.Null(await PlayerPage.GetCache(Guitar));

@@ -44,7 +44,16 @@ namespace PerfectTube.Pages
 			{
 			}
 			await DownloadManager.RemoveFromDownload(_video);
-			await ReloadForVideo(_video);
+			try
+			{
+				await ReloadForVideo(_video);
+			}
+			catch (Exception)
+			{
+				CommentsProgressRing.IsActive = false;
+				CommentsProgressRing.Visibility = Visibility.Collapsed;
+				await SuggestedVideoItemChanged();
+			}
 		}
 
 		public static async Task<StorageFile> GetCache(string videoid)
@@ -56,7 +65,7 @@ namespace PerfectTube.Pages
 
 				foreach (var file in await folder.GetFilesAsync())
 				{
-					if (file.Name.Contains(videoid) && file.Name.Contains(".mp4"))
+					if (file.Name.Contains(videoid) && file.Name.EndsWith(".mp4"))
 					{
 						return file;
 					}
@@ -115,6 +124,17 @@ namespace PerfectTube.Pages
 					MessageDialog message = new MessageDialog(video.Title+" was preloaded");
 					message.Commands.Add(new UICommand("OK"));
 					message.ShowAsync();
+				}
+				else if (download.Progress.Status == BackgroundTransferStatus.Error)
+				{
+					await DownloadManager.RemoveFromDownload(video);
+					try
+					{
+						await (await StorageFile.GetFileFromPathAsync(vidFile.Path + ".mp3")).DeleteAsync();
+					}
+					catch (Exception) { }
+					await vidFile.DeleteAsync();
+					new MessageDialog(loader.GetString("preloaderror")).ShowAsync();
 				}
 
 				folder = null;
@@ -184,7 +204,11 @@ namespace PerfectTube.Pages
 			{
 				await LoadComments();
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				_loadcomment = false;
+				yComment = null;
+			}
 
 			foreach (var relatedvideo in aVideo.RelatedVideos)
 			{

@@ -24,8 +24,11 @@ namespace PerfectTube.Pages
         async Task LoadCloseCaptions()
         {
             var link = String.Format("http://downsub.com/?url={0}", WebUtility.UrlEncode(String.Format("https://www.youtube.com/watch?v={0}", _video.Id)));
-            var webClient = new Windows.Web.Http.HttpClient();
-            var response = await webClient.GetStringAsync(new Uri(link));
+            string response;
+            using (var webClient = new Windows.Web.Http.HttpClient())
+            {
+                response = await webClient.GetStringAsync(new Uri(link));
+            }
 
             var doc = new HtmlAgilityPack.HtmlDocument();
             doc.LoadHtml(response);
@@ -101,12 +104,12 @@ namespace PerfectTube.Pages
                     },
                     ItemsSource = new string[]
                     {
-                    "Seogoe UI",
+                    "Segoe UI",
                     "Arial",
                     "Courier New",
                     "Verdana",
                     "Times New Roman",
-                    "Cabibri"
+                    "Calibri"
                     },
                     Margin = new Thickness(0, 12, 0, 12)
 
@@ -197,7 +200,13 @@ namespace PerfectTube.Pages
             if (comments.Any() && comments.Last() == args.NewValue)
             {
                 _loading = true;
-                await LoadComments();
+                try
+                {
+                    await LoadComments();
+                }
+                catch (Exception)
+                {
+                }
                 _loading = false;
             }
         }
@@ -247,6 +256,9 @@ namespace PerfectTube.Pages
                 }
                 catch (Exception)
                 {
+                    _loadcomment = false;
+                    yComment = null;
+                    new Windows.UI.Popups.MessageDialog(loader.GetString("commentserror")).ShowAsync();
                 }
 
                 CommentsProgressRing.IsActive = false;
@@ -264,6 +276,8 @@ namespace PerfectTube.Pages
                 }
                 catch (Exception)
                 {
+                    _loadsuggest = false;
+                    new Windows.UI.Popups.MessageDialog(loader.GetString("relatederror")).ShowAsync();
                 }
 
                 SuggestedProgressRing.IsActive = false;

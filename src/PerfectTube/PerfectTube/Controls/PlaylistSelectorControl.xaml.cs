@@ -65,6 +65,9 @@ namespace PerfectTube.Controls
             }
             catch (Exception)
             {
+                var dialog = new Windows.UI.Popups.MessageDialog("Error while loading playlists, try again later", "PLAYLISTS");
+                dialog.Commands.Add(new Windows.UI.Popups.UICommand("OK"));
+                dialog.ShowAsync();
             }
 
             ProgressRing.IsActive = false;

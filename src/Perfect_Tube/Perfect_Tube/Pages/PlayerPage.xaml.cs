@@ -32,7 +32,11 @@ namespace PerfectTube.Pages
                     _loadingrelated = false;
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                _loadingrelated = false;
+                new MessageDialog(loader.GetString("relatederror")).ShowAsync();
+            }
         }
 
 
@@ -41,8 +45,15 @@ namespace PerfectTube.Pages
             string author = _video.AuthorUsername;
             if (!string.IsNullOrEmpty(author))
             {
-                if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
-                    author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                try
+                {
+                    if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
+                        author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
                 _GoMini();
                 MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), author);
             }
@@ -83,7 +94,10 @@ namespace PerfectTube.Pages
                 {
                     var commentThread = new Google.Apis.YouTube.v3.Data.CommentThread();
                     commentThread.Snippet = new Google.Apis.YouTube.v3.Data.CommentThreadSnippet();
-                    commentThread.Snippet.ChannelId = _video.AuthorUsername;
+                    string author = _video.AuthorUsername;
+                    if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
+                        author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                    commentThread.Snippet.ChannelId = author;
                     commentThread.Snippet.VideoId = _video.Id;
                     commentThread.Snippet.TopLevelComment = new Google.Apis.YouTube.v3.Data.Comment();
                     commentThread.Snippet.TopLevelComment.Snippet = new Google.Apis.YouTube.v3.Data.CommentSnippet();
@@ -108,7 +122,10 @@ namespace PerfectTube.Pages
                         Focus(FocusState.Programmatic);
                     }
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    new MessageDialog(loader.GetString("commenterror")).ShowAsync();
+                }
                 CommentsProgressRing.IsActive = false;
                 CommentsProgressRing.Visibility = Visibility.Collapsed;
                 CommentEditorGrid.IsHitTestVisible = true;
@@ -187,8 +204,16 @@ namespace PerfectTube.Pages
             if (channelId == null)
             {
                 string author = _video.AuthorUsername;
-                if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
-                    author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                try
+                {
+                    if (!YoutubeExplode.YoutubeClient.ValidateChannelId(author))
+                        author = await new YoutubeExplode.YoutubeClient().GetChannelIdAsync(author);
+                }
+                catch (Exception)
+                {
+                    ReloadLikeButtons();
+                    return;
+                }
                 channelId = author;
             }
             if (!_subscribe)
@@ -208,7 +233,10 @@ namespace PerfectTube.Pages
                 catch (Exception ex)
                 {
                     if (ex.Message.Contains("subscriptionDuplicate"))
+                    {
                         _subscribe = true;
+                        _subscribeid = await PerfectTube.Helpers.ApiHelper.CheckChannelSubcribe(channelId);
+                    }
                 }
                 if (!_subscribe)
                     new MessageDialog(loader.GetString("subscribeerror"), loader.GetString("SUBSCRIBE")).ShowAsync();

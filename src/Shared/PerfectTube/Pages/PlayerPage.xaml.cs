@@ -185,8 +185,12 @@ namespace PerfectTube.Pages
 
         private async void RefreshComments_OnClick(object sender, RoutedEventArgs e)
         {
-            if (yComment != null)
-                await yComment.ReloadComment();
+            try
+            {
+                if (yComment != null)
+                    await yComment.ReloadComment();
+            }
+            catch (Exception) { }
         }
 
         private async Task AddVideoToPlaylist(string playlistId, string title)
@@ -211,7 +215,10 @@ namespace PerfectTube.Pages
                 messageDialog.Commands.Add(new UICommand(loader.GetString("OK")));
                 messageDialog.ShowAsync();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                new MessageDialog(loader.GetString("playlisterror")).ShowAsync();
+            }
         }
         private void ReloadPinButton()
         {

@@ -113,7 +113,7 @@ namespace PerfectTube.Pages
                         Debug.WriteLine(item.VideoQuality);
                     }
 
-                    var selectedquality = _urllist.Where(x => x.VideoQuality <= quality).Last();
+                    var selectedquality = _urllist.Where(x => x.VideoQuality <= quality).LastOrDefault() ?? _urllist.First();
                     _currentQuality = selectedquality.VideoQuality;
 
                     if (_bestaudio != null)

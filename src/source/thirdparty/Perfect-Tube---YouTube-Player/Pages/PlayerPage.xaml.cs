@@ -60,13 +60,27 @@ namespace PerfectTube.Pages
 
         private async void favorite_OnClick(object sender, RoutedEventArgs e)
         {
-            await ToggleVideoInPlaylist(App.User.FavouritesPlaylistId, loader.GetString("menufavorite"));
+            try
+            {
+                await ToggleVideoInPlaylist(App.User.FavouritesPlaylistId, loader.GetString("menufavorite"));
+            }
+            catch (Exception)
+            {
+                new MessageDialog(loader.GetString("playlisterror")).ShowAsync();
+            }
 
         }
 
         private async void watchlater_OnClick(object sender, RoutedEventArgs e)
         {
-            await ToggleVideoInPlaylist(App.User.WatchLaterPlaylistId, loader.GetString("menuwatchlater"));
+            try
+            {
+                await ToggleVideoInPlaylist(App.User.WatchLaterPlaylistId, loader.GetString("menuwatchlater"));
+            }
+            catch (Exception)
+            {
+                new MessageDialog(loader.GetString("playlisterror")).ShowAsync();
+            }
         }
 
         private async Task ToggleVideoInPlaylist(string playlistId, string title)
@@ -224,8 +238,12 @@ namespace PerfectTube.Pages
         private async void CommentsOrderBy_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             await CommentOrderByControl.SelectCommentOrderAsync();
-            if (yComment != null)
-                await yComment.ReloadComment();
+            try
+            {
+                if (yComment != null)
+                    await yComment.ReloadComment();
+            }
+            catch (Exception) { }
 
         }
 
@@ -456,7 +474,19 @@ namespace PerfectTube.Pages
                 {
                     Name = "RefreshButton", Label = "Refresh", Icon = new SymbolIcon(Symbol.Refresh)
                 };
-                refresh.Click += async (s, a) => await ReloadForVideo(_video);
+                refresh.Click += async (s, a) =>
+                {
+                    try
+                    {
+                        await ReloadForVideo(_video);
+                    }
+                    catch (Exception)
+                    {
+                        CommentsProgressRing.IsActive = false;
+                        CommentsProgressRing.Visibility = Visibility.Collapsed;
+                        await SuggestedVideoItemChanged();
+                    }
+                };
                 AddButton(this.AppBarButtons, refresh);
             }
 
