@@ -61,27 +61,27 @@ namespace PerfectTube.Models
                         }
                         if (!begin) continue;
 
-                        string[] ss = lines[i].Trim().Split(',');
+                        string[] fields = lines[i].Trim().Split(',');
                         if (KeyToPosition.Count == 0)
                         {
-                            var l = ss.Select(x => x.Trim()).ToList();
-                            if (l.Contains("Start") && l.Contains("End") && l.Contains("Text"))
+                            var columns = fields.Select(x => x.Trim()).ToList();
+                            if (columns.Contains("Start") && columns.Contains("End") && columns.Contains("Text"))
                             {
                                 KeyToPosition.Clear();
-                                for (int j = 0; j < l.Count; j++)
+                                for (int j = 0; j < columns.Count; j++)
                                 {
-                                    KeyToPosition[l[j]] = j;
+                                    KeyToPosition[columns[j]] = j;
                                 }
                                 continue;
                             }
                         }
 
-                        if (ss.Length >= KeyToPosition.Count && KeyToPosition.Count >= 3)
+                        if (fields.Length >= KeyToPosition.Count && KeyToPosition.Count >= 3)
                         {
                             Sentence current = new Sentence();
-                            current.Begin = TimeSpan.Parse(ss[KeyToPosition["Start"]].Replace(",", "."));
-                            current.End = TimeSpan.Parse(ss[KeyToPosition["End"]].Replace(",", "."));
-                            current.Content = string.Join(",", ss.Skip(KeyToPosition["Text"])).Replace(@"\N", "\n");
+                            current.Begin = TimeSpan.Parse(fields[KeyToPosition["Start"]].Replace(",", "."));
+                            current.End = TimeSpan.Parse(fields[KeyToPosition["End"]].Replace(",", "."));
+                            current.Content = string.Join(",", fields.Skip(KeyToPosition["Text"])).Replace(@"\N", "\n");
                             if (SubSentences.Count > 0)
                             {
                                 Sentence last = SubSentences.Last();
@@ -100,15 +100,15 @@ namespace PerfectTube.Models
 
                     for (int i = 0; i < lines.Length; i++)
                     {
-                        string ss = lines[i];
-                        if (ss.Contains("-->"))
+                        string line = lines[i];
+                        if (line.Contains("-->"))
                         {
-                            string[] sss = ss.Split(new string[] { "--->", " " }, StringSplitOptions.RemoveEmptyEntries);
-                            if (sss.Length == 3)
+                            string[] parts = line.Split(new string[] { "--->", " " }, StringSplitOptions.RemoveEmptyEntries);
+                            if (parts.Length == 3)
                             {
                                 Sentence current = new Sentence();
-                                current.Begin = TimeSpan.Parse(sss[0].Replace(",", "."));
-                                current.End = TimeSpan.Parse(sss[2].Replace(",", "."));
+                                current.Begin = TimeSpan.Parse(parts[0].Replace(",", "."));
+                                current.End = TimeSpan.Parse(parts[2].Replace(",", "."));
                                 for (int j = 1; j < 100 && i + j < lines.Length; j++)
                                 {
                                     current.Content += lines[i + j] + "\n";
