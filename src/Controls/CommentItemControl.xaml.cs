@@ -53,7 +53,7 @@ namespace PerfectTube.Controls {
             }
         }
 
-        private async void Reply_OnTapped(object sender, TappedRoutedEventArgs e) {
+        private async void ShowReplies_OnTapped(object sender, TappedRoutedEventArgs e) {
             e.Handled = true;
             if (ListViewGrid.Visibility == Visibility.Visible) {
                 ShowRepliesRun.Text = loader.GetString("commentshowreplies") + " (";
@@ -125,10 +125,10 @@ namespace PerfectTube.Controls {
                             insert.Snippet.ParentId = comment.id;
                             insert.Snippet.TextOriginal = SubCommentTextBox.Text.Trim();
                             insert.Snippet.TextDisplay = SubCommentTextBox.Text.Trim();
-                            var commentthread = await youtubeService.Comments.Insert(insert, "snippet").ExecuteAsync();
-                            if (commentthread != null) {
-                                if (string.IsNullOrEmpty(commentthread.Snippet.TextDisplay)) {
-                                    commentthread.Snippet.TextDisplay = commentthread.Snippet.TextOriginal;
+                            var reply = await youtubeService.Comments.Insert(insert, "snippet").ExecuteAsync();
+                            if (reply != null) {
+                                if (string.IsNullOrEmpty(reply.Snippet.TextDisplay)) {
+                                    reply.Snippet.TextDisplay = reply.Snippet.TextOriginal;
                                 }
                                 comment.Comments.Insert(0, new Comment() {
                                     Author = App.User.Username,

@@ -37,11 +37,11 @@ namespace PerfectTube.Controls
                 PrimaryButtonText = resource.GetString("OK"),
                 SecondaryButtonText = resource.GetString("Cancel")
             };
-            var playlistselector = dialog.Content as CommentOrderByControl;
+            var orderSelector = dialog.Content as CommentOrderByControl;
             dialog.PrimaryButtonClick += (sender, args) => { dialog.Hide(); };
-            dialog.SecondaryButtonClick += (sender, args) => { playlistselector.Cancel(); dialog.Hide(); };
+            dialog.SecondaryButtonClick += (sender, args) => { orderSelector.Cancel(); dialog.Hide(); };
             await dialog.ShowAsync();
-            return playlistselector.GetData();
+            return orderSelector.GetData();
         }
 
         private string GetData()

@@ -17,7 +17,7 @@ namespace PerfectTube.Controls {
             InitializeComponent();
         }
 
-        private void CommentItemControl_Tapped(object sender, TappedRoutedEventArgs e) {
+        private void CommentSubItemControl_Tapped(object sender, TappedRoutedEventArgs e) {
             if (ContentTextBlock.ActualHeight >= 70) {
                 if (ContentTextBlock.MaxHeight == 100) {
                     ContentTextBlock.MaxHeight = 3000;

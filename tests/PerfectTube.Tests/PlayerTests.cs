@@ -288,7 +288,7 @@ namespace PerfectTube.Tests
                 await app.Until(() => comments.Count == 6, "the next comments load as the last one shows");
                 Assert.Equal(new[] { "Anna Berg", "Tom Reed", "Mia Lund", "Leo Park", "Ida Holm", "Sam Frost" }, await app.Ui(() => comments.Select(c => c.Author).ToArray()));
                 var item = await app.Ui(() => Get<ListView>(page, "CommentsListView").ContainerFromIndex(0).GetChildrenOfType<CommentItemControl>().First());
-                await app.Call(item, "Reply_OnTapped", null, Tap());
+                await app.Call(item, "ShowReplies_OnTapped", null, Tap());
                 await app.Until(() => comments[0].Comments.Any(c => c.Message == "Thanks Anna"), "the replies load");
                 await app.Call(page, "Order_OnClick", null, null);
                 await app.Until(() => ContentDialog.Current?.Content is CommentOrderByControl, "the order dialog opens");
