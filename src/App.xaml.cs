@@ -177,10 +177,10 @@ namespace PerfectTube {
             bar.ForegroundColor = Colors.White;
 
             if (SetValue.ContainsKey("hidestatusbar") && (bool)SetValue["hidestatusbar"]) {
-                var a = bar.HideAsync();
+                bar.HideAsync();
             }
             else {
-                var a = bar.ShowAsync();
+                bar.ShowAsync();
             }
         }
         #endregion

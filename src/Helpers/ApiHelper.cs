@@ -21,8 +21,7 @@ namespace PerfectTube.Helpers
                 var subscriptionsListResponse = await subscriptionsListRequest.ExecuteAsync();
                 if (subscriptionsListResponse.Items.Count == 1)
                 {
-                    var returnId = subscriptionsListResponse.Items[0].Id;
-                    return returnId;
+                    return subscriptionsListResponse.Items[0].Id;
                 }
             }
             catch (Exception)

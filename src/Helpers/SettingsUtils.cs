@@ -25,13 +25,12 @@ namespace PerfectTube.Helpers
                 memoryStream.Seek(0,  SeekOrigin.Begin); // Very important -- if you miss this line, the code won't work
 
 
-                var file2 = await ApplicationData.Current.LocalFolder.CreateFileAsync(key, CreationCollisionOption.ReplaceExisting);
-                var stream = await file2.OpenStreamForWriteAsync();
+                var file = await ApplicationData.Current.LocalFolder.CreateFileAsync(key, CreationCollisionOption.ReplaceExisting);
 
-                using (var streamm = stream)
+                using (var stream = await file.OpenStreamForWriteAsync())
                 {
-                    await memoryStream.CopyToAsync(streamm);
-                    await streamm.FlushAsync();
+                    await memoryStream.CopyToAsync(stream);
+                    await stream.FlushAsync();
                 }
 
                 memoryStream = null;

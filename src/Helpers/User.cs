@@ -242,11 +242,9 @@ namespace PerfectTube.Helpers
             if (secrets == null)
                 return null;
 
-            String userKeys = timestamp;
-
             TokenResponse token = await GetTokenResponse();
 
-            UserCredential uc = await YoutubeService.GetLoggedInUserCredentials(userKeys, token, _refreshToken);
+            UserCredential uc = await YoutubeService.GetLoggedInUserCredentials(timestamp, token, _refreshToken);
 
             YouTubeService service = new YouTubeService(new BaseClientService.Initializer()
             {

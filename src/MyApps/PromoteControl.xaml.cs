@@ -140,8 +140,7 @@ namespace PerfectTube.MyApps
         public async Task<string> ReadFile(string filePath)
         {
             var folder = await Package.Current.InstalledLocation.GetFolderAsync("Assets");
-            var fileContent = await FileIO.ReadTextAsync(await folder.GetFileAsync(filePath));
-            return fileContent;
+            return await FileIO.ReadTextAsync(await folder.GetFileAsync(filePath));
         }
 
 
