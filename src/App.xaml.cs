@@ -160,12 +160,12 @@ namespace PerfectTube {
         private void LoadTheme() {
             var accentBrush = (SolidColorBrush)Resources["PhoneAccentBrush"];
 
-            IPropertySet SetValue = ApplicationData.Current.LocalSettings.Values;
+            IPropertySet settings = ApplicationData.Current.LocalSettings.Values;
             StatusBar bar = StatusBar.GetForCurrentView();
             bar.BackgroundOpacity = 1;
 
-            if (SetValue.ContainsKey("themecolor") && SetValue.ContainsKey("systemcolor") && !(bool)SetValue["systemcolor"]) {
-                var a = ((string)SetValue["themecolor"]).Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
+            if (settings.ContainsKey("themecolor") && settings.ContainsKey("systemcolor") && !(bool)settings["systemcolor"]) {
+                var a = ((string)settings["themecolor"]).Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
                 var color = Color.FromArgb(Convert.ToByte(a[0]), Convert.ToByte(a[1]), Convert.ToByte(a[2]), Convert.ToByte(a[3]));
                 accentBrush.Color = color;
                 Resources["SystemColorControlAccentColor"] = color;
@@ -176,7 +176,7 @@ namespace PerfectTube {
             }
             bar.ForegroundColor = Colors.White;
 
-            if (SetValue.ContainsKey("hidestatusbar") && (bool)SetValue["hidestatusbar"]) {
+            if (settings.ContainsKey("hidestatusbar") && (bool)settings["hidestatusbar"]) {
                 bar.HideAsync();
             }
             else {

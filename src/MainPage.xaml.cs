@@ -773,16 +773,16 @@ namespace PerfectTube
             }
 
             // Update Category
-            var deleteDialog = new MessageDialog(loader.GetString("ReloadHomePage"), loader.GetString("REFRESH"));
-            deleteDialog.Commands.Add(new UICommand(loader.GetString("OK"), command =>
+            var reloadDialog = new MessageDialog(loader.GetString("ReloadHomePage"), loader.GetString("REFRESH"));
+            reloadDialog.Commands.Add(new UICommand(loader.GetString("OK"), command =>
             {
                 var cache = MainFrame.CacheSize;
                 MainFrame.CacheSize = 0;
                 MainFrame.CacheSize = cache;
                 MainFrame.Navigate(typeof(HomePage));
             }));
-            deleteDialog.Commands.Add(new UICommand(loader.GetString("Cancel")));
-            deleteDialog.ShowAsync();
+            reloadDialog.Commands.Add(new UICommand(loader.GetString("Cancel")));
+            reloadDialog.ShowAsync();
 
             await LoadCategories();
         }

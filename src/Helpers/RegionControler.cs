@@ -580,9 +580,9 @@ namespace PerfectTube.Helpers
                     using var client = new HttpClient();
                     try
                     {
-                        var temp = JsonConvert.DeserializeObject<IpInfo>(await client.GetStringAsync(new Uri("http://ipinfo.io/json")));
-                        if (temp != null) {
-                            var countryInfos = AllRegion().Where(x => x.Code.ToLower() == temp.country.ToLower()).ToArray();
+                        var ipInfo = JsonConvert.DeserializeObject<IpInfo>(await client.GetStringAsync(new Uri("http://ipinfo.io/json")));
+                        if (ipInfo != null) {
+                            var countryInfos = AllRegion().Where(x => x.Code.ToLower() == ipInfo.country.ToLower()).ToArray();
                             if ( countryInfos.Any()) {
                                 ApplicationData.Current.LocalSettings.Values["Region"] = countryInfos.First().Code;
                             }

@@ -283,10 +283,10 @@ namespace PerfectTube.Helpers
                             }
 
                             DateTime now = DateTime.UtcNow;
-                            long? timeElapsed = refreshResponse.ExpiresInSeconds;
-                            if (timeElapsed != null)
+                            long? expiresIn = refreshResponse.ExpiresInSeconds;
+                            if (expiresIn != null)
                             {
-                                this._expiryTime = now.AddSeconds(timeElapsed.Value);
+                                this._expiryTime = now.AddSeconds(expiresIn.Value);
                             }
                             ApplicationData.Current.LocalSettings.Values["LogInExpiryKey"] = this._expiryTime.ToFileTimeUtc();
                             this.AccessToken = refreshResponse.AccessToken;

@@ -28,7 +28,7 @@ namespace PerfectTube.MyApps
         private IPropertySet settings;
 
         private int _runToShow;
-        private string JSON;
+        private string _appListJson;
 
         public PromoteControl()
         {
@@ -73,9 +73,9 @@ namespace PerfectTube.MyApps
             var language = settings.ContainsKey("language") ? (string) settings["language"] : "en-US";
             string content;
 
-            if (!string.IsNullOrEmpty(JSON))
+            if (!string.IsNullOrEmpty(_appListJson))
             {
-                content = JSON;
+                content = _appListJson;
             }
             else
             {
@@ -100,7 +100,7 @@ namespace PerfectTube.MyApps
                 else
                     content = await ReadFile("applist.json");
             }
-            JSON = content;
+            _appListJson = content;
             if (!string.IsNullOrEmpty(content))
             {
                 var packages = InstallationManager.FindPackagesForCurrentPublisher();

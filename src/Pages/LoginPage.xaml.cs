@@ -43,12 +43,12 @@ namespace PerfectTube.Pages
         {
             try
             {
-                string og = "";
-                string script = "";
+                string title = "";
+                string html = "";
                 try
                 {
-                    og = await MyWebView.InvokeScriptAsync("eval", new[] { "document.title" });
-                    script = await MyWebView.InvokeScriptAsync("eval", new[]
+                    title = await MyWebView.InvokeScriptAsync("eval", new[] { "document.title" });
+                    html = await MyWebView.InvokeScriptAsync("eval", new[]
                             {"document.body.innerHTML"});
                 }
                 catch { }
@@ -56,9 +56,9 @@ namespace PerfectTube.Pages
 
                 try
                 {
-                    if (og.Contains("code") && og.Contains("="))
+                    if (title.Contains("code") && title.Contains("="))
                     {
-                        string code = og.Substring(og.IndexOf('=') + 1);
+                        string code = title.Substring(title.IndexOf('=') + 1);
 
                         MyWebView.Opacity = 0;
 
@@ -90,18 +90,18 @@ namespace PerfectTube.Pages
                 {
                     try
                     {
-                        if (script.Contains("Please copy this code"))
+                        if (html.Contains("Please copy this code"))
                         {
-                            var a = script.Substring(script.IndexOf("<input"));
+                            var code = html.Substring(html.IndexOf("<input"));
 
-                            a = a.Substring(a.IndexOf("value=") + 7);
-                            a = a.Substring(0, a.IndexOf("\""));
+                            code = code.Substring(code.IndexOf("value=") + 7);
+                            code = code.Substring(0, code.IndexOf("\""));
 
                             MyWebView.Opacity = 0;
 
                             timer.Stop();
 
-                            var cred = await YoutubeService.RequestAccessToken(a);
+                            var cred = await YoutubeService.RequestAccessToken(code);
 
                             GETCODEOK = true;
 
@@ -111,16 +111,16 @@ namespace PerfectTube.Pages
 
                             return;
                         }
-                        else if (script.Contains(",\"code"))
+                        else if (html.Contains(",\"code"))
                         {
-                            var a = script.Substring(0, script.IndexOf(",\"code"));
+                            var code = html.Substring(0, html.IndexOf(",\"code"));
 
-                            a = a.Substring(a.LastIndexOf("[") + 2);
-                            a = a.Substring(0, a.IndexOf("\""));
+                            code = code.Substring(code.LastIndexOf("[") + 2);
+                            code = code.Substring(0, code.IndexOf("\""));
 
                             timer.Stop();
 
-                            var cred = await YoutubeService.RequestAccessToken(a);
+                            var cred = await YoutubeService.RequestAccessToken(code);
 
                             GETCODEOK = true;
 
@@ -141,8 +141,8 @@ namespace PerfectTube.Pages
                     }
                 }
 
-                script = null;
-                og = null;
+                html = null;
+                title = null;
             }
             catch (Exception)
             {

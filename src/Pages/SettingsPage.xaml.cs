@@ -22,7 +22,7 @@ namespace PerfectTube.Pages
 
         private readonly NavigationHelper navigationHelper;
         private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
-        private readonly int[] qualities2 = { 240, 360, 480, 720, 1080, 144, 0, 4 };
+        private readonly int[] storedQualities = { 240, 360, 480, 720, 1080, 144, 0, 4 };
         private readonly int[] qualities = { 0, 4, 144, 240, 360, 480, 720, 1080 };
         private readonly IPropertySet settings = ApplicationData.Current.LocalSettings.Values;
 
@@ -94,19 +94,19 @@ namespace PerfectTube.Pages
             var scrnwidth = 1090 + (int)Math.Min(Window.Current.Bounds.Width * Windows.Graphics.Display.DisplayInformation.GetForCurrentView().RawPixelsPerViewPixel, Window.Current.Bounds.Height
                 * Windows.Graphics.Display.DisplayInformation.GetForCurrentView().RawPixelsPerViewPixel);
 
-            var bau = from x in qualities where x < scrnwidth select x;
+            var availableQualities = from x in qualities where x < scrnwidth select x;
             var qualitiesList =
-                 bau
+                 availableQualities
                     .Select(x => x == 4 ? "audio" : (x == 0 ? "keep last selected quality" : x + "p")).ToList();
             VideoQualityComboBox.ItemsSource = qualitiesList;
-            var defaultindex = Math.Min(bau.Count() - 1, 3);
+            var defaultindex = Math.Min(availableQualities.Count() - 1, 3);
             if (settings.ContainsKey("KeepVideoQuality") && (bool)settings["KeepVideoQuality"])
             {
                 VideoQualityComboBox.SelectedIndex = 0;
             }
             else if (ApplicationData.Current.LocalSettings.Values.ContainsKey("VideoQuality"))
             {
-                VideoQualityComboBox.SelectedIndex = qualities.ToList().IndexOf(qualities2[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]]);
+                VideoQualityComboBox.SelectedIndex = qualities.ToList().IndexOf(storedQualities[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]]);
             }
             else
             {
@@ -164,8 +164,8 @@ namespace PerfectTube.Pages
         {
             if (LanguageComboBox.SelectedItem == null) return;
             var languageInfo = (RegionControler.CountryInfo) LanguageComboBox.SelectedItem;
-            var currentRegionCode = RegionControler.GetCurrentLanguageCode();
-            if (languageInfo.Code.ToLower() != currentRegionCode.ToLower())
+            var currentLangCode = RegionControler.GetCurrentLanguageCode();
+            if (languageInfo.Code.ToLower() != currentLangCode.ToLower())
             {
                 RegionControler.SetCurrentLanguageCode(languageInfo.Code);
                 MainPage.ReloadLanguage();
@@ -194,7 +194,7 @@ namespace PerfectTube.Pages
             if (VideoQualityComboBox != null && VideoQualityComboBox.SelectedIndex != -1 && VideoQualityComboBox.SelectedIndex!=0)
             {
                 ApplicationData.Current.LocalSettings.Values["VideoQuality"] =
-                    qualities2.ToList().IndexOf(qualities[VideoQualityComboBox.SelectedIndex]);
+                    storedQualities.ToList().IndexOf(qualities[VideoQualityComboBox.SelectedIndex]);
             }
             ApplicationData.Current.LocalSettings.Values["KeepVideoQuality"] = VideoQualityComboBox.SelectedIndex == 0;
         }
@@ -231,7 +231,7 @@ namespace PerfectTube.Pages
             ApplicationData.Current.LocalSettings.Values["themecolor"] = newColor.A + "-" + newColor.R + "-" + newColor.G + "-" + newColor.B;
         }
 
-        private void ToggleSwitch_OnToggled(object sender, RoutedEventArgs e)
+        private void SystemColorToggleSwitch_OnToggled(object sender, RoutedEventArgs e)
         {
             ApplicationData.Current.LocalSettings.Values["systemcolor"] = SystemColorToggleSwitch.IsOn;
             if (SystemColorToggleSwitch.IsOn)

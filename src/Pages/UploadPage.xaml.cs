@@ -36,7 +36,7 @@ namespace PerfectTube.Pages
         private readonly ObservableCollection<Playlist> playlists = new ObservableCollection<Playlist>();
         private readonly ObservableCollection<string> tags = new ObservableCollection<string>();
         private ulong _totalsize;
-        private CoreDispatcher _dis;
+        private CoreDispatcher _dispatcher;
 
         /// <summary>
         /// Gets the <see cref="NavigationHelper"/> associated with this <see cref="Page"/>.
@@ -88,8 +88,8 @@ namespace PerfectTube.Pages
                     files = new List<StorageFile>();
                 }
             }
-            var screenshots = await KnownFolders.CameraRoll.GetFilesAsync();
-            foreach (StorageFile storageFile in screenshots)
+            var cameraRollFiles = await KnownFolders.CameraRoll.GetFilesAsync();
+            foreach (StorageFile storageFile in cameraRollFiles)
             {
                 if (storageFile.Name.ToLower().EndsWith(".mp4") || storageFile.Name.ToLower().EndsWith(".mpeg4"))
                 {
@@ -222,7 +222,7 @@ namespace PerfectTube.Pages
         private async void Upload_OnClick(object sender, RoutedEventArgs e)
         {
             MediaElement.Source = null;
-            _dis = Dispatcher;
+            _dispatcher = Dispatcher;
             if (FilesComboBox.SelectedItem == null)
             {
                 var messageDialog = new MessageDialog("Please choose a video file in order to upload",
@@ -277,7 +277,7 @@ namespace PerfectTube.Pages
 
         private void videosInsertRequest_ProgressChanged(Google.Apis.Upload.IUploadProgress progress)
         {
-            _dis.RunAsync(CoreDispatcherPriority.Normal, () =>
+            _dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 switch (progress.Status)
                 {
@@ -298,7 +298,7 @@ namespace PerfectTube.Pages
         }
         private void videosInsertRequest_ResponseReceived(Google.Apis.YouTube.v3.Data.Video video)
         {
-            _dis.RunAsync(CoreDispatcherPriority.Normal, async () =>
+            _dispatcher.RunAsync(CoreDispatcherPriority.Normal, async () =>
             {
                 if (AddPlaylistComboBox.SelectedItem != null)
                 {
