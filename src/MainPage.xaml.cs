@@ -864,13 +864,13 @@ namespace PerfectTube
         }
 
         /* Notification background task */
-        public const string SampleBackgroundTaskEntryPoint = "PerfectTube.BackgroundNotify81.BackgroundNotify";
+        public const string NotifyTaskEntryPoint = "PerfectTube.BackgroundNotify81.BackgroundNotify";
         public const string TimeTriggeredTaskName = "TimeTriggeredTask";
 
         private async void RegisterBackgroundTask()
         {
             await RegisterBackgroundTask(
-                SampleBackgroundTaskEntryPoint,
+                NotifyTaskEntryPoint,
                 TimeTriggeredTaskName,
                 new TimeTrigger(20, false),
                 null);

@@ -217,16 +217,16 @@ namespace PerfectTube.Pages
             ((SolidColorBrush)Application.Current.Resources["PivotHeaderForegroundUnselectedBrush"]).Color = newColor;
 
             //change app bar color
-            var titleBar = StatusBar.GetForCurrentView();
-            titleBar.BackgroundOpacity = 1;
-            titleBar.BackgroundColor = newColor;
+            var statusBar = StatusBar.GetForCurrentView();
+            statusBar.BackgroundOpacity = 1;
+            statusBar.BackgroundColor = newColor;
             if (settings.ContainsKey("hidestatusbar") && (bool)settings["hidestatusbar"])
             {
-                titleBar.HideAsync();
+                statusBar.HideAsync();
             }
             else
             {
-                titleBar.ShowAsync();
+                statusBar.ShowAsync();
             }
             ApplicationData.Current.LocalSettings.Values["themecolor"] = newColor.A + "-" + newColor.R + "-" + newColor.G + "-" + newColor.B;
         }
@@ -254,14 +254,14 @@ namespace PerfectTube.Pages
         private void HideStatusbar_Toggled(object sender, RoutedEventArgs e)
         {
             ApplicationData.Current.LocalSettings.Values["hidestatusbar"] = HideStatusToggleSwitch.IsOn;
-            var titleBar = StatusBar.GetForCurrentView();
+            var statusBar = StatusBar.GetForCurrentView();
             if (HideStatusToggleSwitch.IsOn)
             {
-                titleBar.HideAsync();
+                statusBar.HideAsync();
             }
             else
             {
-                titleBar.ShowAsync();
+                statusBar.ShowAsync();
             }
         }
         #endregion
