@@ -242,11 +242,9 @@ namespace PerfectTube.Helpers
             if (secrets == null)
                 return null;
 
-            String userKeys = timestamp;
-
             TokenResponse token = await GetTokenResponse();
 
-            UserCredential uc = await YoutubeService.GetLoggedInUserCredentials(userKeys, token, _refreshToken);
+            UserCredential uc = await YoutubeService.GetLoggedInUserCredentials(timestamp, token, _refreshToken);
 
             YouTubeService service = new YouTubeService(new BaseClientService.Initializer()
             {
@@ -285,10 +283,10 @@ namespace PerfectTube.Helpers
                             }
 
                             DateTime now = DateTime.UtcNow;
-                            long? timeElapsed = refreshResponse.ExpiresInSeconds;
-                            if (timeElapsed != null)
+                            long? expiresIn = refreshResponse.ExpiresInSeconds;
+                            if (expiresIn != null)
                             {
-                                this._expiryTime = now.AddSeconds(timeElapsed.Value);
+                                this._expiryTime = now.AddSeconds(expiresIn.Value);
                             }
                             ApplicationData.Current.LocalSettings.Values["LogInExpiryKey"] = this._expiryTime.ToFileTimeUtc();
                             this.AccessToken = refreshResponse.AccessToken;
