@@ -246,7 +246,7 @@ namespace PerfectTube.Pages
                 try
                 {
                     var youtubeService = await App.User.GetYouTubeService();
-                    var deleteSubscription = await youtubeService.Subscriptions.Delete(_subscribeid).ExecuteAsync();
+                    await youtubeService.Subscriptions.Delete(_subscribeid).ExecuteAsync();
                     _subscribe = false;
                 }
                 catch (Exception ex)

@@ -363,7 +363,7 @@ namespace PerfectTube.Pages
 
         private void Html_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var control = (global::MyToolkit.Controls.HtmlView)(global::MyToolkit.Controls.FixedHtmlTextBlock)sender;
+            var control = (FixedHtmlTextBlock)sender;
             control.Generators["a"] = new MyLinkGenerator()
             {
                 Foreground = (Brush)Application.Current.Resources["PhoneAccentBrush"],
@@ -382,10 +382,7 @@ namespace PerfectTube.Pages
                 BottomControlGrid.Visibility = Visibility.Visible;
                 SeekInfoGrid.Visibility = Visibility.Collapsed;
                 ReloadStateControl();
-                TimeSpan ts = TimeSpan.FromSeconds(0);
-                TimeSpan te = this.MediaElement.Position;
-                te = te.Add(ts);
-                this.PositionTextBlock.Text = te.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
+                this.PositionTextBlock.Text = this.MediaElement.Position.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
                 this.DurationTextBlock.Text = this.MediaElement.Duration.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
 
                 Focus(FocusState.Programmatic);

@@ -31,18 +31,14 @@ namespace PerfectTube.Pages
                 preload.Visibility = Visibility.Collapsed;
                 removefrompreload.Visibility = Visibility.Visible;
                 preloadplaying = true;
-                var mediaelement = MediaElement;
-                mediaelement.SetSource(await file.OpenAsync(FileAccessMode.Read), file.ContentType);
-                mediaelement = null;
+                MediaElement.SetSource(await file.OpenAsync(FileAccessMode.Read), file.ContentType);
 
                 try
                 {
                     var subtitle_file = await StorageFile.GetFileFromPathAsync(file.Path + ".mp3");
                     if (subtitle_file != null)
                     {
-                        var mediaelement_audio = AudioElement;
-                        mediaelement_audio.SetSource(await subtitle_file.OpenAsync(FileAccessMode.Read), subtitle_file.ContentType);
-                        mediaelement_audio = null;
+                        AudioElement.SetSource(await subtitle_file.OpenAsync(FileAccessMode.Read), subtitle_file.ContentType);
                     }
                 }
                 catch (Exception) { };
@@ -61,12 +57,12 @@ namespace PerfectTube.Pages
                 YouTubeQuality quality;
                 if (ApplicationData.Current.LocalSettings.Values.ContainsKey("VideoQuality"))
                 {
-                    quality = (YouTubeQuality)(short)qualities[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]];
+                    quality = (YouTubeQuality)qualities[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]];
                 }
                 else
                 {
                     int maxquality = qualities.Where(x => x < _screenwidth).Max(x => x);
-                    quality = (YouTubeQuality)(short)Math.Min(maxquality, (int)720);
+                    quality = (YouTubeQuality)Math.Min(maxquality, 720);
                 }
 
                 List<YouTubeUri> list = null;
@@ -137,7 +133,7 @@ namespace PerfectTube.Pages
                         Grid innerGrid = (Grid)((Grid)xxx).Children.First();
                         int innerQuality = int.Parse(innerGrid.Tag.ToString());
 
-                        ((Grid)xxx).Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
+                        xxx.Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
 
                         if (_urllist.Where(x => (short)x.VideoQuality == innerQuality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == innerQuality)).Count() > 0)
                         {

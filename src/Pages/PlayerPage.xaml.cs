@@ -209,7 +209,7 @@ namespace PerfectTube.Pages
                 playlistItem.Snippet.ResourceId = new Google.Apis.YouTube.v3.Data.ResourceId();
                 playlistItem.Snippet.ResourceId.Kind = "youtube#video";
                 playlistItem.Snippet.ResourceId.VideoId = _video.Id;
-                var respones = await youtubeService.PlaylistItems.Insert( playlistItem, "snippet").ExecuteAsync();
+                await youtubeService.PlaylistItems.Insert( playlistItem, "snippet").ExecuteAsync();
 
                 MessageDialog messageDialog = new MessageDialog(string.Format(loader.GetString("VideoAdded"), title), loader.GetString("ADDED"));
                 messageDialog.Commands.Add(new UICommand(loader.GetString("OK")));
