@@ -67,10 +67,10 @@ namespace PerfectTube.Pages
                 return;
             }
 
-            Google.Apis.YouTube.v3.Data.Playlist playlisttoaddAsync = await PerfectTube.Controls.PlaylistSelectorControl.SelectPlaylistAsync();
-            if (playlisttoaddAsync == null)
+            Google.Apis.YouTube.v3.Data.Playlist playlist = await PerfectTube.Controls.PlaylistSelectorControl.SelectPlaylistAsync();
+            if (playlist == null)
                 return;
-            await AddVideoToPlaylist(playlisttoaddAsync.Id, playlisttoaddAsync.Snippet.Title);
+            await AddVideoToPlaylist(playlist.Id, playlist.Snippet.Title);
         }
 
         async void SendComment(object sender, RoutedEventArgs e)

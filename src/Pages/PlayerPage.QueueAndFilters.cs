@@ -33,7 +33,7 @@ namespace PerfectTube.Pages
         {
             return x < _screenwidth;
         }
-        private bool _filterHdonly(YouTubeUri x)
+        private bool _screenwidthVideoFilter(YouTubeUri x)
         {
             return x.HasVideo && (short)x.VideoQuality <= _screenwidth;
         }

@@ -226,7 +226,7 @@ namespace PerfectTube.Pages
             CommentsProgressRing.IsActive = false;
             CommentsProgressRing.Visibility = Visibility.Collapsed;
         }
-        async void YouTubePivotLoaded(object a, SelectionChangedEventArgs s)
+        async void Pivot_OnSelectionChanged(object a, SelectionChangedEventArgs s)
         {
             try
             {

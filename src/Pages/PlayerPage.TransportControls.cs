@@ -414,15 +414,15 @@ namespace PerfectTube.Pages
 
             _countHideControl = 2;
             var progress = MediaElement.BufferingProgress * 100;
-            int bingo = (int)progress;
-            if (bingo == 100)
+            int percent = (int)progress;
+            if (percent == 100)
             {
                 SeekInfoGrid.Visibility = Visibility.Collapsed;
             }
             else
             {
                 SeekInfoGrid.Visibility = Visibility.Visible;
-                SeekTextBlock.Text = bingo + "%";
+                SeekTextBlock.Text = percent + "%";
             }
         }
 
@@ -430,18 +430,18 @@ namespace PerfectTube.Pages
         {
             e.Handled = true;
             _countHideControl = 3;
-            bool set = GetAutoRotale();
+            bool set = GetAutoRotation();
             set = !set;
             ApplicationData.Current.LocalSettings.Values["AutoRotation"] = set;
             if (set)
             {
                 OrientationTimer.Start();
-                AutoRotaleButton.Opacity = 1;
+                AutoRotationButton.Opacity = 1;
             }
             else
             {
                 OrientationTimer.Stop();
-                AutoRotaleButton.Opacity = .5;
+                AutoRotationButton.Opacity = .5;
             }
         }
 

@@ -35,10 +35,10 @@ namespace PerfectTube.Pages
 
                 try
                 {
-                    var subtitle_file = await StorageFile.GetFileFromPathAsync(file.Path + ".mp3");
-                    if (subtitle_file != null)
+                    var audioFile = await StorageFile.GetFileFromPathAsync(file.Path + ".mp3");
+                    if (audioFile != null)
                     {
-                        AudioElement.SetSource(await subtitle_file.OpenAsync(FileAccessMode.Read), subtitle_file.ContentType);
+                        AudioElement.SetSource(await audioFile.OpenAsync(FileAccessMode.Read), audioFile.ContentType);
                     }
                 }
                 catch (Exception) { };
@@ -69,8 +69,8 @@ namespace PerfectTube.Pages
                
                 try
                 {
-                    var vturis = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None);
-                    list = vturis.ToList();
+                    var uris = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None);
+                    list = uris.ToList();
                 }
                 catch(Exception) { }
 
@@ -79,8 +79,8 @@ namespace PerfectTube.Pages
                 {
                     try
                     {
-                        var vturis = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None, true);
-                        list = vturis.ToList();
+                        var uris = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None, true);
+                        list = uris.ToList();
                     }
                     catch (Exception)
                     {
@@ -92,9 +92,9 @@ namespace PerfectTube.Pages
                 {
                     foreach (YouTubeUri item in list.Where(x => x.HasAudio).ToList())
                     {
-                        foreach (YouTubeUri variable in
+                        foreach (YouTubeUri videoOnly in
                             list.Where(x => x.VideoQuality == item.VideoQuality && !x.HasAudio).ToList())
-                            list.Remove(variable);
+                            list.Remove(videoOnly);
                     }
                     _urllist = list.Where(x => x.HasVideo && (short)x.VideoQuality <= _screenwidth).OrderBy(x => x.VideoQuality).ToList();
                     _bestaudio = list.Where(x => !x.HasVideo).OrderByDescending(x => x.AudioQuality).FirstOrDefault();
@@ -128,20 +128,20 @@ namespace PerfectTube.Pages
 
                     MediaElement.Source = selectedquality.Uri;
 
-                    foreach (var xxx in QualityStackPanel.Children)
+                    foreach (var child in QualityStackPanel.Children)
                     {
-                        Grid innerGrid = (Grid)((Grid)xxx).Children.First();
+                        Grid innerGrid = (Grid)((Grid)child).Children.First();
                         int innerQuality = int.Parse(innerGrid.Tag.ToString());
 
-                        xxx.Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
+                        child.Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
 
                         if (_urllist.Where(x => (short)x.VideoQuality == innerQuality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == innerQuality)).Count() > 0)
                         {
-                            xxx.Visibility = Visibility.Visible;
+                            child.Visibility = Visibility.Visible;
                         }
                         else
                         {
-                            xxx.Visibility = Visibility.Collapsed;
+                            child.Visibility = Visibility.Collapsed;
                         }
                     }
                 }

@@ -62,7 +62,7 @@ namespace PerfectTube.Pages
         private TranslateTransform _posLineTransform;
         private AppBar _savedAppBar;
         private ScrollViewer _scrollViewer;
-        private DateTime lastTapTimeSpan, _lastDateTime;
+        private DateTime lastTapTime, _lastDateTime;
         private string lasttext, _subscribeid, channelId, _nextRelatedPageToken;
         private int _countHideControl, fontsize = 1, _videoheight, _translateOrientation, _loaded, _screenwidth;
         private double _totalDelta, _lastOffset, currentvolume = 1;
@@ -110,7 +110,7 @@ namespace PerfectTube.Pages
             ShowVideo();
         }
 
-        private bool GetAutoRotale()
+        private bool GetAutoRotation()
         {
             var settings = ApplicationData.Current.LocalSettings.Values;
             return settings.ContainsKey("AutoRotation") && (bool)settings["AutoRotation"];
@@ -119,7 +119,7 @@ namespace PerfectTube.Pages
         private void OrientationTimerOnTick(object sender, object e)
         {
             var sensor = SimpleOrientationSensor.GetDefault();
-            if (sensor == null || !GetAutoRotale())
+            if (sensor == null || !GetAutoRotation())
                 return;
             var orientation = sensor.GetCurrentOrientation();
             var landscape = orientation == SimpleOrientation.Rotated90DegreesCounterclockwise || orientation == SimpleOrientation.Rotated270DegreesCounterclockwise;
@@ -281,22 +281,22 @@ namespace PerfectTube.Pages
         {
             timer.Stop();
             OrientationTimer.Stop();
-            AutoRotaleButton.Opacity = 0.5;
+            AutoRotationButton.Opacity = 0.5;
             subtitleTimer.Stop();
         }
 
         private void PlayerPage_Loaded(object sender, RoutedEventArgs e)
         {
             timer.Start();
-            if (GetAutoRotale())
+            if (GetAutoRotation())
             {
                 OrientationTimer.Start();
-                AutoRotaleButton.Opacity = 1;
+                AutoRotationButton.Opacity = 1;
             }
             else
             {
                 OrientationTimer.Stop();
-                AutoRotaleButton.Opacity = 0.5;
+                AutoRotationButton.Opacity = 0.5;
             }
             subtitleTimer.Start();
         }
@@ -405,13 +405,13 @@ namespace PerfectTube.Pages
         }
         private void ReloadTextFont()
         {
-            var localFolder = ApplicationData.Current.LocalSettings.Values;
-            fontsize = (localFolder.ContainsKey("fontsize"))
-                ? (int) localFolder["fontsize"]
+            var settings = ApplicationData.Current.LocalSettings.Values;
+            fontsize = (settings.ContainsKey("fontsize"))
+                ? (int) settings["fontsize"]
                 : 1;
-            var fastfont = (string) ((localFolder.ContainsKey("fontfamily")) ? localFolder["fontfamily"] : null);
-            if (fastfont != null)
-                SubTextBlock.FontFamily = new FontFamily(fastfont);
+            var fontFamily = (string) ((settings.ContainsKey("fontfamily")) ? settings["fontfamily"] : null);
+            if (fontFamily != null)
+                SubTextBlock.FontFamily = new FontFamily(fontFamily);
 
             ResetFrame();
         }
@@ -419,22 +419,22 @@ namespace PerfectTube.Pages
         {
             var height = MediaElement.ActualHeight;
             var width = MediaElement.ActualWidth;
-            var realWidth = MediaElement.AspectRatioHeight;
-            var realHeight = MediaElement.AspectRatioWidth;
-            if (realWidth == 0 || realHeight == 0)
+            var realHeight = MediaElement.AspectRatioHeight;
+            var realWidth = MediaElement.AspectRatioWidth;
+            if (realHeight == 0 || realWidth == 0)
                 return;
-            if (height * realHeight > realWidth * width)
-                height = realWidth * width / realHeight;
+            if (height * realWidth > realHeight * width)
+                height = realHeight * width / realWidth;
             else
-                width = height * realHeight / realWidth;
-            var maxrange = (int)(width / 32);
-            if (maxrange > 60)
-                maxrange = 60;
-            if (maxrange < 20)
-                maxrange = 20;
+                width = height * realWidth / realHeight;
+            var subtitleSize = (int)(width / 32);
+            if (subtitleSize > 60)
+                subtitleSize = 60;
+            if (subtitleSize < 20)
+                subtitleSize = 20;
 
-            maxrange = (int)(maxrange * (1 + (fontsize - 1) * 0.3));
-            SubTextBlock.FontSize = maxrange;
+            subtitleSize = (int)(subtitleSize * (1 + (fontsize - 1) * 0.3));
+            SubTextBlock.FontSize = subtitleSize;
         }
         private void SubtitleTimer_Tick(object sender, object e)
         {
@@ -680,14 +680,14 @@ namespace PerfectTube.Pages
         private void TransportControlGrid_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             if (e != null) e.Handled = true;
-            var timespan = DateTime.Now.Subtract(lastTapTimeSpan).TotalSeconds;
+            var timespan = DateTime.Now.Subtract(lastTapTime).TotalSeconds;
             if (timespan < 0.5)
             {
                 MediaElement.IsFullScreen = !MediaElement.IsFullScreen;
             }
             else
             {
-                lastTapTimeSpan = DateTime.Now;
+                lastTapTime = DateTime.Now;
                 _showControl = !_showControl;
                 if (_showControl)
                     ShowTransportControlStoryboard.Begin();
