@@ -111,13 +111,13 @@ namespace PerfectTube.Controls
 
         private void CreatePlaylist_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            CommentEditorGrid.Visibility = Visibility.Visible;
+            NewPlaylistPanel.Visibility = Visibility.Visible;
             MainListView.Visibility = Visibility.Collapsed;
         }
 
         private async void DoCreateButton_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            var title = CommentTextBox.Text.Trim();
+            var title = TitleTextBox.Text.Trim();
             if(title.Length == 0)
                 return;
 
@@ -141,10 +141,10 @@ namespace PerfectTube.Controls
                 var newPlaylist = await youtubeService.Playlists.Insert(playlist, "snippet,status").ExecuteAsync();
                 _playlists.Insert(0, newPlaylist);
 
-                CommentTextBox.Text = "";
+                TitleTextBox.Text = "";
                 PrivateBox.IsChecked = false;
 
-                CommentEditorGrid.Visibility = Visibility.Collapsed;
+                NewPlaylistPanel.Visibility = Visibility.Collapsed;
                 MainListView.Visibility = Visibility.Visible;
             }
             catch (Exception)
