@@ -320,10 +320,10 @@ namespace PerfectTube.Pages
                 foreach (UIElement child in QualityStackPanel.Children)
                 {
                     Grid qualityGrid = (Grid)((Grid)child).Children.First();
-                    var y = int.Parse(qualityGrid.Tag.ToString());
-                    child.Opacity = (quality == y) ? 1 : 0.5;
+                    var innerQuality = int.Parse(qualityGrid.Tag.ToString());
+                    child.Opacity = (quality == innerQuality) ? 1 : 0.5;
 
-                    var count = _urllist.Count(x => (short)x.VideoQuality == y || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == y));
+                    var count = _urllist.Count(x => (short)x.VideoQuality == innerQuality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == innerQuality));
                     if (count > 0)
                     {
                         child.Visibility = Visibility.Visible;

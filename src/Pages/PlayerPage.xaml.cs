@@ -306,11 +306,11 @@ namespace PerfectTube.Pages
             try
             {
 
-                var posPerc = (DurationGrid.ActualWidth * MediaElement.Position.TotalSeconds) /
+                var positionX = (DurationGrid.ActualWidth * MediaElement.Position.TotalSeconds) /
                               MediaElement.Duration.TotalSeconds;
 
                 if (SeekInfoGrid.Visibility == Visibility.Collapsed || SeekInfoGrid.Opacity == 0)
-                    PositionGrid.Width = posPerc;
+                    PositionGrid.Width = positionX;
 
                 PositionTextBlock.Text = FormatTimeSpan(MediaElement.Position);
                 DurationTextBlock.Text = FormatTimeSpan(MediaElement.Duration);
@@ -318,7 +318,7 @@ namespace PerfectTube.Pages
                 if (_posLineTransform == null)
                     _posLineTransform = PositionLineGrid.RenderTransform as TranslateTransform;
                 if (_posLineTransform != null)
-                    _posLineTransform.X = posPerc;
+                    _posLineTransform.X = positionX;
 
                 if (AudioElement.Source != null || preloadplaying)
                 {
@@ -560,14 +560,14 @@ namespace PerfectTube.Pages
 
         private void MediaElement_OnIsFullScreenChanged(object sender, RoutedPropertyChangedEventArgs<bool> e)
         {
-            var tb = StatusBar.GetForCurrentView();
+            var statusBar = StatusBar.GetForCurrentView();
             if (e.NewValue == false)
             {
                 DisplayInformation.AutoRotationPreferences = DisplayOrientations.Portrait;
                 MediaElementParentGrid.Height = Math.Min(300, _videoheight);
                 MediaElementParentGrid.VerticalAlignment = VerticalAlignment.Top;
                 MediaElementParentGrid.Margin = new Thickness(0, 60, 0, 60);
-                tb.ShowAsync();
+                statusBar.ShowAsync();
                 _showTopBar();
 
                 if (BottomAppBar != null)
@@ -596,7 +596,7 @@ namespace PerfectTube.Pages
                 MediaElementParentGrid.Height = double.NaN;
                 MediaElementParentGrid.VerticalAlignment = VerticalAlignment.Stretch;
                 MediaElementParentGrid.Margin = new Thickness(0, -50, 0, 0);
-                tb.HideAsync();
+                statusBar.HideAsync();
                 _hideTopBar();
                 if (BottomAppBar != null)
                     BottomAppBar.Visibility = Visibility.Collapsed;
@@ -680,8 +680,8 @@ namespace PerfectTube.Pages
         private void TransportControlGrid_OnTapped(object sender, TappedRoutedEventArgs e)
         {
             if (e != null) e.Handled = true;
-            var timespan = DateTime.Now.Subtract(lastTapTime).TotalSeconds;
-            if (timespan < 0.5)
+            var sinceLastTap = DateTime.Now.Subtract(lastTapTime).TotalSeconds;
+            if (sinceLastTap < 0.5)
             {
                 MediaElement.IsFullScreen = !MediaElement.IsFullScreen;
             }
