@@ -320,10 +320,10 @@ namespace PerfectTube.Pages
                 foreach (UIElement child in QualityStackPanel.Children)
                 {
                     Grid qualityGrid = (Grid)((Grid)child).Children.First();
-                    var y = int.Parse(qualityGrid.Tag.ToString());
-                    child.Opacity = (quality == y) ? 1 : 0.5;
+                    var innerQuality = int.Parse(qualityGrid.Tag.ToString());
+                    child.Opacity = (quality == innerQuality) ? 1 : 0.5;
 
-                    var count = _urllist.Count(x => (short)x.VideoQuality == y || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == y));
+                    var count = _urllist.Count(x => (short)x.VideoQuality == innerQuality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == innerQuality));
                     if (count > 0)
                     {
                         child.Visibility = Visibility.Visible;
@@ -363,7 +363,7 @@ namespace PerfectTube.Pages
 
         private void Html_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var control = (global::MyToolkit.Controls.HtmlView)(global::MyToolkit.Controls.FixedHtmlTextBlock)sender;
+            var control = (FixedHtmlTextBlock)sender;
             control.Generators["a"] = new MyLinkGenerator()
             {
                 Foreground = (Brush)Application.Current.Resources["PhoneAccentBrush"],
@@ -382,10 +382,7 @@ namespace PerfectTube.Pages
                 BottomControlGrid.Visibility = Visibility.Visible;
                 SeekInfoGrid.Visibility = Visibility.Collapsed;
                 ReloadStateControl();
-                TimeSpan ts = TimeSpan.FromSeconds(0);
-                TimeSpan te = this.MediaElement.Position;
-                te = te.Add(ts);
-                this.PositionTextBlock.Text = te.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
+                this.PositionTextBlock.Text = this.MediaElement.Position.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
                 this.DurationTextBlock.Text = this.MediaElement.Duration.ToString(@"h\:mm\:ss", CultureInfo.CurrentCulture);
 
                 Focus(FocusState.Programmatic);
@@ -417,15 +414,15 @@ namespace PerfectTube.Pages
 
             _countHideControl = 2;
             var progress = MediaElement.BufferingProgress * 100;
-            int bingo = (int)progress;
-            if (bingo == 100)
+            int percent = (int)progress;
+            if (percent == 100)
             {
                 SeekInfoGrid.Visibility = Visibility.Collapsed;
             }
             else
             {
                 SeekInfoGrid.Visibility = Visibility.Visible;
-                SeekTextBlock.Text = bingo + "%";
+                SeekTextBlock.Text = percent + "%";
             }
         }
 
@@ -433,18 +430,18 @@ namespace PerfectTube.Pages
         {
             e.Handled = true;
             _countHideControl = 3;
-            bool set = GetAutoRotale();
+            bool set = GetAutoRotation();
             set = !set;
             ApplicationData.Current.LocalSettings.Values["AutoRotation"] = set;
             if (set)
             {
                 OrientationTimer.Start();
-                AutoRotaleButton.Opacity = 1;
+                AutoRotationButton.Opacity = 1;
             }
             else
             {
                 OrientationTimer.Stop();
-                AutoRotaleButton.Opacity = .5;
+                AutoRotationButton.Opacity = .5;
             }
         }
 

@@ -31,18 +31,14 @@ namespace PerfectTube.Pages
                 preload.Visibility = Visibility.Collapsed;
                 removefrompreload.Visibility = Visibility.Visible;
                 preloadplaying = true;
-                var mediaelement = MediaElement;
-                mediaelement.SetSource(await file.OpenAsync(FileAccessMode.Read), file.ContentType);
-                mediaelement = null;
+                MediaElement.SetSource(await file.OpenAsync(FileAccessMode.Read), file.ContentType);
 
                 try
                 {
-                    var subtitle_file = await StorageFile.GetFileFromPathAsync(file.Path + ".mp3");
-                    if (subtitle_file != null)
+                    var audioFile = await StorageFile.GetFileFromPathAsync(file.Path + ".mp3");
+                    if (audioFile != null)
                     {
-                        var mediaelement_audio = AudioElement;
-                        mediaelement_audio.SetSource(await subtitle_file.OpenAsync(FileAccessMode.Read), subtitle_file.ContentType);
-                        mediaelement_audio = null;
+                        AudioElement.SetSource(await audioFile.OpenAsync(FileAccessMode.Read), audioFile.ContentType);
                     }
                 }
                 catch (Exception) { };
@@ -61,20 +57,20 @@ namespace PerfectTube.Pages
                 YouTubeQuality quality;
                 if (ApplicationData.Current.LocalSettings.Values.ContainsKey("VideoQuality"))
                 {
-                    quality = (YouTubeQuality)(short)qualities[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]];
+                    quality = (YouTubeQuality)qualities[(int)ApplicationData.Current.LocalSettings.Values["VideoQuality"]];
                 }
                 else
                 {
                     int maxquality = qualities.Where(x => x < _screenwidth).Max(x => x);
-                    quality = (YouTubeQuality)(short)Math.Min(maxquality, (int)720);
+                    quality = (YouTubeQuality)Math.Min(maxquality, 720);
                 }
 
                 List<YouTubeUri> list = null;
                
                 try
                 {
-                    var vturis = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None);
-                    list = vturis.ToList();
+                    var uris = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None);
+                    list = uris.ToList();
                 }
                 catch(Exception) { }
 
@@ -83,8 +79,8 @@ namespace PerfectTube.Pages
                 {
                     try
                     {
-                        var vturis = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None, true);
-                        list = vturis.ToList();
+                        var uris = await YouTube.GetUrisAsync(_video.Id, CancellationToken.None, true);
+                        list = uris.ToList();
                     }
                     catch (Exception)
                     {
@@ -96,9 +92,9 @@ namespace PerfectTube.Pages
                 {
                     foreach (YouTubeUri item in list.Where(x => x.HasAudio).ToList())
                     {
-                        foreach (YouTubeUri variable in
+                        foreach (YouTubeUri videoOnly in
                             list.Where(x => x.VideoQuality == item.VideoQuality && !x.HasAudio).ToList())
-                            list.Remove(variable);
+                            list.Remove(videoOnly);
                     }
                     _urllist = list.Where(x => x.HasVideo && (short)x.VideoQuality <= _screenwidth).OrderBy(x => x.VideoQuality).ToList();
                     _bestaudio = list.Where(x => !x.HasVideo).OrderByDescending(x => x.AudioQuality).FirstOrDefault();
@@ -132,20 +128,20 @@ namespace PerfectTube.Pages
 
                     MediaElement.Source = selectedquality.Uri;
 
-                    foreach (var xxx in QualityStackPanel.Children)
+                    foreach (var child in QualityStackPanel.Children)
                     {
-                        Grid innerGrid = (Grid)((Grid)xxx).Children.First();
+                        Grid innerGrid = (Grid)((Grid)child).Children.First();
                         int innerQuality = int.Parse(innerGrid.Tag.ToString());
 
-                        ((Grid)xxx).Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
+                        child.Opacity = ((short)selectedquality.VideoQuality == innerQuality) ? 1 : 0.5;
 
                         if (_urllist.Where(x => (short)x.VideoQuality == innerQuality || (x.VideoQuality == YouTubeQuality.NotAvailable && x.Itag == innerQuality)).Count() > 0)
                         {
-                            xxx.Visibility = Visibility.Visible;
+                            child.Visibility = Visibility.Visible;
                         }
                         else
                         {
-                            xxx.Visibility = Visibility.Collapsed;
+                            child.Visibility = Visibility.Collapsed;
                         }
                     }
                 }
