@@ -119,6 +119,7 @@ namespace PerfectTube.Tests
             PlayerPage.IsShow = false;
             SimpleOrientationSensor.GetDefault().Orientation = SimpleOrientation.NotRotated;
             App.SystemColor = Colors.White;
+            App.videoId = null;
             YoutubeService.ClientId = null;
             YoutubeService.ClientSecret = null;
             YoutubeService.ApiKey = null;
