@@ -34,18 +34,18 @@ namespace PerfectTube.Controls
         }
         private int value;
 
-        public async static Task<string> SelectCommentOrderAsync()
+        public async static Task<string> SelectVideoOrderAsync()
         {
             var dialog = new ContentDialog();
             ResourceLoader loader = new ResourceLoader();
-            var playlistselector = new VideoOrderByControl();
-            dialog.Content = playlistselector;
+            var orderselector = new VideoOrderByControl();
+            dialog.Content = orderselector;
             dialog.PrimaryButtonText = loader.GetString("OK");
             dialog.SecondaryButtonText = loader.GetString("Cancel");
             dialog.PrimaryButtonClick += (sender, args) => dialog.Hide();
-            dialog.SecondaryButtonClick += delegate { playlistselector.Cancel(); dialog.Hide(); };
+            dialog.SecondaryButtonClick += delegate { orderselector.Cancel(); dialog.Hide(); };
             await dialog.ShowAsync();
-            return playlistselector.GetData();
+            return orderselector.GetData();
         }
 
         private string GetData()

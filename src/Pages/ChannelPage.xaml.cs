@@ -69,7 +69,7 @@ namespace PerfectTube.Pages
 
         private async void Order_OnClick(object sender, RoutedEventArgs e)
         {
-            var parameter = await Controls.VideoOrderByControl.SelectCommentOrderAsync();
+            var parameter = await Controls.VideoOrderByControl.SelectVideoOrderAsync();
             if (parameter != null)
             {
                 videos.Clear();
