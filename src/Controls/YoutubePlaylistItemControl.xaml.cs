@@ -28,9 +28,9 @@ namespace PerfectTube.Controls
 
             if (DataContext is Playlist)
             {
-                var video = (Playlist)DataContext;
-                PlaylistDetailsPage.Title = video.Title;
-                MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), video.Id);
+                var playlist = (Playlist)DataContext;
+                PlaylistDetailsPage.Title = playlist.Title;
+                MainPage.StaticMainFrame.Navigate(typeof(PlaylistDetailsPage), playlist.Id);
             }
 
         }
@@ -40,8 +40,8 @@ namespace PerfectTube.Controls
             e.Handled = true;
             if (DataContext is Playlist)
             {
-                var video = (Playlist)DataContext;
-                MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), video.ChannelId);
+                var playlist = (Playlist)DataContext;
+                MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), playlist.ChannelId);
             }
         }
     }

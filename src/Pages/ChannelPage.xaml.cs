@@ -28,7 +28,7 @@ namespace PerfectTube.Pages
         private readonly ObservableCollection<Video> videos =
             new ObservableCollection<Video>();
 
-        private readonly ObservableCollection<Playlist> playlist =
+        private readonly ObservableCollection<Playlist> playlists =
             new ObservableCollection<Playlist>();
 
         private bool _videoloading;
@@ -53,7 +53,7 @@ namespace PerfectTube.Pages
             this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
             this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
             VideosListView.ItemsSource = videos;
-            PlaylistListView.ItemsSource = playlist;
+            PlaylistListView.ItemsSource = playlists;
             InitAppbar();
         }
 
@@ -229,7 +229,7 @@ namespace PerfectTube.Pages
             var channelPlaylists = await youtube.GetPlaylistsForChannel(_id);
             foreach (var playlist in channelPlaylists)
             {
-                this.playlist.Add(playlist);
+                this.playlists.Add(playlist);
             }
         }
 
@@ -263,7 +263,7 @@ namespace PerfectTube.Pages
 
         private async void PlaylistItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
-            if (!_playlistloading && !string.IsNullOrEmpty(_nextPlaylistPageToken) && playlist.Any() && playlist.Last() == args.NewValue)
+            if (!_playlistloading && !string.IsNullOrEmpty(_nextPlaylistPageToken) && playlists.Any() && playlists.Last() == args.NewValue)
             {
                 _playlistloading = true;
                 await LoadPlaylists();

@@ -27,14 +27,14 @@ namespace PerfectTube.Pages
 
         string _nextPlaylistPageToken;
         private bool _playlistloading;
-        private ObservableCollection<Playlist> playlist = new ObservableCollection<Playlist>(); 
+        private ObservableCollection<Playlist> playlists = new ObservableCollection<Playlist>(); 
         public MyPlaylistPage()
         {
             InitializeComponent();
             this.navigationHelper = new NavigationHelper(this);
             this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
             this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
-            PlaylistListView.ItemsSource = playlist;
+            PlaylistListView.ItemsSource = playlists;
             LoadData();
         }
         /// <summary>
@@ -103,14 +103,14 @@ namespace PerfectTube.Pages
                 return;
 
             foreach (var i in await new YoutubeClient().GetPlaylistsForChannel(channelId))
-                playlist.Add(i);
+                playlists.Add(i);
         }
 
         private async void PlaylistItem_OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
             if (!_playlistloading && !string.IsNullOrEmpty(_nextPlaylistPageToken))
             {
-                if (playlist.Any() && playlist.Last() == args.NewValue)
+                if (playlists.Any() && playlists.Last() == args.NewValue)
                 {
                     _playlistloading = true;
                     await LoadPlaylists();
@@ -160,7 +160,7 @@ namespace PerfectTube.Pages
                             var playlistDelete = service.Playlists.Delete(item.Id);
                             await playlistDelete.ExecuteAsync();
 
-                            this.playlist.Remove(item);
+                            this.playlists.Remove(item);
                         }
                         catch (Exception)
                         {

@@ -198,9 +198,9 @@ namespace PerfectTube.Pages
         {
             try
             {
-                var service = await new YoutubeExplode.YoutubeClient().GetPlaylistAsync(_id);
+                var playlist = await new YoutubeExplode.YoutubeClient().GetPlaylistAsync(_id);
 
-                foreach (var video in service.Videos)
+                foreach (var video in playlist.Videos)
                 {
                     videos.Add(video);
                 }
@@ -226,7 +226,7 @@ namespace PerfectTube.Pages
                 ProgressRing.IsActive = false;
                 ProgressRing.Visibility = Visibility.Collapsed;
 
-                HeaderTextBlock.Text = service.Title.ToUpper();
+                HeaderTextBlock.Text = playlist.Title.ToUpper();
             }
             catch (Exception)
             {
