@@ -113,8 +113,7 @@ namespace PerfectTube.Helpers
 
                     rs.Add(rv);
 
-                    var link = item.Descendants("a").FirstOrDefault().GetAttributeValue("href", "");
-                    rv.Link = link;
+                    rv.Link = item.Descendants("a").FirstOrDefault().GetAttributeValue("href", "");
                 }
                 catch (Exception)
                 {

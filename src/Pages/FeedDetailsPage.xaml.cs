@@ -190,12 +190,11 @@ namespace PerfectTube.Pages
             {
                 requests.Add(idNoComma);
             }
-            var youtubeService = service;
             if (id.Length > 0)
                 {
                     foreach (var request in requests)
                     {
-                        var requesta = youtubeService.Videos.List("snippet,statistics,contentDetails");
+                        var requesta = service.Videos.List("snippet,statistics,contentDetails");
                         requesta.Id = request.Substring(1);
                         var resulta = await requesta.ExecuteAsync();
                         foreach (var video in resulta.Items)

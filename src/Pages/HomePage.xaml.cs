@@ -222,15 +222,13 @@ namespace PerfectTube.Pages
 
                         video.Thumbnails = new ThumbnailSet(vidid);
 
-                        var mad = videoNode.Descendants("a")
+                        var channelNode = videoNode.Descendants("a")
                             .FirstOrDefault(a => a.GetAttributeValue("href", "").Contains("/channel/"));
-                        if (mad == null)
+                        if (channelNode == null)
                         {
-                            mad = videoNode.Descendants("a")
+                            channelNode = videoNode.Descendants("a")
                                 .FirstOrDefault(a => a.GetAttributeValue("href", "").Contains("/user/"));
                         }
-
-                        HtmlNode channelNode = mad;
 
                         string authorHref = channelNode.GetAttributeValue("href", "");
                         if (authorHref.Contains("/channel/"))
@@ -410,10 +408,9 @@ namespace PerfectTube.Pages
             {
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
-                var ui = HomeListView;
                 try
                 {
-                    ui.ItemsSource = await HomeItem.GetHome(true);
+                    HomeListView.ItemsSource = await HomeItem.GetHome(true);
                 }
                 catch (Exception)
                 {
@@ -540,10 +537,9 @@ namespace PerfectTube.Pages
             {
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
-                var ui = HomeListView;
                 try
                 {
-                    ui.ItemsSource = await HomeItem.GetHome(true);
+                    HomeListView.ItemsSource = await HomeItem.GetHome(true);
                 }
                 catch (Exception)
                 {
