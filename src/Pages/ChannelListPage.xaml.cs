@@ -38,14 +38,14 @@ namespace PerfectTube.Pages
             NavigationCacheMode = NavigationCacheMode.Required;
 
             this.navigationHelper = new NavigationHelper(this);
-            this.NavigationHelper.GoBackCommand = new RelayCommand((Action)(() =>
+            this.NavigationHelper.GoBackCommand = new RelayCommand(() =>
             {
                 if (PlayerPage.IsShow)
                     return;
                 NavigationCacheMode = NavigationCacheMode.Disabled;
                 if (this.Frame.CanGoBack)
                     this.Frame.GoBack();
-            }));
+            });
             this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
             this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
             this.ChannelListView.ItemsSource = channels;

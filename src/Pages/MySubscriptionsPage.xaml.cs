@@ -102,7 +102,7 @@ namespace PerfectTube.Pages
         {
             if (!_channelloading && string.IsNullOrEmpty(_nextPageToken) == false)
             {
-                if (channels.Any() && (object)channels.Last() == args.NewValue)
+                if (channels.Any() && channels.Last() == args.NewValue)
                 {
                     _channelloading = true;
                     await LoadData();
