@@ -165,39 +165,39 @@ namespace PerfectTube.Pages
 
             var list = doc.DocumentNode.Descendants().
                 Where(x => x.GetAttributeValue("data-video-ids", "") != "");
-            var id = "";
-            string idNoComma = "";
+            var allIds = "";
+            string idBatch = "";
             var idCount = 0;
-            var requests = new List<string>();
+            var idBatches = new List<string>();
             foreach (var item in list)
             {
                 
                 var itemId = item.GetAttributeValue("data-video-ids", "");
-                if (!id.Contains(itemId))
+                if (!allIds.Contains(itemId))
                 {
-                    id = id + "," + itemId;
-                    idNoComma = idNoComma + "," + itemId;
+                    allIds = allIds + "," + itemId;
+                    idBatch = idBatch + "," + itemId;
                     idCount++;
                 }
                 if (idCount > 40)
                 {
-                    requests.Add(idNoComma);
-                    idNoComma = "";
+                    idBatches.Add(idBatch);
+                    idBatch = "";
                     idCount = 0;
                 }
             }
-            if (!string.IsNullOrWhiteSpace(idNoComma))
+            if (!string.IsNullOrWhiteSpace(idBatch))
             {
-                requests.Add(idNoComma);
+                idBatches.Add(idBatch);
             }
-            if (id.Length > 0)
+            if (allIds.Length > 0)
                 {
-                    foreach (var request in requests)
+                    foreach (var batch in idBatches)
                     {
-                        var requesta = service.Videos.List("snippet,statistics,contentDetails");
-                        requesta.Id = request.Substring(1);
-                        var resulta = await requesta.ExecuteAsync();
-                        foreach (var video in resulta.Items)
+                        var request = service.Videos.List("snippet,statistics,contentDetails");
+                        request.Id = batch.Substring(1);
+                        var response = await request.ExecuteAsync();
+                        foreach (var video in response.Items)
                         {
                             videos.Add(video);
                         }
