@@ -63,9 +63,9 @@ namespace PerfectTube.Helpers
 
             if(_activityNextToken == null)
             {
-                var nextToken = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
-                if (nextToken.Any())
-                    _activityNextToken = "https://www.youtube.com" + nextToken.First().GetAttributeValue("data-uix-load-more-href", "");
+                var loadMoreButtons = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
+                if (loadMoreButtons.Any())
+                    _activityNextToken = "https://www.youtube.com" + loadMoreButtons.First().GetAttributeValue("data-uix-load-more-href", "");
                 else
                     EndLoading = true;
             }
@@ -89,20 +89,20 @@ namespace PerfectTube.Helpers
                         Thumb = thumb,
                     };
 
-                    var allThumbs = item.Descendants().Where(x => x.GetAttributeValue("class", "").Contains("yt-lockup-title")).ToList();
+                    var titleNodes = item.Descendants().Where(x => x.GetAttributeValue("class", "").Contains("yt-lockup-title")).ToList();
                     rv.AllVideos = new ObservableCollection<Video>();
-                    foreach (var thumbNode in allThumbs)
+                    foreach (var titleNode in titleNodes)
                     {
                         try
                         {
                             var v = new Video();
 
-                            var videoId = v.Id = thumbNode.Descendants("a").First().GetAttributeValue("href", "").Replace("/watch?v=", "");
-                            v.Title = thumbNode.Descendants("a").First().GetAttributeValue("title", "");
+                            var videoId = v.Id = titleNode.Descendants("a").First().GetAttributeValue("href", "").Replace("/watch?v=", "");
+                            v.Title = titleNode.Descendants("a").First().GetAttributeValue("title", "");
                             v.Thumbnails = new ThumbnailSet(videoId);
                             rv.AllVideos.Add(v);
-                            v.AuthorUsername = thumbNode.ParentNode.Descendants("a").First(a => a.GetAttributeValue("href", "").Contains("/channel/")).GetAttributeValue("href", "").SubstringAfter("/channel/");
-                            v.Author = thumbNode.ParentNode.Descendants("a").First(a => a.GetAttributeValue("href", "").Contains("/channel/")).InnerText.Trim();
+                            v.AuthorUsername = titleNode.ParentNode.Descendants("a").First(a => a.GetAttributeValue("href", "").Contains("/channel/")).GetAttributeValue("href", "").SubstringAfter("/channel/");
+                            v.Author = titleNode.ParentNode.Descendants("a").First(a => a.GetAttributeValue("href", "").Contains("/channel/")).InnerText.Trim();
                             
                         }
                         catch (Exception)

@@ -156,10 +156,10 @@ namespace PerfectTube.Pages
             
             if (_activityNextToken == null)
             {
-                var list1 = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
-                if (list1.Any())
+                var loadMoreButtons = doc.DocumentNode.Descendants("button").Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
+                if (loadMoreButtons.Any())
                 {
-                    _activityNextToken = "https://www.youtube.com" + list1.First().GetAttributeValue("data-uix-load-more-href", "");
+                    _activityNextToken = "https://www.youtube.com" + loadMoreButtons.First().GetAttributeValue("data-uix-load-more-href", "");
                 }
             }    
 

@@ -167,11 +167,11 @@ namespace PerfectTube.Pages
 
                         html = json["content_html"].GetString();
 
-                        var addit = json["load_more_widget_html"].GetString();
+                        var loadMore = json["load_more_widget_html"].GetString();
 
-                        addit = addit.Substring(addit.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
-                        addit = addit.Substring(0, addit.IndexOf("\""));
-                        _activityNextToken = "https://www.youtube.com" + addit;
+                        loadMore = loadMore.Substring(loadMore.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
+                        loadMore = loadMore.Substring(0, loadMore.IndexOf("\""));
+                        _activityNextToken = "https://www.youtube.com" + loadMore;
                     }
                     catch (Exception)
                     {
@@ -187,12 +187,12 @@ namespace PerfectTube.Pages
 
                 if (_activityNextToken == null)
                 {
-                    var root = doc.DocumentNode.Descendants("button")
+                    var loadMoreButtons = doc.DocumentNode.Descendants("button")
                         .Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
 
-                    if (root.Any())
+                    if (loadMoreButtons.Any())
                     {
-                        _activityNextToken = "https://www.youtube.com" + root.First().GetAttributeValue("data-uix-load-more-href", "");
+                        _activityNextToken = "https://www.youtube.com" + loadMoreButtons.First().GetAttributeValue("data-uix-load-more-href", "");
                     }
                 }
 
@@ -248,10 +248,10 @@ namespace PerfectTube.Pages
                         video.Title = titleNode.InnerText.Trim();
 
 
-                        var items = videoNode.Descendants()
+                        var metaInfo = videoNode.Descendants()
                             .FirstOrDefault(a => a.GetAttributeValue("class", "") == "yt-lockup-meta-info");
 
-                        var lists = items.Descendants("li").ToList();
+                        var lists = metaInfo.Descendants("li").ToList();
 
                         video.Statistics = new Statistics(int.Parse(lists[0].InnerText.StripNonDigit()), 0, 0);
 
@@ -464,8 +464,8 @@ namespace PerfectTube.Pages
 
                         try
                         {
-                            var myChannel1 = await list.ExecuteAsync();
-                            var channel = myChannel1.Items.FirstOrDefault();
+                            var response = await list.ExecuteAsync();
+                            var channel = response.Items.FirstOrDefault();
                             if (channel != null)
                             {
                                 MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), channel.Id);
