@@ -24,7 +24,7 @@ namespace PerfectTube.Pages
         private readonly ObservableDictionary defaultViewModel = new ObservableDictionary();
 
         private ObservableCollection<DownloadData> _activeDownloads;
-        private ObservableCollection<YoutubeExplode.Models.Video> downloads;
+        private ObservableCollection<YoutubeExplode.Models.Video> videos;
 
         public class DownloadData : INotifyPropertyChanged
         {
@@ -61,11 +61,11 @@ namespace PerfectTube.Pages
 
         private async void LoadData()
         {
-            downloads = await DownloadManager.Videos();
+            videos = await DownloadManager.Videos();
             _activeDownloads = new ObservableCollection<DownloadData>();
             MainListView.ItemsSource = _activeDownloads;
 
-            NoDataTextBlock.Visibility = downloads.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
+            NoDataTextBlock.Visibility = videos.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
 
             await DiscoverActiveDownloadsAsync();
         }
@@ -83,7 +83,7 @@ namespace PerfectTube.Pages
             }
 
             var tasks = new List<Task>();
-            foreach (var download in this.downloads)
+            foreach (var video in videos)
             {
                 DownloadOperation item = null;
 
@@ -91,7 +91,7 @@ namespace PerfectTube.Pages
                 {
                     if (downloads.Any())
                     {
-                        item = downloads.FirstOrDefault(x => x.ResultFile.Path.Contains(download.Id));
+                        item = downloads.FirstOrDefault(x => x.ResultFile.Path.Contains(video.Id));
                     }
                 }
                 catch (Exception)
@@ -106,7 +106,7 @@ namespace PerfectTube.Pages
                 {
                     _activeDownloads.Add(new DownloadData()
                     {
-                        Video = download,
+                        Video = video,
                         Percent = 0
                     });
                 }
@@ -120,7 +120,7 @@ namespace PerfectTube.Pages
 
             try
             {
-                foreach (var d in downloads)
+                foreach (var d in videos)
                 {
                     if (download.ResultFile.Path.Contains(d.Id))
                     {
@@ -264,14 +264,14 @@ namespace PerfectTube.Pages
 
         private async void Cancel_OnTapped(object sender, TappedRoutedEventArgs e)
         {
-            var items = sender as Grid;
+            var grid = sender as Grid;
 
-            var data = ((DownloadData)items.DataContext).Video;
+            var video = ((DownloadData)grid.DataContext).Video;
 
             try
             {
                 IReadOnlyList<DownloadOperation> downloads = await BackgroundDownloader.GetCurrentDownloadsAsync();
-                DownloadOperation item = downloads.FirstOrDefault(x => x.ResultFile.Path.Contains(data.Id));
+                DownloadOperation item = downloads.FirstOrDefault(x => x.ResultFile.Path.Contains(video.Id));
                 
                 if (item != null)
                 {
@@ -279,22 +279,22 @@ namespace PerfectTube.Pages
 
                     dialog.Commands.Add(new UICommand("Yes", async command =>
                     {
-                        foreach (DownloadOperation download in downloads.Where(x => x.ResultFile.Path.Contains(data.Id)))
+                        foreach (DownloadOperation download in downloads.Where(x => x.ResultFile.Path.Contains(video.Id)))
                             download.AttachAsync().Cancel();
-                        await DownloadManager.RemoveFromDownload(data);
+                        await DownloadManager.RemoveFromDownload(video);
 
-                        _activeDownloads.Remove((DownloadData) items.DataContext);
+                        _activeDownloads.Remove((DownloadData) grid.DataContext);
 
-                        StorageFile str = await PlayerPage.GetCache(data.Id);
-                        if(str!=null){
+                        StorageFile cache = await PlayerPage.GetCache(video.Id);
+                        if(cache!=null){
                             try
                             {
-                                await (await StorageFile.GetFileFromPathAsync(str.Path + ".mp3")).DeleteAsync();
+                                await (await StorageFile.GetFileFromPathAsync(cache.Path + ".mp3")).DeleteAsync();
                             }
                             catch (Exception)
                             {
                             }
-                            await str.DeleteAsync();
+                            await cache.DeleteAsync();
                         }
                     }));
 
