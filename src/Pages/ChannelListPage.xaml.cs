@@ -147,8 +147,8 @@ namespace PerfectTube.Pages
             {
                 new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
             }
-            VideosProgressRing.IsActive = false;
-            VideosProgressRing.Visibility = Visibility.Collapsed;
+            ChannelsProgressRing.IsActive = false;
+            ChannelsProgressRing.Visibility = Visibility.Collapsed;
 
         }
     }

@@ -154,8 +154,8 @@ namespace PerfectTube.Pages
                 new MessageDialog(new Windows.ApplicationModel.Resources.ResourceLoader().GetString("loaderror")).ShowAsync();
             }
 
-            VideosProgressRing.IsActive = false;
-            VideosProgressRing.Visibility = Visibility.Collapsed;
+            ChannelsProgressRing.IsActive = false;
+            ChannelsProgressRing.Visibility = Visibility.Collapsed;
         }
 
         private void BrowseChannel_OnClick(object sender, RoutedEventArgs e)
