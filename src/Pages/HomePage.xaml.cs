@@ -459,12 +459,12 @@ namespace PerfectTube.Pages
                     {
 
                         string username = home.Link.Replace("/user/", "");
-                        var list = YoutubeService.GetVisitorYouTubeService().Channels.List("id");
-                        list.ForUsername = username;
+                        var request = YoutubeService.GetVisitorYouTubeService().Channels.List("id");
+                        request.ForUsername = username;
 
                         try
                         {
-                            var response = await list.ExecuteAsync();
+                            var response = await request.ExecuteAsync();
                             var channel = response.Items.FirstOrDefault();
                             if (channel != null)
                             {
