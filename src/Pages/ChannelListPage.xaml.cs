@@ -38,14 +38,14 @@ namespace PerfectTube.Pages
             NavigationCacheMode = NavigationCacheMode.Required;
 
             this.navigationHelper = new NavigationHelper(this);
-            this.NavigationHelper.GoBackCommand = new RelayCommand((Action)(() =>
+            this.NavigationHelper.GoBackCommand = new RelayCommand(() =>
             {
                 if (PlayerPage.IsShow)
                     return;
                 NavigationCacheMode = NavigationCacheMode.Disabled;
                 if (this.Frame.CanGoBack)
                     this.Frame.GoBack();
-            }));
+            });
             this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
             this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
             this.ChannelListView.ItemsSource = channels;
@@ -147,8 +147,8 @@ namespace PerfectTube.Pages
             {
                 new MessageDialog(new ResourceLoader().GetString("loaderror")).ShowAsync();
             }
-            VideosProgressRing.IsActive = false;
-            VideosProgressRing.Visibility = Visibility.Collapsed;
+            ChannelsProgressRing.IsActive = false;
+            ChannelsProgressRing.Visibility = Visibility.Collapsed;
 
         }
     }

@@ -167,11 +167,11 @@ namespace PerfectTube.Pages
 
                         html = json["content_html"].GetString();
 
-                        var addit = json["load_more_widget_html"].GetString();
+                        var loadMore = json["load_more_widget_html"].GetString();
 
-                        addit = addit.Substring(addit.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
-                        addit = addit.Substring(0, addit.IndexOf("\""));
-                        _activityNextToken = "https://www.youtube.com" + addit;
+                        loadMore = loadMore.Substring(loadMore.IndexOf("data-uix-load-more-href=") + "data-uix-load-more-href=".Length + 1);
+                        loadMore = loadMore.Substring(0, loadMore.IndexOf("\""));
+                        _activityNextToken = "https://www.youtube.com" + loadMore;
                     }
                     catch (Exception)
                     {
@@ -187,12 +187,12 @@ namespace PerfectTube.Pages
 
                 if (_activityNextToken == null)
                 {
-                    var root = doc.DocumentNode.Descendants("button")
+                    var loadMoreButtons = doc.DocumentNode.Descendants("button")
                         .Where(x => x.GetAttributeValue("data-uix-load-more-href", "") != "");
 
-                    if (root.Any())
+                    if (loadMoreButtons.Any())
                     {
-                        _activityNextToken = "https://www.youtube.com" + root.First().GetAttributeValue("data-uix-load-more-href", "");
+                        _activityNextToken = "https://www.youtube.com" + loadMoreButtons.First().GetAttributeValue("data-uix-load-more-href", "");
                     }
                 }
 
@@ -222,15 +222,13 @@ namespace PerfectTube.Pages
 
                         video.Thumbnails = new ThumbnailSet(vidid);
 
-                        var mad = videoNode.Descendants("a")
+                        var channelNode = videoNode.Descendants("a")
                             .FirstOrDefault(a => a.GetAttributeValue("href", "").Contains("/channel/"));
-                        if (mad == null)
+                        if (channelNode == null)
                         {
-                            mad = videoNode.Descendants("a")
+                            channelNode = videoNode.Descendants("a")
                                 .FirstOrDefault(a => a.GetAttributeValue("href", "").Contains("/user/"));
                         }
-
-                        HtmlNode channelNode = mad;
 
                         string authorHref = channelNode.GetAttributeValue("href", "");
                         if (authorHref.Contains("/channel/"))
@@ -250,10 +248,10 @@ namespace PerfectTube.Pages
                         video.Title = titleNode.InnerText.Trim();
 
 
-                        var items = videoNode.Descendants()
+                        var metaInfo = videoNode.Descendants()
                             .FirstOrDefault(a => a.GetAttributeValue("class", "") == "yt-lockup-meta-info");
 
-                        var lists = items.Descendants("li").ToList();
+                        var lists = metaInfo.Descendants("li").ToList();
 
                         video.Statistics = new Statistics(int.Parse(lists[0].InnerText.StripNonDigit()), 0, 0);
 
@@ -410,10 +408,9 @@ namespace PerfectTube.Pages
             {
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
-                var ui = HomeListView;
                 try
                 {
-                    ui.ItemsSource = await HomeItem.GetHome(true);
+                    HomeListView.ItemsSource = await HomeItem.GetHome(true);
                 }
                 catch (Exception)
                 {
@@ -462,13 +459,13 @@ namespace PerfectTube.Pages
                     {
 
                         string username = home.Link.Replace("/user/", "");
-                        var list = YoutubeService.GetVisitorYouTubeService().Channels.List("id");
-                        list.ForUsername = username;
+                        var request = YoutubeService.GetVisitorYouTubeService().Channels.List("id");
+                        request.ForUsername = username;
 
                         try
                         {
-                            var myChannel1 = await list.ExecuteAsync();
-                            var channel = myChannel1.Items.FirstOrDefault();
+                            var response = await request.ExecuteAsync();
+                            var channel = response.Items.FirstOrDefault();
                             if (channel != null)
                             {
                                 MainPage.StaticMainFrame.Navigate(typeof(ChannelPage), channel.Id);
@@ -540,10 +537,9 @@ namespace PerfectTube.Pages
             {
                 ProgressRing.IsActive = true;
                 ProgressRing.Visibility = Visibility.Visible;
-                var ui = HomeListView;
                 try
                 {
-                    ui.ItemsSource = await HomeItem.GetHome(true);
+                    HomeListView.ItemsSource = await HomeItem.GetHome(true);
                 }
                 catch (Exception)
                 {

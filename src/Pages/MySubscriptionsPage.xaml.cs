@@ -102,7 +102,7 @@ namespace PerfectTube.Pages
         {
             if (!_channelloading && string.IsNullOrEmpty(_nextPageToken) == false)
             {
-                if (channels.Any() && (object)channels.Last() == args.NewValue)
+                if (channels.Any() && channels.Last() == args.NewValue)
                 {
                     _channelloading = true;
                     await LoadData();
@@ -154,8 +154,8 @@ namespace PerfectTube.Pages
                 new MessageDialog(new Windows.ApplicationModel.Resources.ResourceLoader().GetString("loaderror")).ShowAsync();
             }
 
-            VideosProgressRing.IsActive = false;
-            VideosProgressRing.Visibility = Visibility.Collapsed;
+            ChannelsProgressRing.IsActive = false;
+            ChannelsProgressRing.Visibility = Visibility.Collapsed;
         }
 
         private void BrowseChannel_OnClick(object sender, RoutedEventArgs e)
