@@ -38,14 +38,14 @@ namespace PerfectTube.Controls
         {
             var dialog = new ContentDialog();
             ResourceLoader loader = new ResourceLoader();
-            var orderselector = new VideoOrderByControl();
-            dialog.Content = orderselector;
+            var orderSelector = new VideoOrderByControl();
+            dialog.Content = orderSelector;
             dialog.PrimaryButtonText = loader.GetString("OK");
             dialog.SecondaryButtonText = loader.GetString("Cancel");
             dialog.PrimaryButtonClick += (sender, args) => dialog.Hide();
-            dialog.SecondaryButtonClick += delegate { orderselector.Cancel(); dialog.Hide(); };
+            dialog.SecondaryButtonClick += delegate { orderSelector.Cancel(); dialog.Hide(); };
             await dialog.ShowAsync();
-            return orderselector.GetData();
+            return orderSelector.GetData();
         }
 
         private string GetData()
